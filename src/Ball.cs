@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class Ball : MovableObject {
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	public override void PerformMove () {
+		base.PerformMove ();
+
+		Tile target = GetTileOnDirection ();
+		if (target != null && !target.HasObstacle && target.ObjectsCountWithoutForceField() < 1) {
+			GetTile ().State = TileState.FREE;
+			MoveTo (target);
+		} else {
+			ChangeDirectionToOpposite ();
+		}
+	}
+
+	public override string GetTypeName () { return "Ball"; }
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+
+public class EnergySystemShow: MonoBehaviour {
+	public UILabel timeLabel;
+	public UILabel moreInLabel;
+	public UILabel energyLabel;
+	public GameObject energyRefillPopup;
+	public bool updateLabelWithLocalization;
+	private string timeText;
+
+	public EnergySystemShow() {
+		this.timeText = string.Empty;
+	}
+
+	private void OnEnable() {
+		if(EnergySystem.Instance == null) {
+			return;
+		}
+		EnergySystem.Instance.energyChangedEvent += new Callback<int>(this.OnEnergyChangedEvent);
+		EnergySystem.Instance.restoreTimerChangedEvent += new Callback<int>(this.OnTimeChangedEvent);
+		Messenger.AddListener<PlayerCharacter>("ChoseNewCharacter", new Callback<PlayerCharacter>(this.RefreshEnergyTimer));
+		this.RefreshEnergyTimer();
+	}
+
+	private void OnDisable() {
+		if(EnergySystem.Instance == null) {
+			return;
+		}
+		EnergySystem.Instance.energyChangedEvent -= new Callback<int>(this.OnEnergyChangedEvent);
+		EnergySystem.Instance.restoreTimerChangedEvent -= new Callback<int>(this.OnTimeChangedEvent);
+		Messenger.RemoveListener<PlayerCharacter>("ChoseNewCharacter", new Callback<PlayerCharacter>(this.RefreshEnergyTimer));
+	}
+
+	private void OnApplicationPause(bool pauseStatus) {
+		if(!pauseStatus) {
+			this.RefreshEnergyTimer();
+		}
+	}
+
+	private void RefreshEnergyTimer() {
+		if(EnergySystem.Instance.RestoreTimer != 0) {
+			this.timeText = string.Empty;
+			int num2 = EnergySystem.restoreDelay - EnergySystem.Instance.RestoreTimer;
+			int num = IntegerExtensions.Repeat(num2, 60);
+			int minutes = num2 / 60;
+			string str = (minutes < 10? "0" + minutes : minutes.ToString());
+			this.timeText = string.Format("{0}:{1}", str, (num < 10? "0" + num : num.ToString()));
+			if(this.moreInLabel != null && !string.IsNullOrEmpty(this.timeText)) {
+				if(!this.moreInLabel.gameObject.activeSelf) {
+					this.moreInLabel.gameObject.SetActive(true);
+				}
+				this.moreInLabel.text = string.Format(Localization.Get("lbl_more_in"), this.timeText);
+			}
+		} else {
+			this.timeLabel.text = string.Empty;
+			if(this.moreInLabel != null) {
+				this.moreInLabel.text = string.Empty;
+			}
+		}
+		this.energyLabel.text = string.Format("{0}/{1}", EnergySystem.Instance.currentEnergy, EnergySystem.GetMaxEnergy());
+	}
+
+	private void RefreshEnergyTimer(PlayerCharacter playerCharacter) {
+		this.RefreshEnergyTimer();
+	}
+
+	private void OnTimeChangedEvent(int amount) {
+		this.timeText = string.Empty;
+		if(amount == 0) {
+			this.timeLabel.text = string.Empty;
+			if(this.moreInLabel != null) {
+				this.moreInLabel.text = string.Empty;
+			}
+			return;
+		}
+		amount = EnergySystem.restoreDelay - amount;
+		int num2 = IntegerExtensions.Repeat(amount, 60);
+		int num = amount / 60;
+		string str = (num < 10? "0" + num : num.ToString());
+		this.timeText = string.Format("{0}:{1}", str, (num2 < 10? "0" + num2 : num2.ToString()));
+		if(this.updateLabelWithLocalization) {
+			if(this.moreInLabel != null && !string.IsNullOrEmpty(this.timeText)) {
+				if(!this.moreInLabel.gameObject.activeSelf) {
+					this.moreInLabel.gameObject.SetActive(true);
+				}
+				this.moreInLabel.text = Localization.Get("lbl_more_in") + " " + this.timeText;
+			}
+		} else {
+			this.timeLabel.text = this.timeText;
+		}
+	}
+
+	private void OnEnergyChangedEvent(int amount) {
+		this.energyLabel.text = string.Format("{0}/{1}", amount, EnergySystem.GetMaxEnergy());
+	}
+
+	public void OnAddEnergyEvent() {
+		if(this.energyRefillPopup != null) {
+			PopupStack.Instance.OpenPopup(NGUITools.AddChild(this.gameObject.transform.parent.parent.gameObject, this.energyRefillPopup), null);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LevelSettingsPopup : MonoBehaviour
+{
+	public void OnCloseEvent()
+    {
+        PopupStack.Instance.ClosePopup();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LocalizationShow : MonoBehaviour 
+{
+	void OnAwake()
+	{
+		Localization.language = "English";
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using System;
+
+public class ShopInternal : ShopBase {
+
+	private string GenerateTxnID ()
+	{
+		return Guid.NewGuid ().ToString ();
+	}
+
+	public void Purchase (Product item, bool vip)
+	{
+		PopupStack.Instance.ShowMessage ("Product has no external price");			
+	}
+
+	private void OnPurchase (ShopPurchaseResponse response) {
+		if (response.code == 200) {
+			purchaseCompleteEvent (response.sku);
+		}
+	}
+}

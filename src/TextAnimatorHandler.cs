@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TextAnimatorHandler : MonoBehaviour {
+  public AnimatedText queueAnimationScript;
+
+  public void FinishAnim()
+  {
+    queueAnimationScript.FinishedAnimation();
+  }
+}

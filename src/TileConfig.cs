@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class TileConfig : MonoBehaviour
+{
+
+	void Start ()
+    {
+	
+	}
+	
+	void Update ()
+    {
+	
+	}
+}
