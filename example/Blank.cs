@@ -14,15 +14,19 @@ public static class Blank
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-    public static void Fill(GameObject root, int depth = 2)
+    /// <summary>
+    /// Fills the components under root; make may build a GameObject field's object itself (given
+    /// the owner and the field's name) or return null for a blank one.
+    /// </summary>
+    public static void Fill(GameObject root, int depth, Func<Component, string, GameObject> make)
     {
         foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
         {
-            FillComponent(component, depth);
+            FillComponent(component, depth, make);
         }
     }
 
-    public static void FillComponent(object target, int depth)
+    static void FillComponent(object target, int depth, Func<Component, string, GameObject> make)
     {
         for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
         {
@@ -30,7 +34,7 @@ public static class Blank
             {
                 if (Serialized(field) && IsEmpty(field.GetValue(target)))
                 {
-                    object value = Make(field.FieldType, field.Name, target as Component, depth);
+                    object value = Make(field.FieldType, field.Name, target as Component, depth, make);
                     if (value != null)
                     {
                         field.SetValue(target, value);
@@ -51,7 +55,7 @@ public static class Blank
         return value == null || (value is UnityEngine.Object o && o == null);
     }
 
-    static object Make(Type type, string name, Component owner, int depth)
+    static object Make(Type type, string name, Component owner, int depth, Func<Component, string, GameObject> make)
     {
         if (type == typeof(string))
         {
@@ -69,6 +73,10 @@ public static class Blank
         {
             return null;
         }
+        if (type == typeof(GameObject) && make(owner, name) is GameObject made)
+        {
+            return made;
+        }
         if (type == typeof(GameObject) || type == typeof(Transform) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
         {
             GameObject child = new GameObject(name);
@@ -82,7 +90,7 @@ public static class Blank
                 return child.transform;
             }
             Component component = child.AddComponent(type);
-            FillComponent(component, depth - 1);
+            FillComponent(component, depth - 1, make);
             return component;
         }
         if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)

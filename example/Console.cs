@@ -17,7 +17,7 @@ public class GameConsole
 
     public static GameConsole Start()
     {
-        Scene.Register();
+        MainScene.Register();
         Application.LoadLevel("Main");
         EngineHost.Run(settleTime);
         return new GameConsole();

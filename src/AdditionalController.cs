@@ -136,6 +136,7 @@ public class AdditionalController : MonoBehaviour
     {
         UpdateOtherPurchase();
         isLoadNewSettings = true;
+        Messenger.Broadcast("UpdateAdditionalPurchaseList");
     }
 
     #endregion

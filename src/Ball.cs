@@ -16,6 +16,8 @@ public class Ball : MovableObject {
 			MoveTo (target);
 		} else {
 			ChangeDirectionToOpposite ();
+			HasMoved = true;
+			fsa.SetState (idleState);
 		}
 	}
 

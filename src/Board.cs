@@ -197,7 +197,7 @@ public class Board : MonoBehaviour
         return result;
     }
 
-    public void MarkNextMovehintTiles(Tile from, bool hint)
+    public void MarkNextMovehintTiles(Tile from, bool hint = true)
     {
         Tile validTile = (Tile)from;
         if (validTile != null)

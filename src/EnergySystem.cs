@@ -397,7 +397,7 @@ public class EnergySystem : MonoBehaviour
         int diff = (GetCurrentTime() - player.restoreTimer) / restoreDelay;
         if(diff > 0 && player.restoreTimer > 0)
         {
-            player.currentEnergy += diff;
+            player.currentEnergy = Mathf.Min(player.currentEnergy + diff, player.characterData.maxEnergy);
             changed = true;
             if(player.currentEnergy < player.characterData.maxEnergy)
             {

@@ -33,7 +33,7 @@ public class FriendsLoader : MonoBehaviour
 		Messenger.AddListener<bool>("OnAuthentication", OnAuthentication);
 	}
 
-	private void Disable()
+	private void OnDisable()
 	{
 		Messenger.RemoveListener("OnFriendmapLeaderboardsUpdated", OnLevelsViewOpen);
 		Messenger.RemoveListener("LevelsViewOpen", OnLevelsViewOpen);

@@ -108,7 +108,7 @@ public class LevelData : JsonInterface
 		data.randomRotation = randomRotation;
 		data.randomFlipVertical = randomFlipVertical;
 		data.randomFlipHorizontal = randomFlipHorizontal;
-		data.energy = 0;
+		data.energy = energy;
 		data.planet = planet;
 		
 		return data;

@@ -202,7 +202,7 @@ public class LevelMapCamera : MonoBehaviour
 				springMovement = false;
 			}
 
-			Move(percentage);
+			Move(0f);
 		}
 
 		if (mPressed)

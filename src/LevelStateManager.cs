@@ -98,7 +98,7 @@ public class LevelStateManager : MonoBehaviour
 		if (level == 1 && state == NodeState.LOCKED)
 			SetState(level, NodeState.OPEN);
 		
-		return state;
+		return (NodeState)stateInfoData[level];
 	}
 	
 	public void SetState(int level, NodeState state)
@@ -304,7 +304,7 @@ public class LevelStateManager : MonoBehaviour
 	{
 		NodeState state = NodeState.PASSED;
 		
-		for (int i = 1; i < scoreData.Count; i++)
+		for (int i = 1; i <= scoreData.Count; i++)
 		{
 			if (scoreData.ContainsKey(i))
 			{

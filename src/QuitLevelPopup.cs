@@ -20,7 +20,7 @@ public class QuitLevelPopup : MonoBehaviour
 		GameController.Instance.RemoveBlocker ();
 		PopupStack.Instance.ClosePopup ();
 
-		prevPopup.OnContinueEvent ();
+		PopupStack.Instance.ClosePopup ();
 
 		MainViewManager.Instance.OnLevelFailedViewEvent (levelData, levelAchivments);
 		Board.Instance.HideHand ();

@@ -223,6 +223,7 @@ public class ShipsController : MonoBehaviour
     private IEnumerator OpenUnlockItemPopupWithDelay(Ship shipItem, float delay=1.0f)
     {
         yield return new WaitForSeconds(delay);
+        while (MainViewManager.Instance.IsViewChanging) yield return null;
         OpenUnlockItemPopup(shipItem);
     }
 

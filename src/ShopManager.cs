@@ -203,7 +203,7 @@ public class ShopManager : MonoBehaviour
 					Debug.LogWarning ("There is no shop defined for this pratform");
 			}
 		} else if (shopInternal != null) {
-			shopInternal.Purchase (item);
+			shopInternal.Purchase (item, false);
 		} else {
 			if (GameSettings.debugMode)
 				Debug.LogWarning ("There is no internal shop");

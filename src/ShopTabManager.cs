@@ -27,7 +27,7 @@ public class ShopTabManager : MonoBehaviour
 
   public void Start()
   {
-    StartShopTabs();
+    if (tabItemsList.Count == 0) StartShopTabs();
     if (useRepositionForTabs)
     {
       RepositionTabsItem();
@@ -71,7 +71,7 @@ public class ShopTabManager : MonoBehaviour
   {
     if (tabItemsList.Count == 0)
     {
-      return;
+      StartShopTabs();
     }
 
     foreach (var item in tabItemsList)

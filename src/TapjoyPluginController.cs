@@ -87,6 +87,7 @@ public class TapjoyPluginController : MonoBehaviour
 		Tapjoy.OnAwardCurrencyResponseFailure -= TapjoyOnOnAwardCurrencyResponseFailure;
 
 		Tapjoy.OnVideoComplete -= TapjoyOnOnVideoComplete;
+		Tapjoy.OnConnectSuccess -= TapjoyOnOnConnectSuccess;
 		
 		GameController.TapJoyTrigger -= TriggerTapjoy;
 	}
