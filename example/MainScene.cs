@@ -74,6 +74,7 @@ public static partial class MainScene
     static Dictionary<string, Type> gameTypes;
 
     // Each part of the game adds its own objects, resources and tables in its own file.
+    static partial void SetupData();
     static partial void SetupScreens();
     static partial void SetupPlay();
     static partial void SetupEconomy();
@@ -87,6 +88,7 @@ public static partial class MainScene
             .GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
         EngineHost.RegisterScene("Main", Build);
         built.Clear();
+        SetupData();
         SetupScreens();
         SetupPlay();
         SetupEconomy();
@@ -109,22 +111,19 @@ public static partial class MainScene
     static void Build()
     {
         GameObject staging = EngineHost.CreatePrefab("staging");
-        List<GameObject> roots = new List<GameObject> { Make("PopupStack", staging, typeof(PopupStack), typeof(UIPanel)) };
-        roots.AddRange(managers.Select(type => Make(type.Name, staging, type)));
-        GameObject uiRoot = Make("UI Root", staging, typeof(UIRoot), typeof(UICamera));
-        MainViewManager views = Make("MainViewManager", uiRoot, typeof(MainViewManager)).GetComponent<MainViewManager>();
-        roots.Add(uiRoot);
-        roots[managers.ToList().IndexOf(typeof(ShopManager)) + 1].GetComponent<ShopManager>().config = Text("ShopConfig");
-        foreach (GameObject root in roots)
+        Root(staging, "PopupStack", typeof(PopupStack), typeof(UIPanel));
+        foreach (Type type in managers)
         {
-            Fill(root, 3);
+            Root(staging, type.Name, type);
         }
+        MainViewManager views = Root(Make("UI Root", staging, typeof(UIRoot), typeof(UICamera)), "MainViewManager", typeof(MainViewManager)).GetComponent<MainViewManager>();
+        Part<ShopManager>(staging).config = Text("ShopConfig");
         views.defaultView = views.mainScreenView;
         foreach (Transform view in views.transform)
         {
             view.gameObject.SetActive(view.gameObject == views.defaultView);
         }
-        foreach (InfoLoader loader in uiRoot.GetComponentsInChildren<InfoLoader>(true))
+        foreach (InfoLoader loader in staging.GetComponentsInChildren<InfoLoader>(true))
         {
             loader.infoFile = Text("Info");
         }
@@ -132,10 +131,20 @@ public static partial class MainScene
         {
             action(staging);
         }
-        foreach (GameObject root in roots)
+        foreach (Transform root in staging.transform.Cast<Transform>().ToList())
         {
-            root.transform.parent = null;
+            root.parent = null;
         }
+    }
+
+    /// <summary>
+    /// An object with its components under parent, its empty fields filled.
+    /// </summary>
+    static GameObject Root(GameObject parent, string name, params Type[] components)
+    {
+        GameObject obj = Make(name, parent, components);
+        Fill(obj, 3);
+        return obj;
     }
 
     /// <summary>

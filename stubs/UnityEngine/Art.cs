@@ -99,7 +99,6 @@ namespace UnityEngine
         bool playing;
         float startedAt;
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         // Playing until stopped; a clip with a length, unless looped, also ends after it.

@@ -28,7 +28,6 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone => true;
         public float progress => 1;
-        public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public AssetBundle assetBundle { get; private set; }
         public string text => Encoding.UTF8.GetString(bytes);
 
@@ -52,9 +51,6 @@ namespace UnityEngine
                         res.Content.ReadAsStream().CopyTo(ms);
                         bytes = ms.ToArray();
                     }
-                    responseHeaders["STATUS"] = "HTTP/" + res.Version + " " + (int)res.StatusCode + " " + res.ReasonPhrase;
-                    foreach (var h in res.Headers.Concat(res.Content.Headers))
-                        responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;
                 }
             }
