@@ -114,6 +114,8 @@ namespace UnityEngine
             Time.Reset();
             Application.loadedLevelName = "";
             Application.ClearLogHandlers();
+            Caching.versions.Clear();
+            Social.Active = new SocialPlatforms.LocalPlatform();
             PlayerPrefs.Unload();
         }
     }
@@ -259,7 +261,7 @@ namespace UnityEngine
         internal static void SendAll(string message, object arg)
         {
             foreach (MonoBehaviour b in behaviours.ToArray())
-                if (!b.destroyed && b.awoken) Messages.Send(b, message, arg, arg != null);
+                if (!b.destroyed && b.awoken && b.go.activeInHierarchy) Messages.Send(b, message, arg, arg != null);
         }
 
         internal static void Load(string name, AsyncOperation op)

@@ -105,11 +105,13 @@ namespace UnityEngine
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        // Like Unity, an inactive object receives no messages.
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
-            foreach (Component c in comps.ToArray())
-                if (c is MonoBehaviour && !c.destroyed && Messages.Send(c, methodName, value)) found = true;
+            if (activeInHierarchy)
+                foreach (Component c in comps.ToArray())
+                    if (c is MonoBehaviour && !c.destroyed && Messages.Send(c, methodName, value)) found = true;
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }

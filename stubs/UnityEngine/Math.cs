@@ -117,17 +117,19 @@ namespace UnityEngine
             get
             {
                 // Matrix elements of the rotation, then decomposed as R = Ry * Rx * Rz.
-                float m12 = 2 * (y * z - w * x);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1, 1));
+                double qx = x, qy = y, qz = z, qw = w;
+                double m12 = 2 * (qy * qz - qw * qx);
+                float ex = (float)Math.Asin(Math.Max(-1, Math.Min(1, -m12)));
                 float ey, ez;
-                if (Math.Abs(m12) < 0.9999f)
+                double m02 = 2 * (qx * qz + qw * qy), m22 = 1 - 2 * (qx * qx + qy * qy);
+                if (Math.Sqrt(m02 * m02 + m22 * m22) > 1e-5)
                 {
-                    ey = (float)Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
-                    ez = (float)Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
+                    ey = (float)Math.Atan2(m02, m22);
+                    ez = (float)Math.Atan2(2 * (qx * qy + qw * qz), 1 - 2 * (qx * qx + qz * qz));
                 }
                 else
                 {
-                    ey = (float)Math.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
+                    ey = (float)Math.Atan2(-2 * (qx * qz - qw * qy), 1 - 2 * (qy * qy + qz * qz));
                     ez = 0;
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
