@@ -87,17 +87,29 @@ public static partial class MainScene
         CharacterShopManager characterShop = characters.GetComponent<CharacterShopManager>();
         characterShop.mScrollView = Make("scroll", characters, typeof(UIScrollView), typeof(UIPanel)).GetComponent<UIScrollView>();
         characterShop.characterList = Make("list", characterShop.mScrollView.gameObject, typeof(UITable)).GetComponent<UITable>();
+        characterShop.characterItem = Prefab("characterItem", typeof(CharacterItemShow));
+        Fill(characterShop.characterItem, 2);
         GameObject ships = Make("ships", shopView, typeof(ShipShopManager));
         ShipShopManager shipShop = ships.GetComponent<ShipShopManager>();
         shipShop.mScrollView = Make("scroll", ships, typeof(UIScrollView), typeof(UIPanel)).GetComponent<UIScrollView>();
         shipShop.shipList = Make("list", shipShop.mScrollView.gameObject, typeof(UITable)).GetComponent<UITable>();
         // The "not yet unlocked" label sits in a frame of its own, which the item hides.
-        shipShop.shipItem = Make("shipItem", EngineHost.CreatePrefab("prefabs"), typeof(ShipItemShow));
+        shipShop.shipItem = Prefab("shipItem", typeof(ShipItemShow));
         shipShop.shipItem.GetComponent<ShipItemShow>().unlockViewLabel = Make("unlockViewLabel", Make("unlockView", shipShop.shipItem), typeof(UILabel)).GetComponent<UILabel>();
         Fill(shipShop.shipItem, 2);
         tabs.charactersItemTab.tabTarget = characters;
         tabs.shipItemTab.tabTarget = ships;
         tabs.otherItemTab.tabTarget = Make("additional", shopView, typeof(AdditionalShopManager));
         Fill(shopView, 3);
+    }
+
+    /// <summary>
+    /// A prefab with just these components (Make would add the parts table's entry for its name).
+    /// </summary>
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject prefab = Make("item", EngineHost.CreatePrefab("prefabs"), components);
+        prefab.name = name;
+        return prefab;
     }
 }
