@@ -97,7 +97,7 @@ public static class Blank
         {
             return Activator.CreateInstance(type);
         }
-        if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
+        if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
         {
             return Activator.CreateInstance(type);
         }

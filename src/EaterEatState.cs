@@ -1,7 +1,8 @@
 /*
  * Move of an eater one tile in its direction (wrapping at the edges): a crystal on the destination
  * is eaten and the tile freed, the eater is set on the destination and its view plays the move
- * from the old place, a clone covering the other edge on a wrap. A blocked eater stays.
+ * from the old place, a clone covering the other edge on a wrap. A blocked eater (a void tile,
+ * the player or another object ahead) stays.
  */
 using UnityEngine;
 

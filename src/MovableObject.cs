@@ -1,6 +1,6 @@
 /*
- * Base for creature-like objects: a tile is reachable when the player is not on it and, once force
- * fields and crystals are excluded, no objects remain on it.
+ * Base for creature-like objects: a tile is reachable when it is not void, the player is not on
+ * it and, once force fields and crystals are excluded, no objects remain on it.
  */
 using System;
 
@@ -9,6 +9,7 @@ public class MovableObject : BaseObject
     public override bool CanMoveTo(Tile tile)
     {
         return
+            !tile.IsVoid &&
             Player.Instance.GetTile() != tile &&
             tile.CountObjectsWithout(ForceField.Filter, Crystal.Filter) <= 0;
     }

@@ -4,7 +4,6 @@
 // Host hook: Animator.AddClip(clip, trigger) maps the clip's name, as a state, and optionally a
 // trigger to the clip; Animation uses Unity's own AddClip(clip, name) and clip.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -138,7 +137,7 @@ namespace UnityEngine
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
         readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
         readonly Dictionary<string, string> triggers = new Dictionary<string, string>();
-        readonly HashSet<string> setTriggers = new HashSet<string>();
+        [NonSerialized] readonly HashSet<string> setTriggers = new HashSet<string>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         [NonSerialized] readonly SortedDictionary<int, AnimationState> layers = new SortedDictionary<int, AnimationState>();
         public float speed { get; set; } = 1;

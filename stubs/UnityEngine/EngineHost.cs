@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         public static float frameTime = 1f / 30f;
         public static bool quitRequested;
+        // What Application.internetReachability answers; the host may set it to play a device offline.
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         // Every URL given to Application.OpenURL, in order.
         public static readonly List<string> openedURLs = new List<string>();
 
@@ -111,6 +113,7 @@ namespace UnityEngine
             scenes.Clear(); resources.Clear(); pendingLoads.Clear();
             keysPending.Clear(); keysDown.Clear(); openedURLs.Clear();
             quitRequested = false;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Time.Reset();
             Application.loadedLevelName = "";
             Application.ClearLogHandlers();
@@ -335,7 +338,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => EngineHost.internetReachability;
         public static string persistentDataPath =>
             Environment.GetEnvironmentVariable("GAME_DATA_DIR") is string d && d != "" ? d : Path.Combine(Directory.GetCurrentDirectory(), ".playerprefs");
 

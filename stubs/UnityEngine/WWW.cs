@@ -1,6 +1,7 @@
 // Stand-in for Unity's WWW, WWWForm, AssetBundle and Caching: the request is made synchronously
 // in the constructor through HttpClient (whose default handler honours http_proxy), so isDone is
-// true at once and failures land in error. Downloaded asset bundles are blank.
+// true at once and failures land in error; a device set offline (EngineHost.internetReachability)
+// reaches no host. Downloaded asset bundles are blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +38,11 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                error = "Cannot resolve destination host";
+                return;
+            }
             try
             {
                 var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);

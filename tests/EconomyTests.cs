@@ -1,0 +1,308 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class EconomyTests
+{
+    static PlayerCharacter Character(string name)
+    {
+        return PlayersController.Instance.playerCharacterList.Find(p => p.characterData.workName == name);
+    }
+
+    static Ship ShipOf(string name)
+    {
+        return ShipsController.Instance.shipList.Find(s => s.shipData.workName == name);
+    }
+
+    static string Current()
+    {
+        return PlayersController.Instance.CurrentCharacter.characterData.workName;
+    }
+
+    // A touch on the shop item or carousel item of that character, as the player gives it.
+    static void TapCharacter(Play play, GameObject screen, string name)
+    {
+        UICamera.Tap(screen.GetComponentsInChildren<CharacterItemShow>()
+            .First(i => i.playerCharacter != null && i.playerCharacter.characterData.workName == name).gameObject);
+        play.Do("wait 1");
+    }
+
+    static void TapShip(Play play, string name)
+    {
+        UICamera.Tap(MainViewManager.Instance.shopView.GetComponentsInChildren<ShipItemShow>()
+            .First(i => i.shipItem != null && i.shipItem.shipData.workName == name).gameObject);
+        play.Do("wait 1");
+    }
+
+    // Moves the stored start of a character's running refill back, as if that much time had passed.
+    static void Age(string name, int seconds)
+    {
+        string key = name + "_restoreTimer";
+        PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) - seconds);
+        PlayerPrefs.Save();
+    }
+
+    static int Delay
+    {
+        get { return GameSettings.energyRebootTimeMin * 60; }
+    }
+
+    [Fact]
+    public void NotificationsAreScheduledOnPauseAndQuitAndClearedOnResume()
+    {
+        using (Play play = new Play())
+        {
+            EnergySystem.Instance.currentEnergy -= 4;
+            EngineHost.Pause(true);
+            Assert.Equal(new[] { 2, 3, 4, 5 }, LocalNotifications.Pending.Keys.OrderBy(id => id));
+            Assert.InRange(LocalNotifications.Pending[5].delaySeconds, 4 * Delay - 2, 4 * Delay);
+            DateTime now = DateTime.Now;
+            int[] days = { 1, 3, 5 };
+            for (int i = 0; i < 3; i++)
+            {
+                int delay = LocalNotifications.Pending[2 + i].delaySeconds;
+                Assert.InRange(delay, (days[i] - 1) * 86400, (days[i] + 1) * 86400);
+                Assert.InRange(Math.Abs((now.AddSeconds(delay).TimeOfDay - TimeSpan.FromSeconds(GameSettings.pushTimerTime)).TotalSeconds), 0, 2);
+            }
+            EngineHost.Pause(false);
+            Assert.Empty(LocalNotifications.Pending);
+            EngineHost.Quit();
+            Assert.Equal(new[] { 2, 3, 4, 5 }, LocalNotifications.Pending.Keys.OrderBy(id => id));
+        }
+    }
+
+    [Fact]
+    public void RefillNoticesTakeOneIdPerRefillingCharacterAndSkipFullOnes()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(17, NodeState.PASSED);
+            PlayersController.Instance.UnlockAllCharacter();
+            EnergySystem.Instance.currentEnergy -= 1;
+            PlayersController.Instance.CurrentCharacter = Character("Characte_3");
+            EnergySystem.Instance.currentEnergy -= 3;
+            EngineHost.Pause(true);
+            Assert.Equal(new[] { 2, 3, 4, 5, 6 }, LocalNotifications.Pending.Keys.OrderBy(id => id));
+            Assert.InRange(LocalNotifications.Pending[5].delaySeconds, Delay - 2, Delay);
+            Assert.InRange(LocalNotifications.Pending[6].delaySeconds, 3 * Delay - 2, 3 * Delay);
+        }
+    }
+
+    [Fact]
+    public void NotificationsToggleInSettingsPersistsAndStopsScheduling()
+    {
+        using (Play play = new Play())
+        {
+            play.Do("call MainScreenView.OnSettingsEvent");
+            GameObject check = MainViewManager.Instance.settingsView.GetComponent<SettingsView>().checkNotifications;
+            Assert.False(check.activeSelf);
+            play.Do("call SettingsView.OnNotificationsEvent");
+            Assert.True(check.activeSelf);
+            play.Start();
+            Assert.False(LocalNotificationsManager.Instance.IsAllowed);
+            EnergySystem.Instance.currentEnergy -= 4;
+            EngineHost.Pause(true);
+            Assert.Empty(LocalNotifications.Pending);
+            play.Do("call MainScreenView.OnSettingsEvent");
+            Assert.True(MainViewManager.Instance.settingsView.GetComponent<SettingsView>().checkNotifications.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void NewInstallOwnsTheFirstCharacterAndShipAndTheShopTabsListEveryItemWithItsState()
+    {
+        using (Play play = new Play())
+        {
+            Assert.Equal(GameSettings.charactersData.charecterList.Select(c => c.workName),
+                PlayersController.Instance.playerCharacterList.Select(p => p.characterData.workName));
+            Assert.Equal(new[] { "Characte_1" }, PlayersController.Instance.playerCharacterList.Where(p => p.isBouth == 1).Select(p => p.characterData.workName));
+            Assert.Equal("Characte_1", Current());
+            Assert.Equal(new[] { "Ship_1" }, ShipsController.Instance.shipList.Where(s => s.isBought == 1).Select(s => s.shipData.workName));
+            Assert.Equal("Ship_1", ShipsController.Instance.CurrentShip.shipData.workName);
+
+            LevelStateManager.Instance.SetState(17, NodeState.PASSED);
+            play.Do("call MainViewManager.OnShopViewEvent");
+            string shop = play.Do("show");
+            Assert.StartsWith("view: shopView", shop);
+            foreach (CharacterData data in GameSettings.charactersData.charecterList)
+            {
+                Assert.Contains("titleLabel: const_" + data.workName + "\n  energyLabel: " + data.maxEnergy + "/" + data.maxEnergy, shop);
+            }
+            Assert.Single(Lines(shop, "buuttonActiveLabel: lbl_playerselected_active"));
+            Assert.Equal(4, Lines(shop, "buttonLabel: lbl_playerselected_level_unlock").Length);
+            Assert.Contains("priceCharacter: " + ShopManager.Instance.GetPriceBySku("char.3"), shop);
+
+            play.Do("tap shopView/shopTabManager/shipItemTab");
+            shop = play.Do("show");
+            Assert.DoesNotContain("const_Characte_", shop);
+            foreach (ShipData data in GameSettings.shipsData.shipList)
+            {
+                Assert.Contains("titleLabel: lbl_" + data.workName + "_name", shop);
+            }
+            Assert.Single(Lines(shop, "buuttonActiveLabel: lbl_playerselected_active"));
+            Assert.Equal(GameSettings.shipsData.shipList.Count - 1, Lines(shop, "buttonLabel: btn_early_unlock").Length);
+            Assert.Contains("priceShip: " + ShopManager.Instance.GetPriceBySku("ship.2"), shop);
+
+            play.Do("tap shopView/shopTabManager/otherItemTab");
+            shop = play.Do("show");
+            Assert.DoesNotContain("lbl_Ship_", shop);
+            foreach (OtherPurchase other in AdditionalController.Instance.otherPurchaseList)
+            {
+                Assert.Contains("title: lbl_" + other.purcaseInfo.workName, shop);
+            }
+        }
+    }
+
+    static string[] Lines(string text, string line)
+    {
+        return text.Split('\n').Where(l => l.Trim() == line).ToArray();
+    }
+
+    [Fact]
+    public void FreeCharacterAndShipOfAPassedLevelUnlockWithTheirViewsWhenTheMapOpens()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(10, NodeState.PASSED);
+            LevelStateManager.Instance.SetState(17, NodeState.PASSED);
+            LevelStateManager.Instance.SetState(18, NodeState.PASSED);
+            play.Do("call MainScreenView.OnPlayEvent");
+            string shown = play.Do("show");
+            Assert.StartsWith("view: unlockCharacterView", shown);
+            Assert.Contains("characterTitle: const_Characte_2", shown);
+            Assert.Equal(1, Character("Characte_2").isBouth);
+            Assert.Equal(0, Character("Characte_3").isBouth);
+            play.Do("call CharacterUnlockView.OnGreateButtonClick");
+            Assert.Equal("Characte_2", Current());
+
+            shown = play.Do("show");
+            Assert.StartsWith("view: unlockShipView", shown);
+            Assert.Contains("characterTitle: lbl_Ship_2_name", shown);
+            Assert.Equal(1, ShipOf("Ship_2").isBought);
+            play.Do("call ShipUnlockView.OnGreateButtonClick");
+            Assert.Equal("Ship_2", ShipsController.Instance.CurrentShip.shipData.workName);
+            Assert.StartsWith("view: shopView", play.Do("show"));
+
+            play.Start();
+            play.Do("call MainScreenView.OnPlayEvent");
+            Assert.StartsWith("view: levelsView", play.Do("show"));
+            Assert.Equal("Characte_2", Current());
+            Assert.Equal("Ship_2", ShipsController.Instance.CurrentShip.shipData.workName);
+        }
+    }
+
+    [Fact]
+    public void OwnedCharactersAndShipsAreChosenInTheShopAndPaidOnesGoToTheStore()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(10, NodeState.PASSED);
+            LevelStateManager.Instance.SetState(17, NodeState.PASSED);
+            play.Do("call MainViewManager.OnShopViewEvent");
+            GameObject shop = MainViewManager.Instance.shopView;
+            TapCharacter(play, shop, "Characte_2");
+            Assert.Contains("popup: playerSelectPopup", play.Do("show"));
+            play.Do("call PlayerSelectPopup.OnBuyCharecter");
+            Assert.DoesNotContain("popup:", play.Do("show"));
+            Assert.Equal("Characte_2", Current());
+            Assert.Equal(1, Character("Characte_2").isBouth);
+            TapCharacter(play, shop, "Characte_1");
+            Assert.Equal("Characte_1", Current());
+
+            TapCharacter(play, shop, "Characte_3");
+            play.Do("call PlayerSelectPopup.OnBuyCharecter");
+            Assert.Contains("popup: confirmPopupPrefab", play.Do("show"));
+            Assert.Equal(0, Character("Characte_3").isBouth);
+            Assert.Equal("Characte_1", Current());
+            play.Do("call PopupStack.CloseAllPopup");
+
+            play.Do("tap shopView/shopTabManager/shipItemTab");
+            TapShip(play, "Ship_3");
+            TapShip(play, "Ship_3");
+            Assert.Contains("popup: confirmPopupPrefab", play.Do("show"));
+            Assert.Equal(0, ShipOf("Ship_3").isBought);
+            Assert.Equal("Ship_1", ShipsController.Instance.CurrentShip.shipData.workName);
+        }
+    }
+
+    [Fact]
+    public void DeveloperUnlocksEverythingAndClearHistoryGoesBackToANewInstall()
+    {
+        using (Play play = new Play())
+        {
+            play.Do("call MainScreenView.OnSettingsEvent");
+            play.Do("call MainViewManager.OnDeveloperViewEvent");
+            play.Do("call DeveloperController.OnClickButoon");
+            Assert.All(PlayersController.Instance.playerCharacterList, p => Assert.Equal(1, p.isBouth));
+            Assert.All(ShipsController.Instance.shipList, s => Assert.Equal(1, s.isBought));
+            play.Do("call MainViewManager.OnShopViewEvent");
+            Assert.Equal(5, Lines(play.Do("show"), "buttonLabel: btn_playerselected_choose").Length);
+            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_6");
+            Assert.Equal("Characte_6", Current());
+            play.Do("tap shopView/shopTabManager/shipItemTab");
+            TapShip(play, "Ship_7");
+            Assert.Equal("Ship_7", ShipsController.Instance.CurrentShip.shipData.workName);
+            EnergySystem.Instance.currentEnergy -= 5;
+
+            play.Do("call MainViewManager.OnSettingsViewEvent");
+            play.Do("call SettingsView.OnClearHistoryEvent");
+            for (int start = 0; start < 2; start++)
+            {
+                Assert.Equal(new[] { "Characte_1" }, PlayersController.Instance.playerCharacterList.Where(p => p.isBouth == 1).Select(p => p.characterData.workName));
+                Assert.Equal("Characte_1", Current());
+                Assert.Equal(new[] { "Ship_1" }, ShipsController.Instance.shipList.Where(s => s.isBought == 1).Select(s => s.shipData.workName));
+                Assert.Equal("Ship_1", ShipsController.Instance.CurrentShip.shipData.workName);
+                Assert.Equal(30, Character("Characte_6").currentEnergy);
+                play.Start();
+            }
+        }
+    }
+
+    [Theory]
+    [InlineData(5, 2, 30, 7, 30)]
+    [InlineData(5, 0, 599, 5, 599)]
+    [InlineData(2, 5, 0, 10, 0)]
+    public void EnergyComesBackOnePointPerPeriodAcrossARestart(int spent, int periods, int seconds, int energy, int timer)
+    {
+        using (Play play = new Play())
+        {
+            EnergySystem.Instance.currentEnergy -= spent;
+            play.Start();
+            Age("Characte_1", periods * Delay + seconds);
+            play.Start();
+            Assert.Equal(energy, EnergySystem.Instance.currentEnergy);
+            Assert.InRange(EnergySystem.Instance.RestoreTimer, timer, timer + 1);
+            Assert.Equal(energy < 10, Character("Characte_1").restoreTimer > 0);
+            play.Do("call MainScreenView.OnPlayEvent");
+            Assert.Contains("energyLabel: " + energy + "/10", play.Do("show"));
+        }
+    }
+
+    [Fact]
+    public void EachCharacterRefillsOnItsOwnClock()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(10, NodeState.PASSED);
+            play.Do("call MainViewManager.OnShopViewEvent");
+            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_2");
+            play.Do("call PlayerSelectPopup.OnBuyCharecter");
+            EnergySystem.Instance.currentEnergy -= 6;
+            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_1");
+            Assert.Equal(10, EnergySystem.Instance.currentEnergy);
+            Age("Characte_2", 2 * Delay + 30);
+
+            play.Start();
+            play.Do("call MainScreenView.OnPlayEvent");
+            Assert.Equal(11, Character("Characte_2").currentEnergy);
+            Assert.InRange(TimeUtils.GetTimeStamp() - Character("Characte_2").restoreTimer, 0, 1);
+            Assert.Contains("energyLabel: 10/10", play.Do("show"));
+            play.Do("call MainViewManager.OnShopViewEvent");
+            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_2");
+            Assert.Equal(11, EnergySystem.Instance.currentEnergy);
+            Assert.Equal(15, EnergySystem.GetMaxEnergy());
+        }
+    }
+}
