@@ -47,7 +47,6 @@ public static partial class MainScene
         { "prefabDeveloper", new[] { typeof(CreditItem) } },
         { "nodePrefab", new[] { typeof(LevelMapNode) } },
         { "startGoalPopup", new[] { typeof(StartGoalsPopup) } },
-        { "quitLevelPrefab", new[] { typeof(QuitLevelPopup) } },
         { "exitGameObjectPopup", new[] { typeof(ExitGamePopup) } },
         { "completedPopupPrefab", new[] { typeof(LevelCompletePopup) } },
         { "playerPrefab", new[] { typeof(Player) } },

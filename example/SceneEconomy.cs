@@ -5,6 +5,7 @@
  * and ship models the game loads from Resources by work name.
  */
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class MainScene
@@ -28,51 +29,43 @@ public static partial class MainScene
             BuildCharacters(staging);
             MainViewManager views = Part<MainViewManager>(staging);
             BuildShop(views.shopView);
+            // The level start carousel shows the same character item as the shop.
+            views.levelStartPopup.GetComponent<LevelStartPopup>().characterItem = views.shopView.GetComponentInChildren<CharacterShopManager>(true).characterItem;
             GameObject counter = Make("energyCounter", views.levelsView, typeof(EnergySystemShow));
             GameObject icon = Make("playerIcon", views.levelsView, typeof(PlayerIconTrigger));
             icon.GetComponent<PlayerIconTrigger>().levelMapUI = Part<LevelMapUI>(staging);
             icon.GetComponent<PlayerIconTrigger>().possibleCaharacter = Make("possibleCaharacter", Make("possible", icon), typeof(UILabel)).GetComponent<UILabel>();
             Fill(counter, 2);
             Fill(icon, 2);
-            LevelMapNode node = Part<LevelMapLevels>(staging).nodePrefab.GetComponent<LevelMapNode>();
-            if (node != null && node.charOrShipFrame.GetComponent<CharShipAvatar>() == null)
+            // A map node (the prefab and those already laid out) shows the character or ship of its
+            // level in a frame the player taps, all under the root it pops in and out.
+            LevelMapLevels levels = Part<LevelMapLevels>(staging);
+            foreach (LevelMapNode node in levels.nodePrefab.GetComponents<LevelMapNode>().Concat(staging.GetComponentsInChildren<LevelMapNode>(true)))
             {
                 node.charOrShipFrame.gameObject.AddComponent<CharShipAvatar>();
+                foreach (Component part in new Component[] { node.charOrShipFrame, node.playerContainer.transform, node.shipContainer.transform })
+                {
+                    part.transform.parent = node.characterOrShipRoot.transform;
+                }
             }
         });
     }
 
     /// <summary>
-    /// One game player and one display model per character, named by its work name. The players
-    /// copy the play area's player prefab when it has one.
+    /// One game player (a copy of the play area's player prefab) and one display model per
+    /// character, named by its work name.
     /// </summary>
     static void BuildCharacters(GameObject staging)
     {
         PlayersController players = Part<PlayersController>(staging);
-        GameController game = Part<GameController>(staging);
+        GameObject player = Part<GameController>(staging).playerPrefab;
         GameObject assets = EngineHost.CreatePrefab("characters");
-        if (players.playerPrefabs.Length == 0)
-        {
-            players.playerPrefabs = new GameObject[6];
-            for (int i = 0; i < 6; i++)
-            {
-                GameObject player;
-                if (game != null && game.playerPrefab != null)
-                {
-                    player = (GameObject)UnityEngine.Object.Instantiate(game.playerPrefab, assets.transform);
-                }
-                else
-                {
-                    player = Make("player", assets, typeof(Player));
-                    Fill(player, 2);
-                }
-                player.name = "Characte_" + (i + 1);
-                players.playerPrefabs[i] = player;
-            }
-        }
+        players.playerPrefabs = new GameObject[6];
         players.playerCogPrefabs = new GameObject[6];
         for (int i = 0; i < 6; i++)
         {
+            players.playerPrefabs[i] = (GameObject)UnityEngine.Object.Instantiate(player, assets.transform);
+            players.playerPrefabs[i].name = "Characte_" + (i + 1);
             players.playerCogPrefabs[i] = Make("Characte_" + (i + 1), assets);
         }
     }
@@ -85,13 +78,13 @@ public static partial class MainScene
         ShopTabManager tabs = shopView.GetComponent<ShopView>().shopTabManager;
         GameObject characters = Make("characters", shopView, typeof(CharacterShopManager));
         CharacterShopManager characterShop = characters.GetComponent<CharacterShopManager>();
-        characterShop.mScrollView = Make("scroll", characters, typeof(UIScrollView), typeof(UIPanel)).GetComponent<UIScrollView>();
+        characterShop.mScrollView = ScrollView(characters);
         characterShop.characterList = Make("list", characterShop.mScrollView.gameObject, typeof(UITable)).GetComponent<UITable>();
         characterShop.characterItem = Prefab("characterItem", typeof(CharacterItemShow));
         Fill(characterShop.characterItem, 2);
         GameObject ships = Make("ships", shopView, typeof(ShipShopManager));
         ShipShopManager shipShop = ships.GetComponent<ShipShopManager>();
-        shipShop.mScrollView = Make("scroll", ships, typeof(UIScrollView), typeof(UIPanel)).GetComponent<UIScrollView>();
+        shipShop.mScrollView = ScrollView(ships);
         shipShop.shipList = Make("list", shipShop.mScrollView.gameObject, typeof(UITable)).GetComponent<UITable>();
         // The "not yet unlocked" label sits in a frame of its own, which the item hides.
         shipShop.shipItem = Prefab("shipItem", typeof(ShipItemShow));
@@ -101,6 +94,16 @@ public static partial class MainScene
         tabs.shipItemTab.tabTarget = ships;
         tabs.otherItemTab.tabTarget = Make("additional", shopView, typeof(AdditionalShopManager));
         Fill(shopView, 3);
+    }
+
+    /// <summary>
+    /// A scroll view clipping its content, so that it shows the item at its centre.
+    /// </summary>
+    static UIScrollView ScrollView(GameObject parent)
+    {
+        GameObject view = Make("scroll", parent, typeof(UIScrollView), typeof(UIPanel));
+        view.GetComponent<UIPanel>().clipping = UIDrawCall.Clipping.SoftClip;
+        return view.GetComponent<UIScrollView>();
     }
 
     /// <summary>

@@ -25,14 +25,45 @@ public static partial class MainScene
             Root(staging, "FacebookControllerSyncPopup", typeof(FacebookControllerSyncPopup));
             Fill(Make("FriendsLoader", Part<LevelMapLevels>(staging).gameObject, typeof(FriendsLoader)), 1);
 
+            // The login buttons: the main screen's and the map's fade out once signed in, the
+            // settings' one signs in or out; main also opens the leaderboard and achievements.
             MainViewManager views = Part<MainViewManager>(staging);
-            AdvertisementTrigger watchAd = views.levelCompleteView.GetComponent<LevelCompletedView>().adTrigger;
-            watchAd.showOnStart = false;
-            watchAd.rewardable = true;
+            MainScreenView main = views.mainScreenView.GetComponent<MainScreenView>();
+            LevelMapUI map = Part<LevelMapUI>(staging);
+            Click(main.buttonLogin, main, "OnFacebookLoginEvent");
+            Click(map.buttonLogin, map, "OnLoginEvent");
+            Click(views.settingsView.GetComponent<SettingsView>().buttonLogin, views.settingsView.GetComponent<SettingsView>(), "OnFacebookLoginEvent");
+            foreach (FacebookLoginButton login in new[] { main.buttonLogin.GetComponent<FacebookLoginButton>(), map.buttonLogin.GetComponent<FacebookLoginButton>() })
+            {
+                login.label = login.GetComponent<UILabel>();
+                login.label.text = "lbl_facebook_login";
+            }
+            Button(main, "Leaderboard", "OnLiderBoardShow", "btn_leaderboard");
+            Button(main, "Achievements", "OnAchievementsShow", "btn_achievements");
+            Button(Part<FacebookController>(staging).loginCompletePopup.GetComponent<LoginCompletePopup>(), "Ok", "OnCloseEvent", "btn_ok");
+            DesyncPopup desync = Part<DesyncTrigger>(staging).desyncPopup.GetComponent<DesyncPopup>();
+            Button(desync, "Local", "Local", "btn_local");
+            Button(desync, "Cloud", "Cloud", "btn_cloud");
+
+            LevelCompletedView completed = views.levelCompleteView.GetComponent<LevelCompletedView>();
+            completed.adTrigger.showOnStart = false;
+            completed.adTrigger.rewardable = true;
+            Click(completed.WatchAd, completed.adTrigger, "ShowRewardableAd");
+            Button(completed, "Share", "OnShareEvent", "btn_share");
             // Each result view asks for an interstitial whenever it opens, without popups of its own.
             Make("interstitial", views.levelCompleteView, typeof(AdvertisementTrigger));
             Make("interstitial", views.levelFailedView, typeof(AdvertisementTrigger));
 
+            GameController game = Part<GameController>(staging);
+            SaveMePopup saveMe = game.saveMePopupPrefab.GetComponent<SaveMePopup>();
+            Event(saveMe.outOfMovesAnalit, "SAVE_ME_MOVES", AnaliticsParameters.levelIndex, AnaliticsParameters.movesMade, AnaliticsParameters.firstSaveMoves, AnaliticsParameters.saveMeUsed);
+            Event(saveMe.outOfTimeAnalit, "SAVE_ME_TIME", AnaliticsParameters.levelIndex, AnaliticsParameters.levelDurationSec, AnaliticsParameters.firstSaveTime, AnaliticsParameters.saveMeUsed);
+            Event(game.blockedPopupPrefab.GetComponent<BlockedPopup>().analiticsBlockedTrigger, "BLOCKED_MEGAJUMP", AnaliticsParameters.levelIndex,
+                AnaliticsParameters.secToBlocked, AnaliticsParameters.firstMegaJump, AnaliticsParameters.userScore);
+            Event(Part<HUD>(staging).quitLevelPrefab.GetComponent<PauseLevelPopup>().analiticsEvent, "LEVEL_RESTART", AnaliticsParameters.levelIndex,
+                AnaliticsParameters.levelDurationSec, AnaliticsParameters.movesMade, AnaliticsParameters.linesBurned);
+            Event(Part<EnergySystem>(staging).energyRefillPopup.GetComponent<EnergyRefillPopup>().fillTrigger, "ENERGY_FILL",
+                AnaliticsParameters.sessionNumber, AnaliticsParameters.highestLevelComplete);
             ShopManager shop = Part<ShopManager>(staging);
             Event(shop.outOfMovesAnalit, "BUY_MOVES", AnaliticsParameters.levelIndex, AnaliticsParameters.firstSaveMoves, AnaliticsParameters.saveMeUsed);
             Event(shop.outOfTimeAnalit, "BUY_TIME", AnaliticsParameters.levelIndex, AnaliticsParameters.firstSaveTime, AnaliticsParameters.saveMeUsed);
@@ -40,6 +71,11 @@ public static partial class MainScene
             Event(Part<SessionAnaliticsManager>(staging).sessionEnd, "SESSION_END", AnaliticsParameters.sessionNumber,
                 AnaliticsParameters.sessionDurationMin, AnaliticsParameters.levelsComplete, AnaliticsParameters.energyMissing);
         });
+    }
+
+    static void Click(GameObject button, MonoBehaviour owner, string method)
+    {
+        button.AddComponent<UIButton>().onClick.Add(new EventDelegate(owner, method));
     }
 
     static void Event(AnaliticsEventTrigger trigger, string name, params AnaliticsParameters[] parameters)

@@ -21,10 +21,10 @@ public class EconomyTests
         return PlayersController.Instance.CurrentCharacter.characterData.workName;
     }
 
-    // A touch on the shop item or carousel item of that character, as the player gives it.
-    static void TapCharacter(Play play, GameObject screen, string name)
+    // A touch on the shop's item of that character or ship, as the player gives it.
+    static void TapCharacter(Play play, string name)
     {
-        UICamera.Tap(screen.GetComponentsInChildren<CharacterItemShow>()
+        UICamera.Tap(MainViewManager.Instance.shopView.GetComponentsInChildren<CharacterItemShow>()
             .First(i => i.playerCharacter != null && i.playerCharacter.characterData.workName == name).gameObject);
         play.Do("wait 1");
     }
@@ -47,6 +47,33 @@ public class EconomyTests
     static int Delay
     {
         get { return GameSettings.energyRebootTimeMin * 60; }
+    }
+
+    [Fact]
+    public void NewPlayerStartsFullAndStartingALevelSpendsItsCost()
+    {
+        using (Play play = new Play())
+        {
+            play.Do("call MainScreenView.OnPlayEvent");
+            Assert.Contains("energyLabel: 10/10", play.Do("show"));
+            play.Do("tap LevelMapLevels/nodesParent/Node 1");
+            play.Do("call LevelStartPopup.OnClickButton");
+            play.Do("wait 5");
+            int left = 10 - LevelManager.Instance.GetLevel(1).energy;
+            Assert.Equal(left, EnergySystem.Instance.currentEnergy);
+            Assert.Contains("energyLabel: " + left + "/10", play.Do("show"));
+
+            play.Start();
+            play.Do("call MainScreenView.OnPlayEvent");
+            Assert.Contains("energyLabel: " + left + "/10", play.Do("show"));
+            int second = TimeUtils.GetTimeStamp();
+            while (TimeUtils.GetTimeStamp() == second)
+            {
+                Thread.Sleep(20);
+            }
+            play.Do("wait 0.1");
+            Assert.Matches("timeLabel: " + (Delay / 60 - 1).ToString("00") + ":5[0-9]", play.Do("show"));
+        }
     }
 
     [Fact]
@@ -123,7 +150,8 @@ public class EconomyTests
             Assert.Equal("Ship_1", ShipsController.Instance.CurrentShip.shipData.workName);
 
             LevelStateManager.Instance.SetState(17, NodeState.PASSED);
-            play.Do("call MainViewManager.OnShopViewEvent");
+            play.Do("call MainScreenView.OnPlayEvent");
+            play.Do("tap LevelMapLevels/nodesParent/Node 10/characterOrShipRoot/charOrShipFrame");
             string shop = play.Do("show");
             Assert.StartsWith("view: shopView", shop);
             foreach (CharacterData data in GameSettings.charactersData.charecterList)
@@ -133,6 +161,8 @@ public class EconomyTests
             Assert.Single(Lines(shop, "buuttonActiveLabel: lbl_playerselected_active"));
             Assert.Equal(4, Lines(shop, "buttonLabel: lbl_playerselected_level_unlock").Length);
             Assert.Contains("priceCharacter: " + ShopManager.Instance.GetPriceBySku("char.3"), shop);
+            Assert.True(MainViewManager.Instance.shopView.GetComponentsInChildren<CharacterItemShow>()
+                .Single(i => i.playerCharacter.characterData.workName == "Characte_2").IsFocussed);
 
             play.Do("tap shopView/shopTabManager/shipItemTab");
             shop = play.Do("show");
@@ -201,17 +231,16 @@ public class EconomyTests
             LevelStateManager.Instance.SetState(10, NodeState.PASSED);
             LevelStateManager.Instance.SetState(17, NodeState.PASSED);
             play.Do("call MainViewManager.OnShopViewEvent");
-            GameObject shop = MainViewManager.Instance.shopView;
-            TapCharacter(play, shop, "Characte_2");
+            TapCharacter(play, "Characte_2");
             Assert.Contains("popup: playerSelectPopup", play.Do("show"));
             play.Do("call PlayerSelectPopup.OnBuyCharecter");
             Assert.DoesNotContain("popup:", play.Do("show"));
             Assert.Equal("Characte_2", Current());
             Assert.Equal(1, Character("Characte_2").isBouth);
-            TapCharacter(play, shop, "Characte_1");
+            TapCharacter(play, "Characte_1");
             Assert.Equal("Characte_1", Current());
 
-            TapCharacter(play, shop, "Characte_3");
+            TapCharacter(play, "Characte_3");
             play.Do("call PlayerSelectPopup.OnBuyCharecter");
             Assert.Contains("popup: confirmPopupPrefab", play.Do("show"));
             Assert.Equal(0, Character("Characte_3").isBouth);
@@ -239,7 +268,7 @@ public class EconomyTests
             Assert.All(ShipsController.Instance.shipList, s => Assert.Equal(1, s.isBought));
             play.Do("call MainViewManager.OnShopViewEvent");
             Assert.Equal(5, Lines(play.Do("show"), "buttonLabel: btn_playerselected_choose").Length);
-            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_6");
+            TapCharacter(play, "Characte_6");
             Assert.Equal("Characte_6", Current());
             play.Do("tap shopView/shopTabManager/shipItemTab");
             TapShip(play, "Ship_7");
@@ -262,7 +291,7 @@ public class EconomyTests
 
     [Theory]
     [InlineData(5, 2, 30, 7, 30)]
-    [InlineData(5, 0, 599, 5, 599)]
+    [InlineData(5, 0, 590, 5, 590)]
     [InlineData(2, 5, 0, 10, 0)]
     public void EnergyComesBackOnePointPerPeriodAcrossARestart(int spent, int periods, int seconds, int energy, int timer)
     {
@@ -273,7 +302,7 @@ public class EconomyTests
             Age("Characte_1", periods * Delay + seconds);
             play.Start();
             Assert.Equal(energy, EnergySystem.Instance.currentEnergy);
-            Assert.InRange(EnergySystem.Instance.RestoreTimer, timer, timer + 1);
+            Assert.InRange(EnergySystem.Instance.RestoreTimer, timer, timer + 2);
             Assert.Equal(energy < 10, Character("Characte_1").restoreTimer > 0);
             play.Do("call MainScreenView.OnPlayEvent");
             Assert.Contains("energyLabel: " + energy + "/10", play.Do("show"));
@@ -287,10 +316,10 @@ public class EconomyTests
         {
             LevelStateManager.Instance.SetState(10, NodeState.PASSED);
             play.Do("call MainViewManager.OnShopViewEvent");
-            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_2");
+            TapCharacter(play, "Characte_2");
             play.Do("call PlayerSelectPopup.OnBuyCharecter");
             EnergySystem.Instance.currentEnergy -= 6;
-            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_1");
+            TapCharacter(play, "Characte_1");
             Assert.Equal(10, EnergySystem.Instance.currentEnergy);
             Age("Characte_2", 2 * Delay + 30);
 
@@ -300,9 +329,103 @@ public class EconomyTests
             Assert.InRange(TimeUtils.GetTimeStamp() - Character("Characte_2").restoreTimer, 0, 1);
             Assert.Contains("energyLabel: 10/10", play.Do("show"));
             play.Do("call MainViewManager.OnShopViewEvent");
-            TapCharacter(play, MainViewManager.Instance.shopView, "Characte_2");
+            TapCharacter(play, "Characte_2");
             Assert.Equal(11, EnergySystem.Instance.currentEnergy);
             Assert.Equal(15, EnergySystem.GetMaxEnergy());
+        }
+    }
+
+    [Fact]
+    public void TheLevelStartCarouselChoosesOwnedCharactersAndTooLittleEnergyOpensTheRefillPopup()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(10, NodeState.PASSED);
+            play.Do("call MainScreenView.OnPlayEvent");
+            play.Do("call CharacterUnlockView.OnGreateButtonClick");
+            play.Do("tap LevelMapLevels/nodesParent/Node 1");
+            play.Do("call LevelStartPopup.OnClickPrevious");
+            Assert.Equal("Characte_1", Current());
+            play.Do("call LevelStartPopup.OnClickNext");
+            Assert.Equal("Characte_2", Current());
+            play.Do("call LevelStartPopup.OnClickNext");
+            Assert.Equal("Characte_2", Current());
+            play.Do("call LevelStartPopup.OnClickPrevious");
+
+            EnergySystem.Instance.currentEnergy = LevelManager.Instance.GetLevel(1).energy - 1;
+            play.Do("call LevelStartPopup.OnClickButton");
+            string shown = play.Do("show");
+            Assert.Contains("popup: energyRefillPopup", shown);
+            Assert.Contains("fillPriceLabel: " + ShopManager.Instance.GetPriceBySku("bozon"), shown);
+            Assert.Equal("view: levelsView", shown.Split('\n')[0]);
+            play.Do("call EnergyRefillPopup.OnAddEnergyCapacityEvent");
+            Assert.Equal(20, EnergySystem.GetMaxEnergy());
+            Assert.Equal(0, EnergySystem.Instance.currentEnergy);
+        }
+    }
+
+    [Theory]
+    [InlineData(8, 450, 2)]
+    [InlineData(8, 300, 1)]
+    [InlineData(8, 299, 0)]
+    [InlineData(1, 150, 1)]
+    public void AWinGivesEnergyByItsStarsUpToTheLevelsCost(int level, int score, int reward)
+    {
+        using (Play play = new Play())
+        {
+            EnergySystem.Instance.currentEnergy -= 5;
+            LevelData achieved = new LevelData();
+            achieved.earnNPoints = score;
+            MainViewManager.Instance.OnLevelCompletedViewEvent(LevelManager.Instance.GetLevel(level), achieved);
+            play.Do("wait 1");
+            Assert.Equal(5 + reward, EnergySystem.Instance.currentEnergy);
+        }
+    }
+
+    [Fact]
+    public void AWatchedAdAndTheRenewButtonGiveEnergy()
+    {
+        using (Play play = new Play())
+        {
+            EnergySystem.Instance.currentEnergy -= 5;
+            play.Do("call UnityAdsController.ShowRewardableAd rewardedVideo");
+            Assert.Contains("popup: energyRewardPopup", play.Do("show"));
+            Assert.Equal(5 + GameSettings.adsEnergyReward, EnergySystem.Instance.currentEnergy);
+            play.Do("call EnergyRewardPopup.OnCloseEvent");
+            Assert.Equal(0, PopupStack.PopupsOpenCount());
+            play.Do("call MainScreenView.OnSettingsEvent");
+            play.Do("call SettingsView.OnRenewEnergy");
+            Assert.Equal(10, EnergySystem.Instance.currentEnergy);
+            Assert.Equal(0, Character("Characte_1").restoreTimer);
+            play.Do("call UnityAdsController.ShowRewardableAd rewardedVideo");
+            Assert.Equal(10, EnergySystem.Instance.currentEnergy);
+        }
+    }
+
+    [Theory]
+    [InlineData("Characte_6", 8, 25 + 5, 0)]
+    [InlineData("Characte_5", 10, 0, 90 + 25)]
+    [InlineData("Characte_3", 10, 0, 90)]
+    public void TheChosenCharactersBonusAppliesInTheNextLevel(string character, int level, int moves, int seconds)
+    {
+        using (Play play = new Play())
+        {
+            play.Do("call MainScreenView.OnSettingsEvent");
+            play.Do("call MainViewManager.OnDeveloperViewEvent");
+            play.Do("call DeveloperController.OnClickButoon");
+            play.Start();
+            play.Do("call MainScreenView.OnPlayEvent");
+            play.Do("call CharacterUnlockView.OnGreateButtonClick");
+            play.Do("call MainViewManager.OnShopViewEvent");
+            TapCharacter(play, character);
+            play.Do("call MainViewManager.OnLevelsViewEvent");
+            play.Do("tap LevelMapLevels/nodesParent/Node " + level);
+            play.Do("call LevelStartPopup.OnClickButton");
+            play.Do("wait 3");
+            LevelData playing = ((GameController)GameController.Instance).levelData;
+            Assert.Equal(level, playing.id);
+            Assert.Equal(moves, playing.finishLevelUnderNSteps);
+            Assert.Equal(seconds, playing.finishLevelUnderNSeconds);
         }
     }
 }

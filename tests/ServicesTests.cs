@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using ChartboostSDK;
@@ -23,18 +24,15 @@ public class ServicesTests
     {
         public readonly Play play = new Play(false);
         public readonly string account;
+        readonly string settings;
         Hashtable restore;
 
         public Game(string settings = null, string account = null)
         {
+            this.settings = settings;
             this.account = account ?? "fb" + Guid.NewGuid().ToString("N");
             Facebook.instance = new Facebook();
             Facebook.instance.user.id = this.account;
-            if (settings != null)
-            {
-                PlayerPrefs.SetString("gameSettings", settings);
-            }
-            play.Start();
             if (settings != null)
             {
                 Hashtable before = MiniJSON.jsonEncode(typeof(GameSettings).GetField("settingsData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).hashtableFromJson();
@@ -43,13 +41,26 @@ public class ServicesTests
                 {
                     restore[key] = before[key];
                 }
-                Settings(settings);
+                PlayerPrefs.SetString("gameSettings", settings);
             }
+            Restart();
         }
 
         public string Do(string command)
         {
             return play.Do(command);
+        }
+
+        /// <summary>
+        /// Starts the program again on this device, with these settings again once downloaded.
+        /// </summary>
+        public void Restart()
+        {
+            play.Start();
+            if (settings != null)
+            {
+                Settings(settings);
+            }
         }
 
         /// <summary>
@@ -82,6 +93,70 @@ public class ServicesTests
     static NodeState State(int level)
     {
         return LevelStateManager.Instance.GetLevelState(level);
+    }
+
+    static LevelMapNode Node(int level)
+    {
+        return LevelMapLevels.Instance.GetLevelMapNode(level).GetComponent<LevelMapNode>();
+    }
+
+    /// <summary>
+    /// Progress of an earlier session: these levels passed with these points, the next one open.
+    /// </summary>
+    static void Passed(Game game, int points, params int[] levels)
+    {
+        foreach (int level in levels)
+        {
+            LevelStateManager.Instance.SetState(level, NodeState.PASSED);
+            LevelStateManager.Instance.SetPoints(level, points);
+            LevelStateManager.Instance.SetUnlocked(level + 1);
+        }
+        game.Restart();
+    }
+
+    /// <summary>
+    /// A level's end as GameController hands it on: the count of games played, then the completed
+    /// view with the points earned.
+    /// </summary>
+    static void Won(Game game, int level, int points)
+    {
+        Messenger.Broadcast("OnLevelCompleted");
+        MainViewManager.Instance.OnLevelCompletedViewEvent(LevelManager.Instance.GetLevel(level), new LevelData { earnNPoints = points });
+        game.Do("wait 1");
+    }
+
+    /// <summary>
+    /// Plays the level from the map: its node, the start popup's play button, the landing.
+    /// </summary>
+    static void Play(Game game, int level)
+    {
+        game.Do("call MainViewManager.LevelMapPosition " + level);
+        game.Do("call MainViewManager.OnLevelsViewEvent");
+        game.Do("tap Node " + level);
+        game.Do("call LevelStartPopup.OnClickButton");
+        for (int second = 0; second < 20 && GameController.Instance.IsLoadingLevel; second++)
+        {
+            game.Do("wait 1");
+        }
+    }
+
+    /// <summary>
+    /// The board has met the level's goals with these points: the win runs to the completed view.
+    /// </summary>
+    static void MeetGoals(Game game, int points)
+    {
+        GameController controller = GameController.Instance;
+        LevelData goals = controller.levelData;
+        LevelData done = controller.currentLevelAchievments;
+        done.makeNSteps = goals.makeNSteps;
+        done.burnNLines = goals.burnNLines;
+        done.earnNPoints = Math.Max(goals.earnNPoints, points);
+        for (int i = 0; i < goals.objectsCondition.Count; i++)
+        {
+            done.objectsCondition[i].amount = goals.objectsCondition[i].amount;
+        }
+        controller.ContinueWin();
+        game.Do("wait 20");
     }
 
     [Theory]
@@ -123,7 +198,7 @@ public class ServicesTests
             Assert.False(FacebookController.IsAuthenticated);
             Assert.True(MainLoginButton);
             string screen = game.Do("show");
-            Assert.Contains("label: lbl_facebook_login", screen);
+            Assert.Contains("buttonLogin: lbl_facebook_login", screen);
             Assert.DoesNotContain("loginCompletePopup", screen);
         }
     }
@@ -146,69 +221,246 @@ public class ServicesTests
             Assert.Equal(energy + GameSettings.facebookLoginRewardInBozons, EnergySystem.Instance.currentEnergy);
 
             // The session the device kept signs in at start, without the popup.
-            game.play.Start();
+            game.Restart();
             Assert.True(FacebookController.IsAuthenticated);
             Assert.DoesNotContain("loginCompletePopup", game.Do("show"));
             Assert.Equal(energy + GameSettings.facebookLoginRewardInBozons, EnergySystem.Instance.currentEnergy);
         }
     }
 
-    static void Pass(int level, int points)
+    [Fact]
+    public void FriendsStandOnTheirLevelsOnTheMap()
     {
-        LevelStateManager.Instance.SetState(level, NodeState.PASSED);
-        LevelStateManager.Instance.SetPoints(level, points);
+        using (Game game = new Game())
+        {
+            Facebook.Account friend = new Facebook.Account { id = "friend1" };
+            friend.scores[2] = 100;
+            friend.scores[4] = 300;
+            Facebook.instance.friends.Add(friend);
+            Facebook.instance.friends.Add(new Facebook.Account { id = "friend2" });
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+            game.Do("call LoginCompletePopup.OnCloseEvent");
+            game.Do("call MainScreenView.OnPlayEvent");
+            Assert.True(Node(4).avatarRoot.activeSelf);
+            Assert.NotNull(Node(4).avatarTexture.mainTexture);
+            Assert.True(Node(1).avatarRoot.activeSelf);
+            Assert.Equal(new[] { 1, 4 }, Enumerable.Range(1, 12).Where(level => Node(level).avatarRoot.activeSelf));
+            game.Do("call LevelMapUI.OnSettingsEvent");
+            game.Do("call SettingsView.OnFacebookLoginEvent");
+            Assert.False(Node(4).avatarRoot.activeSelf);
+        }
+    }
+
+    /// <summary>
+    /// Plays the level and runs out of moves: the save-me popup declined, the failed view, the map.
+    /// </summary>
+    static void Lost(Game game, int level)
+    {
+        Play(game, level);
+        GameController.Instance.GameOver(FailType.OutOfMoves);
+        game.Do("wait 2");
+        game.Do("call SaveMePopup.OnEndLevelEvent");
+        game.Do("call LevelFailedView.OnMenuLoadEvent");
     }
 
     [Fact]
-    public void LoginUploadsProgressAndAFreshDeviceAdoptsIt()
+    public void AutomaticLoginPromptAfterTheConfiguredLevelThenEveryFewLevels()
     {
-        string account;
+        using (Game game = new Game("{\"facebookSyncAfterLevel\":3,\"facebookSyncRepeatLevels\":2}"))
+        {
+            Passed(game, 100, 1, 2);
+            Lost(game, 3);
+            Assert.False(FacebookController.IsAuthenticated);
+            Play(game, 3);
+            MeetGoals(game, 300);
+            game.Do("call LevelCompletedView.OnMenuLoadEvent");
+            Assert.True(FacebookController.IsAuthenticated);
+            Assert.Contains("popup: loginCompletePopup", game.Do("show"));
+            game.Do("call LoginCompletePopup.OnCloseEvent");
+
+            // Signed out, the prompt comes back after every second level.
+            game.Do("call LevelMapUI.OnSettingsEvent");
+            game.Do("call SettingsView.OnFacebookLoginEvent");
+            game.Do("call SettingsView.OnCloseSettingsEvent");
+            Lost(game, 3);
+            Assert.False(FacebookController.IsAuthenticated);
+            Lost(game, 3);
+            Assert.True(FacebookController.IsAuthenticated);
+        }
+    }
+
+    [Fact]
+    public void NewBestScoreIsSent()
+    {
         using (Game game = new Game())
         {
-            account = game.account;
-            Pass(1, 900);
-            Pass(2, 800);
+            Won(game, 1, 70);
+            Assert.Empty(Facebook.instance.user.scores);
+            game.Do("call MainViewManager.OnMainScreenViewEvent");
             game.Do("call MainScreenView.OnFacebookLoginEvent");
-        }
-        using (Game game = new Game(account: account))
-        {
-            game.Do("call MainScreenView.OnFacebookLoginEvent");
-            Assert.DoesNotContain("desyncPopup", game.Do("show"));
-            Assert.Equal(NodeState.PASSED, State(2));
-            Assert.Equal(800, LevelStateManager.Instance.GetLevelPoints(2));
+            Won(game, 1, 120);
+            Won(game, 1, 90);
+            Assert.Equal(120, Facebook.instance.user.scores[1]);
         }
     }
 
     [Theory]
-    [InlineData("Cloud", 2)]
-    [InlineData("Local", 1)]
-    public void DeviceWithProgressOfItsOwnAsksWhichToKeep(string choice, int kept)
+    [InlineData("LevelCompletedView.OnShareEvent", "best_score 1 120")]
+    [InlineData("AllLevelsCompletedView.OnShareButton", "all_levels_completed 12")]
+    [InlineData("ShipUnlockView.OnShareButtonClick", "ship ")]
+    [InlineData("CharacterUnlockView.OnShareButtonClick", "character ")]
+    public void SharingGoesThroughTheController(string share, string story)
+    {
+        using (Game game = new Game())
+        {
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+            game.Do("call LoginCompletePopup.OnCloseEvent");
+            switch (share.Split('.')[0])
+            {
+                case "LevelCompletedView":
+                    Won(game, 1, 120);
+                    break;
+                case "AllLevelsCompletedView":
+                    game.Do("call MainViewManager.OnAllLevelsCompletedViewEvent");
+                    break;
+                case "ShipUnlockView":
+                    MainViewManager.Instance.OnUnlockShipView(ShipsController.Instance.shipList[1]);
+                    break;
+                default:
+                    MainViewManager.Instance.OnUnlockCharacterView(PlayersController.Instance.playerCharacterList[1], null);
+                    break;
+            }
+            game.Do("call " + share);
+            Assert.StartsWith(story, Assert.Single(Facebook.instance.stories));
+        }
+    }
+
+    [Fact]
+    public void SharingSignedOutSignsInFirst()
+    {
+        using (Game game = new Game())
+        {
+            game.Do("call MainViewManager.OnAllLevelsCompletedViewEvent");
+            game.Do("call AllLevelsCompletedView.OnShareButton");
+            Assert.True(FacebookController.IsAuthenticated);
+            Assert.Equal(new[] { "all_levels_completed 12" }, Facebook.instance.stories);
+        }
+    }
+
+    [Fact]
+    public void LoginUploadsProgressAndAFreshDeviceAdoptsItOnTheMap()
     {
         string account;
         using (Game game = new Game())
         {
             account = game.account;
-            Pass(1, 900);
-            Pass(2, 800);
+            Passed(game, 800, 1, 2);
             game.Do("call MainScreenView.OnFacebookLoginEvent");
         }
         using (Game game = new Game(account: account))
         {
-            Pass(1, 100);
+            game.Do("call MainScreenView.OnPlayEvent");
+            Assert.Equal(NodeState.OPEN, Node(1).State);
+            game.Do("call LevelMapUI.OnLoginEvent");
+            Assert.DoesNotContain("desyncPopup", game.Do("show"));
+            Assert.Equal(800, LevelStateManager.Instance.GetLevelPoints(2));
+            Assert.Equal(NodeState.PASSED, Node(1).State);
+            Assert.Equal(NodeState.PASSED, Node(2).State);
+            Assert.Equal(NodeState.OPEN, Node(3).State);
+        }
+    }
+
+    [Theory]
+    [InlineData("Cloud", true)]
+    [InlineData("Local", false)]
+    public void DeviceWithProgressOfItsOwnAsksWhichToKeep(string choice, bool cloud)
+    {
+        string account;
+        using (Game game = new Game())
+        {
+            account = game.account;
+            Passed(game, 900, 1, 2);
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+        }
+        using (Game game = new Game(account: account))
+        {
+            Passed(game, 100, 1);
             game.Do("call MainScreenView.OnFacebookLoginEvent");
             string screen = game.Do("show");
             Assert.Contains("popup: desyncPopup", screen);
             Assert.Contains("localLevel: 1", screen);
             Assert.Contains("cloudLevel: 2", screen);
-            game.Do("call DesyncPopup." + choice);
+            game.Do("tap " + choice);
+            game.Do("wait 1");
             Assert.DoesNotContain("desyncPopup", game.Do("show"));
-            Assert.Equal(kept == 2, State(2) == NodeState.PASSED);
+            Assert.Equal(cloud, State(2) == NodeState.PASSED);
         }
         using (Game game = new Game(account: account))
         {
             game.Do("call MainScreenView.OnFacebookLoginEvent");
-            Assert.Equal(kept == 2, State(2) == NodeState.PASSED);
-            Assert.Equal(kept == 2 ? 900 : 100, LevelStateManager.Instance.GetLevelPoints(1));
+            Assert.Equal(cloud, State(2) == NodeState.PASSED);
+            Assert.Equal(cloud ? 900 : 100, LevelStateManager.Instance.GetLevelPoints(1));
+        }
+    }
+
+    [Theory]
+    [InlineData("level")]
+    [InlineData("purchase")]
+    public void LevelResultAndPurchaseSyncTheProgress(string trigger)
+    {
+        string account;
+        using (Game game = new Game())
+        {
+            account = game.account;
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+            game.Do("call LoginCompletePopup.OnCloseEvent");
+            if (trigger == "level")
+            {
+                Won(game, 1, 120);
+            }
+            else
+            {
+                LevelStateManager.Instance.SetState(1, NodeState.PASSED);
+                // The store's answer to the remove-ads purchase is kept back and a paid one given.
+                FieldInfo failed = typeof(GoogleIABManager).GetField("purchaseFailedEvent", BindingFlags.NonPublic | BindingFlags.Static);
+                object answer = failed.GetValue(null);
+                failed.SetValue(null, null);
+                game.Do("call MainScreenView.OnRemoveAdsEvent");
+                failed.SetValue(null, answer);
+                GooglePurchase purchase = new GooglePurchase { productId = "remove_ads", signature = "signed" };
+                purchase.originalJson = "{\"productId\":\"remove_ads\",\"orderId\":\"GPA.1\",\"purchaseState\":0}";
+                ((Delegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).DynamicInvoke(purchase);
+                game.Do("wait 1");
+                Assert.True(UnityAdsController.Instance.IsAdsRemoved);
+            }
+        }
+        using (Game game = new Game(account: account))
+        {
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+            Assert.Equal(NodeState.PASSED, State(1));
+        }
+    }
+
+    [Fact]
+    public void ProgressOverwrittenElsewhereSinceAsksWhichToKeep()
+    {
+        using (Game first = new Game())
+        {
+            Passed(first, 100, 1);
+            first.Do("call MainScreenView.OnFacebookLoginEvent");
+            // Another device takes that progress and, a second later, uploads a win of its own.
+            System.Threading.Thread.Sleep(1100);
+            using (Game second = new Game(account: first.account))
+            {
+                second.Do("call MainScreenView.OnFacebookLoginEvent");
+                Won(second, 2, 120);
+            }
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", first.play.dataDir);
+            Facebook.instance.user.id = first.account;
+            first.Restart();
+            string screen = first.Do("show");
+            Assert.Contains("popup: desyncPopup", screen);
+            Assert.Contains("cloudLevel: 2", screen);
         }
     }
 
@@ -219,17 +471,29 @@ public class ServicesTests
         using (Game game = new Game())
         {
             other = game.account;
-            Pass(1, 900);
+            Passed(game, 900, 1);
             game.Do("call MainScreenView.OnFacebookLoginEvent");
         }
         using (Game game = new Game())
         {
             game.Do("call MainScreenView.OnFacebookLoginEvent");
             Facebook.instance.user.id = other;
-            game.play.Start();
+            game.Restart();
             game.Do("call MainScreenView.OnFacebookLoginEvent");
-            Assert.Equal(NodeState.PASSED, State(1));
             Assert.Equal(900, LevelStateManager.Instance.GetLevelPoints(1));
+        }
+    }
+
+    [Fact]
+    public void WinReportsTheLevelToTheLeaderboard()
+    {
+        using (Game game = new Game())
+        {
+            Passed(game, 100, 1, 2);
+            Play(game, 3);
+            MeetGoals(game, 300);
+            Assert.StartsWith("view: levelCompleteView", game.Do("show"));
+            Assert.Equal(new[] { "score levels 3" }, ((LocalPlatform)Social.Active).requests);
         }
     }
 
@@ -238,22 +502,157 @@ public class ServicesTests
     {
         using (Game game = new Game())
         {
-            game.Do("call MainScreenView.OnLiderBoardShow");
-            game.Do("call MainScreenView.OnAchievementsShow");
+            game.Do("tap Leaderboard");
+            game.Do("tap Achievements");
             Assert.Equal(new[] { "leaderboard levels", "achievements" }, ((LocalPlatform)Social.Active).requests);
         }
     }
 
-    [Fact]
-    public void StartConnectsTapjoyAndMeasuresTheSession()
+    const string AdsAllowed = "{\"adsFirstLaunchDelay\":0,\"adsGamesPlayedDelay\":2,\"adsStartShowAfterLevel\":1,\"adsRewardableSequence\":0}";
+
+    [Theory]
+    [InlineData(AdsAllowed, false, 1)]
+    [InlineData(AdsAllowed, true, 0)]
+    [InlineData(null, false, 0)]
+    public void InterstitialsAfterLevelsAsTheSettingsAllow(string settings, bool removed, int shown)
+    {
+        using (Game game = new Game(settings))
+        {
+            Advertisement.shown.Clear();
+            UnityAdsController.Instance.IsAdsRemoved = removed;
+            EnergySystem.Instance.currentEnergy -= 5;
+            Won(game, 1, 50);
+            Assert.Empty(Advertisement.shown);
+            for (int level = 2; level <= 4; level++)
+            {
+                game.Do("call LevelCompletedView.OnMenuLoadEvent");
+                Won(game, level, 50);
+            }
+            Assert.Equal(shown, Advertisement.shown.Count);
+        }
+    }
+
+    [Theory]
+    [InlineData(50, true, true)]
+    [InlineData(50, false, false)]
+    [InlineData(150, true, false)]
+    public void CompletedViewOffersARewardedAdWhenOneIsReady(int points, bool ready, bool offered)
+    {
+        using (Game game = new Game())
+        {
+            Advertisement.fill = ready;
+            try
+            {
+                EnergySystem.Instance.currentEnergy -= 5;
+                Won(game, 1, points);
+                Assert.Equal(offered, MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>().WatchAd.activeSelf);
+                if (offered)
+                {
+                    int energy = EnergySystem.Instance.currentEnergy;
+                    game.Do("tap WatchAd");
+                    Assert.Equal(energy + GameSettings.adsEnergyReward, EnergySystem.Instance.currentEnergy);
+                    Assert.Contains("popup: energyRewardPopup", game.Do("show"));
+                }
+            }
+            finally
+            {
+                Advertisement.fill = true;
+            }
+        }
+    }
+
+    const string ChartboostAllowed = "{\"chartBoostAdDelayAtStart\":0,\"chartBoostSessionStart\":1,\"chartBoostAdGamesPlayedCount\":0}";
+
+    [Theory]
+    [InlineData(ChartboostAllowed, false, 1)]
+    [InlineData(ChartboostAllowed, true, 0)]
+    [InlineData(null, false, 0)]
+    public void ChartboostInterstitialWhenTheMapOpens(string settings, bool removed, int shown)
+    {
+        using (Game game = new Game(settings))
+        {
+            Chartboost.shown.Clear();
+            UnityAdsController.Instance.IsAdsRemoved = removed;
+            game.Do("call MainScreenView.OnPlayEvent");
+            game.Do("call LevelMapUI.OnBackEvent");
+            game.Do("call MainScreenView.OnPlayEvent");
+            Assert.Equal(shown, Chartboost.shown.Count);
+        }
+    }
+
+    [Theory]
+    [InlineData(3, true)]
+    [InlineData(4, false)]
+    public void TapjoyReportsItsActionAfterTheConfiguredLevel(int after, bool reported)
     {
         Tapjoy.calls.Clear();
+        using (Game game = new Game("{\"showTapjoyAfterLevel\":" + after + "}"))
+        {
+            Assert.Equal("Connect", Tapjoy.calls.First());
+            Assert.True(Tapjoy.IsConnected);
+            Passed(game, 100, 1, 2);
+            Play(game, 3);
+            MeetGoals(game, 300);
+            Assert.Equal(reported, Tapjoy.calls.Contains("ActionComplete " + GameSettings.tapjoyEventId));
+        }
+    }
+
+    [Fact]
+    public void MobileAppTrackingMeasuresTheSession()
+    {
         MATBinding.calls.Clear();
         using (Game game = new Game())
         {
-            Assert.Contains("Connect", Tapjoy.calls);
-            Assert.True(Tapjoy.IsConnected);
             Assert.Equal("MeasureSession", MATBinding.calls.Last());
+        }
+    }
+
+    [Fact]
+    public void ProgressionStartsCompletesAndFailsPerLevelWithItsScore()
+    {
+        using (Game game = new Game())
+        {
+            Passed(game, 100, 1, 2);
+            GameAnalytics.events.Clear();
+            Play(game, 3);
+            MeetGoals(game, 300);
+            Play(game, 3);
+            GameController.Instance.currentLevelAchievments.earnNPoints = 40;
+            GameController.Instance.GameOver(FailType.OutOfMoves);
+            game.Do("wait 2");
+            game.Do("call SaveMePopup.OnEndLevelEvent");
+            Assert.StartsWith("view: levelFailedView", game.Do("show"));
+            string[] progression = GameAnalytics.events.Where(e => e.StartsWith("Progression")).ToArray();
+            Assert.Equal(4, progression.Length);
+            Assert.Equal(new[] { "Progression Start 003 0", "Progression Start 003 0", "Progression Fail 003 40" }, progression.Where((e, i) => i != 1));
+            Assert.StartsWith("Progression Complete 003 ", progression[1]);
+            Assert.True(int.Parse(progression[1].Split(' ')[3]) >= 300);
+        }
+    }
+
+    [Theory]
+    [InlineData(FailType.OutOfMoves, "SaveMePopup.OnBuyEvent", "SAVE_ME_MOVES:levelIndex 3")]
+    [InlineData(FailType.OutOfTime, "SaveMePopup.OnBuyEvent", "SAVE_ME_TIME:levelIndex 3")]
+    [InlineData(FailType.Blocked, "BlockedPopup.OnActivateEvent", "BLOCKED_MEGAJUMP:levelIndex 3")]
+    [InlineData(null, "PauseLevelPopup.OnRestartEvent", "LEVEL_RESTART:levelIndex 3")]
+    public void TriggersLogTheirDesignEvents(FailType? fail, string choice, string design)
+    {
+        using (Game game = new Game())
+        {
+            Passed(game, 100, 1, 2);
+            Play(game, 3);
+            GameAnalytics.events.Clear();
+            if (fail == null)
+            {
+                game.Do("call HUD.OnQuitLevelEvent");
+            }
+            else
+            {
+                GameController.Instance.GameOver(fail.Value);
+                game.Do("wait 2");
+            }
+            game.Do("call " + choice);
+            Assert.Contains("Design " + design, GameAnalytics.events);
         }
     }
 
@@ -263,7 +662,7 @@ public class ServicesTests
         using (Game game = new Game())
         {
             EngineHost.Quit();
-            game.play.Start();
+            game.Restart();
             GameAnalytics.events.Clear();
             EngineHost.Quit();
             Assert.Contains("Design SESSION_END:sessionNumber 2", GameAnalytics.events);

@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Google Play billing calls. Billing is supported; the inventory query
 // answers the asked products with the prices in the catalogue the game ships
-// (Resources "ShopConfig", its external price items) in the store's currency; the player owns
-// nothing, and every purchase ends unpaid (purchaseFailedEvent).
+// (Resources "ShopConfig", its external price items) in the store's currency, and fails without
+// network; the player owns nothing, and every purchase ends unpaid (purchaseFailedEvent).
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -27,6 +27,11 @@ public static class GoogleIAB
 
     public static void queryInventory(string[] skus)
     {
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+        {
+            GoogleIABManager.QueryInventoryFailed("Store unreachable: no network");
+            return;
+        }
         TextAsset catalogue = Resources.Load("ShopConfig") as TextAsset;
         if (catalogue == null)
         {
