@@ -166,17 +166,10 @@ public static partial class MainScene
     {
         GameObject obj = new GameObject(name);
         obj.transform.parent = parent.transform;
-        foreach (Type type in components)
+        Type[] more;
+        foreach (Type type in components.Concat(parts.TryGetValue(name, out more) ? more : new Type[0]).Distinct())
         {
             obj.AddComponent(type);
-        }
-        Type[] more;
-        if (parts.TryGetValue(name, out more))
-        {
-            foreach (Type type in more)
-            {
-                obj.AddComponent(type);
-            }
         }
         return obj;
     }

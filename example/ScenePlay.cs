@@ -131,14 +131,15 @@ public static partial class MainScene
     }
 
     /// <summary>
-    /// A blank clip that sends these events (named as the receiving methods) at its end.
+    /// A blank clip that sends these events (named as the receiving methods) at three quarters of
+    /// its length (the ship moves on to its next clip just before one ends).
     /// </summary>
     static AnimationClip Clip(string name, float length, params string[] events)
     {
         AnimationClip clip = new AnimationClip { name = name, length = length };
         foreach (string e in events)
         {
-            clip.AddEvent(new AnimationEvent { functionName = e, time = length });
+            clip.AddEvent(new AnimationEvent { functionName = e, time = length * 0.75f });
         }
         return clip;
     }

@@ -355,7 +355,7 @@ public class CharacterShopManager : MonoBehaviour
 			Debug.Log("Tap on item");
 		}
 		
-		if (target.isBouth == 1)		
+		if (LevelStateManager.Instance.IsLevelPassed(target.characterData.levelAvailable) || target.available || target.isBouth == 1)		
 		{	
 			PlayersController.Instance.CurrentCharacter = target;
 			MusicController.Instance.ButtonSoundPlay(true);

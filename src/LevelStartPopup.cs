@@ -558,7 +558,7 @@ public class LevelStartPopup : Popup
 		{
 			characterItemShow2.UpdateCharecterItem(characterItemShow2.playerCharacter);
 		}
-		if (target.playerCharacter.isBouth == 1)
+		if (LevelStateManager.Instance.IsLevelPassed(target.playerCharacter.characterData.levelAvailable) || target.playerCharacter.available || (target.playerCharacter != null && target.playerCharacter.isBouth == 1))
 		{
 			PlayersController.Instance.CurrentCharacter = target.playerCharacter;
 		}

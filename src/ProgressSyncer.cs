@@ -57,15 +57,16 @@ public class ProgressSyncer : MonoBehaviour {
             OverrideRemote();
             return;
         }
-        // -1 means this device has never synced with any account. The local data is replaced only
-        // when its own condition allows it; otherwise the player chooses.
-        if (currentUserId == -1) {
+        // -1 means this device has never synced with any account; one linked to another account
+        // is treated the same. The local data is replaced only when its own condition allows it;
+        // otherwise the player chooses.
+        if (currentUserId != progressResponse.userId) {
             if (currentProgressData.OverrideLocalCondition()) {
                 OverrideLocal();
             } else {
                 Desync();
             }
-        } else if (currentUserId == progressResponse.userId) {
+        } else {
             if (currentProgressData.OverrideRemoteCondition(progressResponse.progressData)) {
                 OverrideRemote();
             } else {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using ChartboostSDK;
@@ -12,6 +11,9 @@ using UnityEngine.Advertisements;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
+// Facebook, progress sync with the server stand-in (Server), leaderboards, ads and analytics, each
+// from the program's start. Level ends come through the paths the level's end takes: the
+// completed view's hand-over, or a level played from the map whose goals are then met.
 public class ServicesTests
 {
     /// <summary>
@@ -176,6 +178,8 @@ public class ServicesTests
             Assert.True(FacebookController.IsAuthenticated);
             Assert.Contains("popup: loginCompletePopup", game.Do("show"));
             game.Do("call LoginCompletePopup.OnCloseEvent");
+            game.Do("call MainViewManager.OnLevelsViewEvent");
+            Assert.False(UnityEngine.Object.FindObjectOfType<LevelMapUI>().buttonLogin.activeSelf);
             game.Do("call MainViewManager.OnMainScreenViewEvent");
             Assert.False(MainLoginButton);
             game.Do("call MainScreenView.OnSettingsEvent");
@@ -403,6 +407,26 @@ public class ServicesTests
         }
     }
 
+    /// <summary>
+    /// Buys through these commands while the store's unpaid answer is kept back; then the store
+    /// reports the purchase paid, as after the player paid, and the server checks it.
+    /// </summary>
+    static void Paid(Game game, string sku, params string[] buy)
+    {
+        FieldInfo failed = typeof(GoogleIABManager).GetField("purchaseFailedEvent", BindingFlags.NonPublic | BindingFlags.Static);
+        object answer = failed.GetValue(null);
+        failed.SetValue(null, null);
+        foreach (string command in buy)
+        {
+            game.Do(command);
+        }
+        failed.SetValue(null, answer);
+        GooglePurchase purchase = new GooglePurchase { productId = sku, signature = "signed" };
+        purchase.originalJson = "{\"productId\":\"" + sku + "\",\"orderId\":\"GPA." + sku + "\",\"purchaseState\":0}";
+        ((Delegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).DynamicInvoke(purchase);
+        game.Do("wait 1");
+    }
+
     [Theory]
     [InlineData("level")]
     [InlineData("purchase")]
@@ -421,16 +445,7 @@ public class ServicesTests
             else
             {
                 LevelStateManager.Instance.SetState(1, NodeState.PASSED);
-                // The store's answer to the remove-ads purchase is kept back and a paid one given.
-                FieldInfo failed = typeof(GoogleIABManager).GetField("purchaseFailedEvent", BindingFlags.NonPublic | BindingFlags.Static);
-                object answer = failed.GetValue(null);
-                failed.SetValue(null, null);
-                game.Do("call MainScreenView.OnRemoveAdsEvent");
-                failed.SetValue(null, answer);
-                GooglePurchase purchase = new GooglePurchase { productId = "remove_ads", signature = "signed" };
-                purchase.originalJson = "{\"productId\":\"remove_ads\",\"orderId\":\"GPA.1\",\"purchaseState\":0}";
-                ((Delegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).DynamicInvoke(purchase);
-                game.Do("wait 1");
+                Paid(game, "remove_ads", "call MainScreenView.OnRemoveAdsEvent");
                 Assert.True(UnityAdsController.Instance.IsAdsRemoved);
             }
         }
@@ -653,6 +668,20 @@ public class ServicesTests
             }
             game.Do("call " + choice);
             Assert.Contains("Design " + design, GameAnalytics.events);
+        }
+    }
+
+    [Fact]
+    public void EnergyFillLogsItsDesignEvent()
+    {
+        using (Game game = new Game())
+        {
+            game.Do("call MainScreenView.OnPlayEvent");
+            EnergySystem.Instance.currentEnergy -= 3;
+            GameAnalytics.events.Clear();
+            Paid(game, "bozon", "call EnergySystemShow.OnAddEnergyEvent", "call EnergyRefillPopup.OnFillEnergyEvent");
+            Assert.Equal(EnergySystem.GetMaxEnergy(), EnergySystem.Instance.currentEnergy);
+            Assert.Contains("Design ENERGY_FILL:sessionNumber 1", GameAnalytics.events);
         }
     }
 

@@ -46,6 +46,12 @@ public class ShopTests
         play.console = GameConsole.Start();
     }
 
+    static void Offline(Action step)
+    {
+        EngineHost.internetReachability = NetworkReachability.NotReachable;
+        step();
+    }
+
     // Runs the action while the store's answers of that kind don't reach the game.
     static void Silencing(string storeEvent, Action action)
     {
@@ -91,36 +97,85 @@ public class ShopTests
         play.Do("wait 1");
     }
 
-    /// <summary>
-    /// Goes where the player buys sku and buys it there; returns whether the game has granted it.
-    /// </summary>
-    static Func<bool> Buy(Play play, string sku)
+    // Plays a level until it fails and offers a save (out of time: level 10 runs out; out of moves:
+    // level 9 ends as its last move does), the free saves already used up.
+    static void SaveMeOffered(Play play, string sku)
     {
+        int level = sku == "time" ? 10 : 9;
+        for (int passed = 1; passed < level; passed++)
+        {
+            LevelStateManager.Instance.SetState(passed, NodeState.PASSED);
+        }
+        LevelStateManager.Instance.SetState(level, NodeState.OPEN);
+        PlayerPrefs.SetInt("outOfTimeFree", GameSettings.saveMeTimeFree);
+        PlayerPrefs.SetInt("outOfMovesFree", GameSettings.saveMeMovesFree);
+        PlayerPrefs.Save();
+        play.Start();
+        play.Do("call MainScreenView.OnPlayEvent");
+        play.Do("tap Node " + level);
+        play.Do("call LevelStartPopup.OnClickButton");
+        if (sku == "time")
+        {
+            play.Do("wait " + (GameController.Instance.levelData.finishLevelUnderNSeconds + 10));
+        }
+        else
+        {
+            GameController.Instance.GameOver(FailType.OutOfMoves);
+            play.Do("wait 2");
+        }
+        Assert.Contains("priceLabel: 0.99 USD", play.Do("show"));
+    }
+
+    /// <summary>
+    /// Goes where the player buys sku and buys it there, the buying step run through around if
+    /// given; returns whether the game has granted it.
+    /// </summary>
+    static Func<bool> Buy(Play play, string sku, Action<Action> around = null)
+    {
+        Action buy;
+        Func<bool> granted;
         switch (sku)
         {
+            case "moves":
+            case "time":
+                SaveMeOffered(play, sku);
+                LevelData level = GameController.Instance.levelData;
+                int limit = sku == "time" ? level.finishLevelUnderNSeconds : level.finishLevelUnderNSteps;
+                buy = () => play.Do("call SaveMePopup.OnBuyEvent");
+                // The limit grows by the product's amount (a second more for time) and the level
+                // goes on: the popup closed, the board open to moves.
+                granted = () => (sku == "time" ? level.finishLevelUnderNSeconds == limit + 31 : level.finishLevelUnderNSteps == limit + 10)
+                    && !play.Do("show").Contains("saveMePopup") && !GameController.Instance.aboveBoardBlocker.activeSelf;
+                break;
             case "remove_ads":
-                play.Do("call MainScreenView.OnRemoveAdsEvent");
-                return () => UnityAdsController.Instance.IsAdsRemoved;
+                buy = () => play.Do("call MainScreenView.OnRemoveAdsEvent");
+                granted = () => UnityAdsController.Instance.IsAdsRemoved;
+                break;
             case "bozon":
                 play.Do("call MainViewManager.OnLevelsViewEvent");
                 EnergySystem.Instance.currentEnergy -= 3;
                 play.Do("call EnergySystemShow.OnAddEnergyEvent");
-                play.Do("call EnergyRefillPopup.OnFillEnergyEvent");
-                return () => EnergySystem.Instance.currentEnergy == EnergySystem.GetMaxEnergy();
+                buy = () => play.Do("call EnergyRefillPopup.OnFillEnergyEvent");
+                granted = () => EnergySystem.Instance.currentEnergy == EnergySystem.GetMaxEnergy();
+                break;
             case "ship.3":
                 play.Do("call MainViewManager.OnShopViewEvent");
                 play.Do("tap shopView/shopTabManager/shipItemTab");
                 ShipItemShow ship = MainViewManager.Instance.shopView.GetComponentsInChildren<ShipItemShow>().First(i => i.shipItem.shipData.sku == sku);
                 Tap(play, ship);
-                Tap(play, ship);
-                return () => ShipOf(sku).isBought == 1 && ShipsController.Instance.CurrentShip == ShipOf(sku);
+                buy = () => Tap(play, ship);
+                granted = () => ShipOf(sku).isBought == 1 && ShipsController.Instance.CurrentShip == ShipOf(sku);
+                break;
             default:
                 LevelStateManager.Instance.SetState(CharacterOf(sku).characterData.levelAvailable, NodeState.PASSED);
                 play.Do("call MainViewManager.OnShopViewEvent");
                 Tap(play, MainViewManager.Instance.shopView.GetComponentsInChildren<CharacterItemShow>().First(i => i.playerCharacter.characterData.sku == sku));
-                play.Do("call PlayerSelectPopup.OnBuyCharecter");
-                return () => CharacterOf(sku).isBouth == 1 && PlayersController.Instance.CurrentCharacter == CharacterOf(sku);
+                buy = () => play.Do("call PlayerSelectPopup.OnBuyCharecter");
+                granted = () => CharacterOf(sku).isBouth == 1 && PlayersController.Instance.CurrentCharacter == CharacterOf(sku);
+                break;
         }
+        (around ?? (step => step()))(buy);
+        return granted;
     }
 
     [Fact]
@@ -196,10 +251,14 @@ public class ShopTests
     }
 
     [Theory]
+    [InlineData("moves", false)]
+    [InlineData("time", false)]
     [InlineData("remove_ads", false)]
     [InlineData("bozon", false)]
     [InlineData("ship.3", false)]
     [InlineData("char.3", false)]
+    [InlineData("moves", true)]
+    [InlineData("time", true)]
     [InlineData("remove_ads", true)]
     [InlineData("bozon", true)]
     [InlineData("ship.3", true)]
@@ -209,11 +268,7 @@ public class ShopTests
         using (Play play = new Play())
         {
             GameAnalyticsSDK.GameAnalytics.events.Clear();
-            if (offline)
-            {
-                EngineHost.internetReachability = NetworkReachability.NotReachable;
-            }
-            Func<bool> granted = Buy(play, sku);
+            Func<bool> granted = Buy(play, sku, offline ? Offline : null);
             Assert.Contains(offline ? "lblText: const_error_noAccess" : "lblText: const_all_purchase_fail", play.Do("show"));
             Assert.DoesNotContain("blockerPopupPrefab", play.Do("show"));
             Assert.False(granted());
@@ -222,6 +277,8 @@ public class ShopTests
     }
 
     [Theory]
+    [InlineData("moves", 99, true)]
+    [InlineData("time", 99, true)]
     [InlineData("remove_ads", 199, false)]
     [InlineData("bozon", 99, true)]
     [InlineData("ship.3", 199, false)]
@@ -231,13 +288,14 @@ public class ShopTests
         using (Play play = new Play())
         {
             GameAnalyticsSDK.GameAnalytics.events.Clear();
+            // The game asks the store to consume what it used up; the stand-in store, which never
+            // sold it, answers "not owned", so the request shows as that answer.
             List<string> consumed = new List<string>();
             Action<string> onConsumed = answer => consumed.Add(answer);
             GoogleIABManager.consumePurchaseFailedEvent += onConsumed;
             try
             {
-                Func<bool> granted = null;
-                Silencing("purchaseFailedEvent", () => granted = Buy(play, sku));
+                Func<bool> granted = Buy(play, sku, step => Silencing("purchaseFailedEvent", step));
                 Assert.False(granted());
                 Paid(play, Purchase(sku));
                 Assert.True(granted());
@@ -260,8 +318,7 @@ public class ShopTests
     {
         using (Play play = new Play())
         {
-            Func<bool> granted = null;
-            Silencing("purchaseFailedEvent", () => granted = Buy(play, "remove_ads"));
+            Func<bool> granted = Buy(play, "remove_ads", step => Silencing("purchaseFailedEvent", step));
             Paid(play, Purchase(storeSku, state, signature));
             Assert.Contains("lblText: const_transaction_not_valid", play.Do("show"));
             Assert.False(granted());
@@ -290,7 +347,9 @@ public class ShopTests
     {
         using (Play play = new Play())
         {
-            play.Do("call AdditionalController.OnRestorePurchaseClick");
+            play.Do("call MainViewManager.OnShopViewEvent");
+            play.Do("tap shopView/shopTabManager/otherItemTab");
+            MainViewManager.Instance.shopView.GetComponentsInChildren<AdditionalItem>().First(i => i.ThisPurchase.purcaseInfo.sku == "restore").OnClicButton();
             play.Do("wait " + (GameSettings.restoreTimeOut - 2));
             Assert.Contains("popup: blockerPopupPrefab", play.Do("show"));
             play.Do("wait 2");
