@@ -32,31 +32,43 @@ public class GameConsole
         }
         try
         {
+            GameObject target;
             switch (words[0])
             {
                 case "tap":
-                    GameObject target = Find(string.Join(" ", words.Skip(1)));
-                    if (target == null)
-                    {
-                        return "no such object\n";
-                    }
-                    UICamera.Tap(target);
+                    UICamera.Tap(Target(string.Join(" ", words.Skip(1))));
+                    break;
+                case "hold":
+                    target = Target(words[1]);
+                    UICamera.Press(target, true);
+                    EngineHost.Run(float.Parse(words[2], CultureInfo.InvariantCulture));
+                    UICamera.Press(target, false);
+                    break;
+                case "drag":
+                    target = Target(words[1]);
+                    UICamera.Drag(target, new Vector2(Number(words[2]), Number(words[3])));
+                    EngineHost.Step();
+                    UICamera.Press(target, false);
+                    break;
+                case "scroll":
+                    UICamera.Scroll(Target(words[1]), Number(words[2]));
                     break;
                 case "call":
-                    Call(words[1], words.Skip(2).ToArray());
-                    break;
+                    object result = Call(words[1], words.Skip(2).ToArray());
+                    EngineHost.Run(settleTime);
+                    return result == null ? "" : result + "\n";
                 case "key":
                     EngineHost.PressKey(KeyCode.Escape);
                     break;
                 case "wait":
-                    EngineHost.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    EngineHost.Run(Number(words[1]));
                     return "";
                 case "show":
                     return Show();
                 case "board":
                     return BoardText();
                 default:
-                    return "commands: tap <object>, call <Component>.<Method> [args], key escape, wait <seconds>, show, board, quit\n";
+                    return "commands: tap <object>, hold <object> <seconds>, drag <object> <dx> <dy>, scroll <object> <delta>, call <Component>.<Method> [args], key escape, wait <seconds>, show, board, quit\n";
             }
         }
         catch (Exception e)
@@ -65,6 +77,21 @@ public class GameConsole
         }
         EngineHost.Run(settleTime);
         return "";
+    }
+
+    static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    static GameObject Target(string path)
+    {
+        GameObject target = Find(path) ?? Find(path.Replace('_', ' '));
+        if (target == null)
+        {
+            throw new Exception("no such object");
+        }
+        return target;
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ public static class Program
     public static int Main(string[] args)
     {
         GameConsole console = GameConsole.Start();
-        Console.WriteLine(console.Execute("show"));
         string line;
         while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null)
         {

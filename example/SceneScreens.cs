@@ -4,9 +4,8 @@
  * the level map's own buttons, the level start popup's goal table and character carousel, the
  * settings toggle, the credits list with its loader, the developer view's build/FPS overlay and
  * level field, the popups' buttons, the store page the rate-us popup opens, and the main screen's
- * in-app purchase notice. Buttons carry their localization key as
- * label text (Localization returns keys) and call their method through an EventDelegate, as the
- * scene's UIButtons do.
+ * in-app purchase notice. Buttons carry their localization key as label text (Localization
+ * returns keys) and call their method through an EventDelegate, as the scene's UIButtons do.
  */
 using UnityEngine;
 

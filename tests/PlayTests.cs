@@ -227,4 +227,466 @@ public class PlayTests
             Assert.Equal(At(4, 4), Player.Instance.GetTile());
         }
     }
+
+    // Fills the destination's row but for it (and for the tile the player leaves), then jumps there.
+    static void BurnRowAt(Play play, Tile dest)
+    {
+        foreach (Tile tile in Board.Instance.GetRowTiles(dest).Where(t => t != dest && t.ObjectsCount() == 0))
+        {
+            tile.State = TileState.OCCUPIED;
+        }
+        Jump(play, dest.X, dest.Y, 4);
+    }
+
+    static int Prefs(AchievementParameters parameter)
+    {
+        return PlayerPrefs.GetInt("achievement_" + parameter);
+    }
+
+    [Fact]
+    public void FullRowBurnsCollapsesTowardItAndRefillsTheEdgeFromTheLevel()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 8);
+            int points = Game.currentLevelAchievments.earnNPoints;
+            Occupy(0, 2, 3, 2, 4, 2, 5, 2);
+            Jump(play, 1, 2, 5);
+            Assert.Equal(1, Game.currentLevelAchievments.burnNLines);
+            Assert.Equal(At(1, 2), Player.Instance.GetTile());
+            Assert.Equal(new[] { "1,0", "4,0", "0,1", "5,1" }, new[] { 0, 1 }.SelectMany(y => Enumerable.Range(0, 6).Where(x => At(x, y).IsOccupied).Select(x => x + "," + y)));
+            Assert.NotNull(At(4, 2).GetObject<Joker>());
+            Assert.True(Game.currentLevelAchievments.earnNPoints >= points + GameSettings.scoreData.step + 5 * GameSettings.scoreData.burn);
+            Assert.Contains("label: 1", play.Do("show"));
+            Assert.Equal(1, Prefs(AchievementParameters.BurnNumber));
+        }
+    }
+
+    [Fact]
+    public void CrossingLinesBurnTogetherAsACombo()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Occupy(0, 2, 1, 2, 2, 2, 4, 2, 5, 2, 3, 0, 3, 1, 3, 3, 3, 4, 3, 5);
+            Jump(play, 3, 2, 1);
+            Assert.Contains("lblCombo1: lbl_combo_x", play.Do("show"));
+            play.Do("wait 4");
+            Assert.Equal(2, Game.currentLevelAchievments.burnNLines);
+            Assert.Equal(1, Prefs(AchievementParameters.AP_MULTI_LINE_COMBO));
+            Assert.Equal(2, Prefs(AchievementParameters.BurnNumber));
+        }
+    }
+
+    [Fact]
+    public void WinGivesStarsSavesTheBestScoreOpensTheNextLevelAndRewardsEnergy()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 7);
+            int before = GameAnaliticsParametrProcessor.LevelsComplete;
+            BurnRowAt(play, Board.Instance.GetMoveCanDo().First(t => t.ObjectsCount() == 0));
+            BurnRowAt(play, Board.Instance.GetMoveCanDo().First(t => t.ObjectsCount() == 0));
+            Assert.Contains("lblCombo1: lbl_well_done", play.Do("show"));
+            int energy = EnergySystem.Instance.currentEnergy;
+            play.Do("wait 12");
+            LevelCompletedView view = MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>();
+            Assert.Equal(view.gameObject, MainViewManager.Instance.currentView);
+            int points = Game.currentLevelAchievments.earnNPoints;
+            Assert.True(points > Game.levelData.score3);
+            Assert.True(view.star1.activeSelf && view.star2.activeSelf && view.star3.activeSelf);
+            Assert.False(view.newRecord.activeSelf);
+            Assert.Contains("tickObject: " + points, play.Do("show"));
+            Assert.Equal(points, LevelStateManager.Instance.GetLevelPoints(7));
+            Assert.Equal(NodeState.PASSED, LevelStateManager.Instance.GetLevelState(7));
+            Assert.Equal(NodeState.OPEN, LevelStateManager.Instance.GetLevelState(8));
+            Assert.Equal(Math.Min(energy + 2, EnergySystem.GetMaxEnergy()), EnergySystem.Instance.currentEnergy);
+            Assert.Equal(before + 1, GameAnaliticsParametrProcessor.LevelsComplete);
+            Assert.Equal(7, GameAnaliticsParametrProcessor.HighestLevelComplete);
+            play.Do("call LevelCompletedView.OnMenuLoadEvent");
+            Assert.StartsWith("view: levelsView", play.Do("show"));
+        }
+    }
+
+    [Theory]
+    [InlineData(299, false, false)]
+    [InlineData(300, true, false)]
+    [InlineData(450, true, true)]
+    public void StarsFollowTheLevelsScores(int points, bool second, bool third)
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetPoints(7, 400);
+            LevelData achieved = new LevelData { earnNPoints = points };
+            MainViewManager.Instance.OnLevelCompletedViewEvent(LevelManager.Instance.GetLevel(7), achieved);
+            play.Do("wait 6");
+            LevelCompletedView view = MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>();
+            Assert.True(view.star1.activeSelf);
+            Assert.Equal(second, view.star2.activeSelf);
+            Assert.Equal(third, view.star3.activeSelf);
+            Assert.Equal(third, view.newRecord.activeSelf);
+            Assert.Equal(Math.Max(points, 400), LevelStateManager.Instance.GetLevelPoints(7));
+        }
+    }
+
+    [Fact]
+    public void PassingTheLastLevelShowsAllLevelsCompletedOnce()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 12);
+            Game.currentLevelAchievments.makeNSteps = 19;
+            Game.currentLevelAchievments.burnNLines = 3;
+            Jump(play, Board.Instance.GetMoveCanDo()[0].X, Board.Instance.GetMoveCanDo()[0].Y, 14);
+            play.Do("call LevelCompletedView.OnMenuLoadEvent");
+            Assert.StartsWith("view: allLevelsCompletedView", play.Do("show"));
+            MainViewManager.Instance.OnLevelCompletedViewEvent(Game.levelData, Game.currentLevelAchievments);
+            play.Do("wait 2");
+            play.Do("call LevelCompletedView.OnMenuLoadEvent");
+            Assert.StartsWith("view: levelsView", play.Do("show"));
+        }
+    }
+
+    [Fact]
+    public void OutOfMovesOffersFreeMovesThenDecliningFailsWithRetryAndMenu()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Game.levelData.finishLevelUnderNSteps = 1;
+            Jump(play, 3, 2);
+            string shown = play.Do("show");
+            Assert.Contains("messageLabel: lbl_outofmoves_message", shown);
+            Assert.Contains("priceLabel: lbl_price_free", shown);
+            play.Do("call SaveMePopup.OnBuyEvent");
+            Assert.Contains("time_movesResultLabel: " + GameSettings.purchaseMovesQuantiy, play.Do("show"));
+            Assert.Equal(1, GameAnaliticsParametrProcessor.SaveMeUsed);
+            Game.levelData.finishLevelUnderNSteps = 2;
+            Jump(play, 4, 4);
+            play.Do("call SaveMePopup.OnEndLevelEvent");
+            shown = play.Do("show");
+            Assert.StartsWith("view: levelFailedView", shown);
+            Assert.Contains("levelLabel: lbl_failed_level", shown);
+            Assert.Equal(new[] { 9, 2 }, new[] { GameAnaliticsParametrProcessor.LevelNumber, GameAnaliticsParametrProcessor.MovesMade });
+            play.Do("call LevelFailedView.OnReloadEvent");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStartPopup>());
+            play.Do("call LevelStartPopup.OnClickButton");
+            play.Do("wait 9");
+            Assert.Equal(0, Game.currentLevelAchievments.makeNSteps);
+            Assert.Equal(4, EnergySystem.Instance.currentEnergy);
+            Game.levelData.finishLevelUnderNSteps = 1;
+            Jump(play, Board.Instance.GetMoveCanDo()[0].X, Board.Instance.GetMoveCanDo()[0].Y);
+            play.Do("call SaveMePopup.OnEndLevelEvent");
+            play.Do("call LevelFailedView.OnMenuLoadEvent");
+            Assert.StartsWith("view: levelsView", play.Do("show"));
+        }
+    }
+
+    [Fact]
+    public void BlockedPlayerGetsAMegajumpForEnergyOrEnds()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Occupy(1, 3, 2, 0, 2, 4, 4, 0, 4, 4, 5, 1, 5, 3);
+            Jump(play, 3, 2);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<BlockedPopup>());
+            int energy = EnergySystem.Instance.currentEnergy;
+            play.Do("call BlockedPopup.OnActivateEvent");
+            Assert.Equal(energy - GameSettings.megaJumpEnergyPrice, EnergySystem.Instance.currentEnergy);
+            Assert.True(Player.Instance.AvatarMode);
+            Jump(play, 4, 4, 3);
+            Assert.Equal(At(4, 4), Player.Instance.GetTile());
+            Assert.Null(At(4, 4).GetObject<Crystal>());
+            Assert.False(Player.Instance.AvatarMode);
+            Occupy(2, 3, 2, 5, 3, 2, 5, 2);
+            Jump(play, 3, 2, 0);
+            Assert.Equal(At(4, 4), Player.Instance.GetTile());
+        }
+    }
+
+    [Fact]
+    public void PauseContinuesRestartsTogglesSoundShowsInfoAndEnds()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 9);
+            play.Do("call HUD.OnQuitLevelEvent");
+            Assert.Contains("energyLabel: 3", play.Do("show"));
+            int seconds = Game.currentLevelAchievments.finishLevelUnderNSeconds;
+            play.Do("wait 3");
+            Assert.Equal(seconds, Game.currentLevelAchievments.finishLevelUnderNSeconds);
+            bool music = SoundExtensions.IsMusicOn, effects = SoundExtensions.IsEffectsOn;
+            play.Do("call PauseLevelPopup.OnMusicEvent");
+            play.Do("call PauseLevelPopup.OnEffectEvent");
+            PauseLevelPopup pause = UnityEngine.Object.FindObjectOfType<PauseLevelPopup>();
+            Assert.Equal(new[] { !music, !effects, music, effects }, new[] { SoundExtensions.IsMusicOn, SoundExtensions.IsEffectsOn, pause.checkMusic.activeSelf, pause.checkEffects.activeSelf });
+            play.Do("call PauseLevelPopup.OnMusicEvent");
+            play.Do("call PauseLevelPopup.OnEffectEvent");
+            play.Do("call PauseLevelPopup.OnContinueEvent");
+            play.Do("wait 2");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PauseLevelPopup>());
+            Assert.True(Game.currentLevelAchievments.finishLevelUnderNSeconds > seconds);
+
+            Jump(play, Board.Instance.GetMoveCanDo()[0].X, Board.Instance.GetMoveCanDo()[0].Y);
+            play.Do("call HUD.OnQuitLevelEvent");
+            play.Do("call PauseLevelPopup.OnRestartEvent");
+            play.Do("wait 9");
+            Assert.Equal(0, Game.currentLevelAchievments.makeNSteps);
+            Assert.Equal(At(1, 1), Player.Instance.GetTile());
+            Assert.Equal(4, EnergySystem.Instance.currentEnergy);
+
+            play.Do("call HUD.OnQuitLevelEvent");
+            play.Do("call PauseLevelPopup.OnEndLevelEvent");
+            play.Do("call QuitLevelPopup.OnContinueEvent");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<PauseLevelPopup>());
+            play.Do("call PauseLevelPopup.OnEndLevelEvent");
+            play.Do("call QuitLevelPopup.OnEndLevelEvent");
+            Assert.StartsWith("view: levelFailedView", play.Do("show"));
+            Assert.Equal(0, PopupStack.PopupsOpenCount());
+
+            Play(play, 9);
+            play.Do("call HUD.OnQuitLevelEvent");
+            play.Do("call PauseLevelPopup.OnInfoClick");
+            Assert.StartsWith("view: infoView", play.Do("show"));
+        }
+    }
+
+    // Probe crystals around a bomb on (2,3): in its column, its row, next to it diagonally, further
+    // on its diagonal, and on none of these.
+    [Theory]
+    [InlineData("BombVertical", "2,5")]
+    [InlineData("BombHorizontal", "5,3")]
+    [InlineData("BombCross", "2,5 5,3")]
+    [InlineData("BombRadial", "3,2")]
+    [InlineData("BombDiagonal", "3,2 4,1")]
+    public void BombBurnsItsPattern(string bomb, string burned)
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Bomb>(bomb, 2, 3);
+            string[] probes = { "2,5", "5,3", "3,2", "4,1", "4,4" };
+            Occupy(2, 5, 5, 3, 3, 2, 4, 1, 4, 4);
+            Jump(play, 2, 3, 3);
+            Assert.Equal(burned.Split(' '), probes.Where(p => !At(p[0] - '0', p[2] - '0').IsOccupied));
+            Assert.Empty(Board.Instance.GetObjects<Bomb>());
+        }
+    }
+
+    [Theory]
+    [InlineData("FillerVertical")]
+    [InlineData("FillerHorizontal")]
+    public void FillerFillsItsLineWhichBurns(string filler)
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Filler>(filler, 2, 3);
+            Jump(play, 2, 3, 5);
+            Assert.Equal(1, Game.currentLevelAchievments.burnNLines);
+            Assert.Empty(Board.Instance.GetObjects<Filler>());
+        }
+    }
+
+    [Theory]
+    [InlineData(1, 10, 0, 0)]
+    [InlineData(2, 0, -3, 0)]
+    [InlineData(3, 0, 0, -10)]
+    [InlineData(4, 20, 0, 0)]
+    [InlineData(5, 0, 0, 0)]
+    public void AlienGivesItsBonus(int number, int points, int moves, int seconds)
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Alien>("Alien_" + number, 2, 3);
+            LevelData got = Game.currentLevelAchievments;
+            int score = GameSettings.scoreData.step + (points > 0 ? ScoreCounter.Instance.CountStep(At(2, 3)) : 0);
+            int time = got.finishLevelUnderNSeconds;
+            Jump(play, 2, 3, 0.8f);
+            Assert.Equal(score + points, got.earnNPoints);
+            Assert.Equal(1 + moves, got.finishLevelUnderNSteps);
+            Assert.InRange(got.finishLevelUnderNSeconds - time, seconds, seconds + 2);
+            play.Do("wait 1");
+            Assert.Null(At(2, 3).GetObject<Alien>());
+        }
+    }
+
+    [Fact]
+    public void PortalsLetThePlayerJumpBetweenThem()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Portal>("Portal", 2, 3);
+            Put<Portal>("Portal", 5, 1);
+            Jump(play, 2, 3);
+            Assert.True(Player.Instance.CanMoveTo(At(5, 1)));
+            Jump(play, 5, 1, 3);
+            Assert.Equal(At(5, 1), Player.Instance.GetTile());
+            Assert.Null(At(2, 3).GetObject<Portal>());
+            Assert.True(At(2, 3).IsOccupied);
+        }
+    }
+
+    [Fact]
+    public void TilerAndCleanerAddAndClearTheirPowerInCrystals()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Tiler>("Tiler", 2, 3, power: 3);
+            Jump(play, 2, 3, 3);
+            Assert.Equal(1 + 3, Occupied);
+            Assert.Empty(Board.Instance.GetObjects<Tiler>());
+            Tile next = Board.Instance.GetMoveCanDo().First(t => t.ObjectsCount() == 0);
+            Put<Cleaner>("Cleaner", next.X, next.Y, power: 2);
+            Jump(play, next.X, next.Y, 3);
+            Assert.Equal(4 + 1 - 2, Occupied);
+            Assert.Empty(Board.Instance.GetObjects<Cleaner>());
+        }
+    }
+
+    [Fact]
+    public void CreaturesMoveAfterThePlayer()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Painter painter = Put<Painter>("Painter", 4, 2, Dir.EAST);
+            Eater eater = Put<Eater>("Eater", 1, 4, Dir.EAST);
+            Swaper swaper = Put<Swaper>("Swaper", 3, 5, Dir.EAST);
+            Ball ball = Put<Ball>("Ball", 0, 3, Dir.SOUTH);
+            Ghost ghost = Put<Ghost>("Ghost", 2, 1);
+            Occupy(2, 4, 4, 5);
+            Jump(play, 3, 0, 6);
+            Assert.Equal(new[] { "5,2", "2,4", "4,5", "0,2" }, new BaseObject[] { painter, eater, swaper, ball }.Select(Where));
+            Assert.True(At(4, 2).IsOccupied);
+            Assert.False(At(2, 4).IsOccupied);
+            Assert.True(At(3, 5).IsOccupied);
+            Assert.Contains(Where(ghost), new[] { "1,1", "3,1", "2,0", "2,2" });
+            Assert.True(painter.HasMoved && eater.HasMoved && swaper.HasMoved && ball.HasMoved && ghost.HasMoved);
+        }
+    }
+
+    [Fact]
+    public void BallTurnsBackAtTheEdge()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Ball ball = Put<Ball>("Ball", 4, 3, Dir.EAST);
+            Jump(play, 3, 2, 3);
+            Assert.Equal("5,3", Where(ball));
+            Jump(play, 4, 4, 3);
+            Assert.Equal(new object[] { "5,3", Dir.WEST }, new object[] { Where(ball), ball.Direction });
+            Jump(play, 2, 3, 3);
+            Assert.Equal("4,3", Where(ball));
+        }
+    }
+
+    [Fact]
+    public void ShifterShiftsItsRow()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Shifter>("Shifter", 2, 3, Dir.EAST, 1);
+            Occupy(5, 3, 0, 3);
+            Jump(play, 2, 3, 4);
+            Assert.Equal(At(3, 3), Player.Instance.GetTile());
+            Assert.Equal(new[] { "0,3", "1,3" }, Enumerable.Range(0, 6).Where(x => At(x, 3).IsOccupied).Select(x => x + ",3"));
+            Assert.Empty(Board.Instance.GetObjects<Shifter>());
+        }
+    }
+
+    [Fact]
+    public void JokerMegajumpEnergeticAndForceFieldChangeTheJumps()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Joker>("Joker", 2, 3);
+            Put<Megajump>("Megajump", 4, 4);
+            Put<Energetic>("Energetic", 5, 3);
+            Put<ForceField>("ForceField", 4, 1);
+            Jump(play, 2, 3);
+            Jump(play, 4, 4);
+            Assert.False(At(2, 3).IsOccupied);
+            Assert.True(Player.Instance.AvatarMode);
+            Occupy(3, 2);
+            Assert.True(Player.Instance.CanMoveTo(At(3, 2)));
+            Jump(play, 3, 2, 3);
+            Assert.False(Player.Instance.AvatarMode);
+            Assert.Null(At(3, 2).GetObject<Crystal>());
+            int energy = EnergySystem.Instance.currentEnergy;
+            Jump(play, 5, 3, 3);
+            Assert.Equal(energy + 1, EnergySystem.Instance.currentEnergy);
+            Assert.False(Player.Instance.CanMoveTo(At(4, 1)));
+            Jump(play, 4, 1, 1);
+            Assert.Equal(At(5, 3), Player.Instance.GetTile());
+        }
+    }
+
+    // The tutorial's steps as a player takes them: next (the popup's button), close, target (a tap on
+    // the tile it points at), hold (press and hold on it, then let go), jump (to the legal tile with
+    // the most moves on from it).
+    [Theory]
+    [InlineData(1, "next next next target next target target next")]
+    [InlineData(2, "next next jump jump jump target target target next")]
+    [InlineData(4, "hold hold hold jump jump jump jump jump")]
+    [InlineData(6, "close target target")]
+    [InlineData(11, "next next close")]
+    public void TutorialLeadsThroughItsStepsAndTheLevelEnds(int level, string steps)
+    {
+        using (Play play = new Play())
+        {
+            Open(play, level);
+            play.Do("wait 9");
+            Assert.True(TutorialController.Instance.IsTutorial);
+            foreach (string step in steps.Split(' '))
+            {
+                Tile target = TutorialController.Instance.TargetTile;
+                if (step == "next" || step == "close")
+                {
+                    Assert.Contains("popup: tutorialPopupPrefab", play.Do("show"));
+                    play.Do(step == "next" ? "call TutorialPopup.OnClickButtonNext" : "call TutorialPopup.SM_ClosePopup");
+                }
+                else if (step == "target")
+                {
+                    Jump(play, target.X, target.Y, 3);
+                    Assert.Equal(target, Player.Instance.GetTile());
+                }
+                else if (step == "hold")
+                {
+                    Jump(play, target.X, target.Y, 0);
+                    Assert.NotEqual(target, Player.Instance.GetTile());
+                    UICamera.Press(target.gameObject, true);
+                    play.Do("wait " + (GameSettings.pressTileHintTime + 0.5f));
+                    UICamera.Press(target.gameObject, false);
+                    play.Do("wait 2");
+                    Assert.Equal(target, Player.Instance.GetTile());
+                }
+                else
+                {
+                    Tile next = Board.Instance.GetMoveCanDo().OrderByDescending(t => Board.Instance.FindAllTile().Count(u => Player.Instance.CanMoveFromTo(t, u))).First();
+                    Jump(play, next.X, next.Y);
+                }
+            }
+            if (level == 11)
+            {
+                int time = Game.GetTime();
+                play.Do("wait 2");
+                Assert.Equal(time - 2, Game.GetTime());
+                Game.currentLevelAchievments.burnNLines = 1;
+                Game.currentLevelAchievments.objectsCondition[0].amount = 1;
+                Jump(play, 2, 1);
+                Assert.InRange(Game.GetTime(), time + 7, time + 8);
+            }
+            play.Do("wait 14");
+            Assert.StartsWith("view: levelCompleteView", play.Do("show"));
+            Assert.Equal(NodeState.PASSED, LevelStateManager.Instance.GetLevelState(level));
+        }
+    }
 }

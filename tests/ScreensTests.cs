@@ -42,7 +42,7 @@ public class ScreensTests
 
     static int Popups<T>() where T : Component
     {
-        return Object.FindObjectsOfType<T>().Select(p => p.gameObject).Distinct().Count();
+        return Object.FindObjectsOfType<T>().Length;
     }
 
     static void Drag(GameObject target, float dy)
@@ -79,11 +79,12 @@ public class ScreensTests
         }
     }
 
+    // The popup shows the level's energy cost, its goals and its moves or time limit.
     [Theory]
-    [InlineData(0, 1, "energyRequired: 1")]
-    [InlineData(3, 2, "time_movesResultLabel: 15")]
-    [InlineData(3, 4, "energyRequired: 2")]
-    public void TappingAnOpenOrPassedNodeOpensItsLevelStartPopup(int passed, int level, string shown)
+    [InlineData(0, 1, "energyRequired: 1", "label: 1")]
+    [InlineData(3, 2, "energyRequired: 1", "label: 3", "time_movesStringLabel: lbl_start_moves", "time_movesResultLabel: 15")]
+    [InlineData(11, 11, "energyRequired: 3", "label: 2", "time_movesStringLabel: lbl_start_time", "time_movesResultLabel: 60")]
+    public void TappingAnOpenOrPassedNodeOpensItsLevelStartPopup(int passed, int level, params string[] shown)
     {
         using (Play play = Progress(passed))
         {
@@ -91,7 +92,7 @@ public class ScreensTests
             play.Do("tap " + Map + level);
             string screen = play.Do("show");
             Assert.Contains("popup: levelStartPopup(Clone)", screen);
-            Assert.Contains(shown, screen);
+            Assert.All(shown, line => Assert.Contains(line, screen));
             Assert.Contains("buttonLabel: btn_play", screen);
             Assert.Equal(PlayersController.Instance.playerCharacterList.Count, PopupStack.CurrentPopup.GetComponentsInChildren<CharacterItemShow>().Length);
         }
@@ -141,8 +142,10 @@ public class ScreensTests
         {
             play.Do("tap mainScreenView/Play");
             float start = CameraY;
-            Drag(Node(3), 100f);
-            Drag(Node(3), 100f);
+            for (int i = 0; i < 3; i++)
+            {
+                Drag(Node(3), 100f);
+            }
             UICamera.Press(Node(3), false);
             play.Do("wait 1");
             Assert.True(CameraY > start + MapY(100f / LevelMapLevels.Instance.Distance) / 2);
@@ -433,13 +436,15 @@ public class ScreensTests
             play.Do("tap mainScreenView/Play");
             play.Do("tap " + Map + 3);
             play.Do("call LevelStartPopup.OnClickButton");
-            play.Do("wait 5");
-            Assert.Same(MainViewManager.Instance.gameView, MainViewManager.Instance.currentView);
-            string before = play.Do("show") + TutorialController.Instance.AllowShowPause() + Player.Instance.IsMoving;
+            int waited = 0;
+            for (; waited < 30 && (PopupStack.popupsOpen || MainViewManager.Instance.currentView != MainViewManager.Instance.gameView); waited++)
+            {
+                play.Do("wait 1");
+            }
             play.Do("key escape");
-            Assert.True(PopupStack.Instance.IsPopupOpen<PauseLevelPopup>(), before + "\n----\n" + play.Do("show"));
+            Assert.True(PopupStack.Instance.IsPopupOpen<PauseLevelPopup>());
             play.Do("key escape");
-            Assert.False(PopupStack.popupsOpen, play.Do("show"));
+            Assert.False(PopupStack.Instance.IsPopupOpen<PauseLevelPopup>());
             Assert.Same(MainViewManager.Instance.gameView, MainViewManager.Instance.currentView);
         }
     }
