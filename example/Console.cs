@@ -95,7 +95,7 @@ public class GameConsole
     }
 
     /// <summary>
-    /// An active object by name, or by a path of names under an active object ("LevelsView/Node 3").
+    /// An active object by name, or by a path of names under an active object ("levelsView/Node 3").
     /// </summary>
     public static GameObject Find(string path)
     {
@@ -146,7 +146,7 @@ public class GameConsole
         {
             foreach (UILabel label in screen.GetComponentsInChildren<UILabel>())
             {
-                if (!string.IsNullOrEmpty(label.text))
+                if (!string.IsNullOrEmpty(label.text) && label.GetComponentInParent<LevelMapNode>() == null)
                 {
                     text.AppendLine("  " + label.gameObject.name + ": " + label.text);
                 }

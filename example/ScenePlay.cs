@@ -3,7 +3,8 @@
  * landing ship and text pop-ups; the tile prefab; one prefab per board object name (ObjectManager);
  * the player prefab (GameController.playerPrefab, which the economy's part copies into each
  * character's game player); the popups of a level (start goals, hint, save-me, blocked, pause and
- * quit); the result views' stars and rewards; the ship that flies over a planet and the planets
+ * quit); the result views' stars, rewards and characters; the achievements (platform id, counter,
+ * amount) the achievements manager reports; the ship that flies over a planet and the planets
  * Resources "Planets/Planet_1..3". Clips are blank, with the events the scripts wait for.
  */
 using System;
@@ -16,7 +17,7 @@ public static partial class MainScene
     static readonly string[] boardObjects =
     {
         "Crystal", "VoidObject", "BombVertical", "BombHorizontal", "BombCross", "BombRadial", "BombDiagonal",
-        "FillerVertical", "FillerHorizontal", "FillerCross", "FillerRadial", "FillerDiagonal", "Alien_1", "Alien_2",
+        "FillerVertical", "FillerHorizontal", "Alien_1", "Alien_2",
         "Alien_3", "Alien_4", "Alien_5", "Tiler", "Cleaner", "Portal", "Shifter", "Ghost", "Eater", "Painter",
         "Swaper", "Joker", "Energetic", "Megajump", "ForceField", "Ball",
     };
@@ -61,10 +62,6 @@ public static partial class MainScene
             controller.bozonCopyAnimation = Animated(Make("bozonCopyAnimation", controller.gameObject)).GetComponent<Animation>();
             controller.finalCrystalGlow = Particles("finalCrystalGlow", controller.gameObject, 3);
             Fill(game, 4);
-            foreach (GameObject obj in new[] { game, views.levelCompleteView, views.shipPrefab, controller.startGoalPopup })
-            {
-                OneEach(obj);
-            }
 
             Tile tile = board.tilePrefab.GetComponent<Tile>();
             foreach (GameObject particle in new[] { tile.glowParticle, tile.crystalDestroyParticle, tile.crystalDestroyFireParticle, tile.fireBallParticle })
@@ -77,9 +74,9 @@ public static partial class MainScene
             {
                 tile.arrowsList.Add(Make(string.Format("Arrow({0};{1})", move[0], move[1]), tile.Arrows, typeof(UISprite)).GetComponent<UISprite>());
             }
-            Name(hud, "burn", "moves", "points");
-            Name(controller.startGoalPopup.GetComponent<StartGoalsPopup>(), "burn", "moves", "points");
-            Name(controller.saveMePopupPrefab.GetComponent<SaveMePopup>(), "burn", "moves", "points", "time", "blocked");
+            GoalPictures(hud, "burn", "moves", "points");
+            GoalPictures(controller.startGoalPopup.GetComponent<StartGoalsPopup>(), "burn", "moves", "points");
+            GoalPictures(controller.saveMePopupPrefab.GetComponent<SaveMePopup>(), "burn", "moves", "points", "time", "blocked");
             Part<ObjectManager>(staging).prefabs = BoardObjects(board.tilePrefab);
 
             GameObject ship = views.shipPrefab;
@@ -106,28 +103,17 @@ public static partial class MainScene
             }
             completed.Reward.AddComponent<TweenAlpha>();
             completed.addRewardScoreTick.gameObject.AddComponent<UILabel>();
+            AllLevelsCompletedView all = views.allLevelsCompletedView.GetComponent<AllLevelsCompletedView>();
             for (int i = 1; i <= 6; i++)
             {
                 completed.characterList.Add(Make("Characte_" + i, views.levelCompleteView));
+                all.characterList.Add(Make("Characte_" + i, views.allLevelsCompletedView));
             }
-            LevelFailedView failed = views.levelFailedView.GetComponent<LevelFailedView>();
-            Name(failed, "burn", "moves", "points");
+            GoalPictures(views.levelFailedView.GetComponent<LevelFailedView>(), "burn", "moves", "points");
+            List<AchievementsManager.Achievement> achievements = Part<AchievementsManager>(staging).achievements;
+            achievements.Add(new AchievementsManager.Achievement { id = "lines_100", parameter = AchievementParameters.BurnNumber, amount = 100 });
+            achievements.Add(new AchievementsManager.Achievement { id = "combo", parameter = AchievementParameters.AP_MULTI_LINE_COMBO });
         });
-    }
-
-    /// <summary>
-    /// Keeps the first of each script on the object: the core's Make adds the parts entry of a
-    /// field named in the table twice (as the field's types and again by name).
-    /// </summary>
-    static void OneEach(GameObject obj)
-    {
-        foreach (IGrouping<Type, MonoBehaviour> same in obj.GetComponents<MonoBehaviour>().GroupBy(c => c.GetType()))
-        {
-            foreach (MonoBehaviour extra in same.Skip(1))
-            {
-                UnityEngine.Object.DestroyImmediate(extra);
-            }
-        }
     }
 
     /// <summary>
@@ -160,7 +146,7 @@ public static partial class MainScene
     /// <summary>
     /// Names the goal pictures of a HUD, popup or view in the order of its fields (burn, moves, points...).
     /// </summary>
-    static void Name(Component owner, params string[] names)
+    static void GoalPictures(Component owner, params string[] names)
     {
         string[] fields = { "burn", "makeNmoves", "nPoints", "time", "blocked" };
         for (int i = 0; i < names.Length; i++)

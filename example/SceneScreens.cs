@@ -33,10 +33,18 @@ public static partial class MainScene
             levels.transform.localScale = Vector3.one * (2f / 720);
             levels.cameraPath.points.Add(Vector3.zero);
             levels.cameraPath.points.Add(new Vector3(0f, mapLength, 0f));
+            levels.nodePrefab.GetComponent<LevelMapNode>().avatarRoot.SetActive(false);
             levels.GenerateNodes();
             foreach (GameObject node in levels.GetNodes())
             {
                 node.name = "Node " + node.GetComponent<LevelMapNode>().levelNumber;
+            }
+            // The nodes belong to the levels view (under the UI root's scale, as the map's own),
+            // so they reload their state each time it opens.
+            foreach (Transform parent in new[] { levels.nodesParent, levels.spotsParent })
+            {
+                parent.parent = views.levelsView.transform;
+                parent.localScale = Vector3.one;
             }
             LevelMapCamera mapCamera = Part<LevelMapCamera>(staging);
             mapCamera.cameraPath = levels.cameraPath;

@@ -56,7 +56,7 @@ public class EconomyTests
         {
             play.Do("call MainScreenView.OnPlayEvent");
             Assert.Contains("energyLabel: 10/10", play.Do("show"));
-            play.Do("tap LevelMapLevels/nodesParent/Node 1");
+            play.Do("tap Node 1");
             play.Do("call LevelStartPopup.OnClickButton");
             play.Do("wait 5");
             int left = 10 - LevelManager.Instance.GetLevel(1).energy;
@@ -151,7 +151,7 @@ public class EconomyTests
 
             LevelStateManager.Instance.SetState(17, NodeState.PASSED);
             play.Do("call MainScreenView.OnPlayEvent");
-            play.Do("tap LevelMapLevels/nodesParent/Node 10/characterOrShipRoot/charOrShipFrame");
+            play.Do("tap Node 10/characterOrShipRoot/charOrShipFrame");
             string shop = play.Do("show");
             Assert.StartsWith("view: shopView", shop);
             foreach (CharacterData data in GameSettings.charactersData.charecterList)
@@ -343,7 +343,7 @@ public class EconomyTests
             LevelStateManager.Instance.SetState(10, NodeState.PASSED);
             play.Do("call MainScreenView.OnPlayEvent");
             play.Do("call CharacterUnlockView.OnGreateButtonClick");
-            play.Do("tap LevelMapLevels/nodesParent/Node 1");
+            play.Do("tap Node 1");
             play.Do("call LevelStartPopup.OnClickPrevious");
             Assert.Equal("Characte_1", Current());
             play.Do("call LevelStartPopup.OnClickNext");
@@ -419,7 +419,7 @@ public class EconomyTests
             play.Do("call MainViewManager.OnShopViewEvent");
             TapCharacter(play, character);
             play.Do("call MainViewManager.OnLevelsViewEvent");
-            play.Do("tap LevelMapLevels/nodesParent/Node " + level);
+            play.Do("tap Node " + level);
             play.Do("call LevelStartPopup.OnClickButton");
             play.Do("wait 3");
             LevelData playing = ((GameController)GameController.Instance).levelData;

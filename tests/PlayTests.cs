@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using Xunit;
 using Dir = BaseObject.ObjectDirection;
 
@@ -29,6 +30,8 @@ public class PlayTests
                 LevelStateManager.Instance.SetState(i, NodeState.PASSED);
             }
             LevelStateManager.Instance.SetUnlocked(level);
+            // Characte_2's unlock view (level 10) was seen before.
+            PlayerPrefs.SetInt("Characte_2_show", 1);
             play.Start();
         }
         play.Do("call MainScreenView.OnPlayEvent");
@@ -268,6 +271,8 @@ public class PlayTests
         using (Play play = new Play())
         {
             Sandbox(play);
+            LocalPlatform social = (LocalPlatform)Social.Active;
+            int reports = social.requests.Count(r => r == "achievement combo 100");
             Occupy(0, 2, 1, 2, 2, 2, 4, 2, 5, 2, 3, 0, 3, 1, 3, 3, 3, 4, 3, 5);
             Jump(play, 3, 2, 1);
             Assert.Contains("lblCombo1: lbl_combo_x", play.Do("show"));
@@ -275,6 +280,7 @@ public class PlayTests
             Assert.Equal(2, Game.currentLevelAchievments.burnNLines);
             Assert.Equal(1, Prefs(AchievementParameters.AP_MULTI_LINE_COMBO));
             Assert.Equal(2, Prefs(AchievementParameters.BurnNumber));
+            Assert.Equal(reports + 1, social.requests.Count(r => r == "achievement combo 100"));
         }
     }
 
@@ -292,6 +298,8 @@ public class PlayTests
             play.Do("wait 12");
             LevelCompletedView view = MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>();
             Assert.Equal(view.gameObject, MainViewManager.Instance.currentView);
+            Assert.True(PlanetEnvironment.Instance == null);
+            Assert.Empty(Board.Instance.FindAllTile().SelectMany(t => t.GetObjects()).Where(o => !(o is Player)));
             int points = Game.currentLevelAchievments.earnNPoints;
             Assert.True(points > Game.levelData.score3);
             Assert.True(view.star1.activeSelf && view.star2.activeSelf && view.star3.activeSelf);
@@ -340,6 +348,8 @@ public class PlayTests
             Jump(play, Board.Instance.GetMoveCanDo()[0].X, Board.Instance.GetMoveCanDo()[0].Y, 14);
             play.Do("call LevelCompletedView.OnMenuLoadEvent");
             Assert.StartsWith("view: allLevelsCompletedView", play.Do("show"));
+            play.Do("call AllLevelsCompletedView.OnGreatButton");
+            Assert.StartsWith("view: levelsView", play.Do("show"));
             MainViewManager.Instance.OnLevelCompletedViewEvent(Game.levelData, Game.currentLevelAchievments);
             play.Do("wait 2");
             play.Do("call LevelCompletedView.OnMenuLoadEvent");
@@ -391,9 +401,10 @@ public class PlayTests
             Occupy(1, 3, 2, 0, 2, 4, 4, 0, 4, 4, 5, 1, 5, 3);
             Jump(play, 3, 2);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<BlockedPopup>());
-            int energy = EnergySystem.Instance.currentEnergy;
+            int energy = EnergySystem.Instance.currentEnergy, points = Game.currentLevelAchievments.earnNPoints;
             play.Do("call BlockedPopup.OnActivateEvent");
             Assert.Equal(energy - GameSettings.megaJumpEnergyPrice, EnergySystem.Instance.currentEnergy);
+            Assert.Equal(points - 50, Game.currentLevelAchievments.earnNPoints);
             Assert.True(Player.Instance.AvatarMode);
             Jump(play, 4, 4, 3);
             Assert.Equal(At(4, 4), Player.Instance.GetTile());

@@ -4,7 +4,7 @@ using Xunit;
 
 public class ScreensTests
 {
-    const string Map = "LevelMapLevels/nodesParent/Node ";
+    const string Map = "Node ";
     const string StartPopup = "PopupStack/levelStartPopup(Clone)/";
 
     static GameObject Node(int level)
@@ -32,6 +32,8 @@ public class ScreensTests
             LevelStateManager.Instance.SetState(level, NodeState.PASSED);
             LevelStateManager.Instance.SetPoints(level, points);
         }
+        // Characte_2's unlock view (level 10) was seen before.
+        PlayerPrefs.SetInt("Characte_2_show", 1);
         if (passed < LevelStateManager.Instance.levelsAmount)
         {
             LevelStateManager.Instance.SetState(passed + 1, NodeState.OPEN);

@@ -251,6 +251,7 @@ public class ServicesTests
             Assert.Equal(new[] { 1, 4 }, Enumerable.Range(1, 12).Where(level => Node(level).avatarRoot.activeSelf));
             game.Do("call LevelMapUI.OnSettingsEvent");
             game.Do("call SettingsView.OnFacebookLoginEvent");
+            game.Do("call SettingsView.OnCloseSettingsEvent");
             Assert.False(Node(4).avatarRoot.activeSelf);
         }
     }
