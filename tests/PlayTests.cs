@@ -313,6 +313,8 @@ public class PlayTests
             Assert.Equal(7, GameAnaliticsParametrProcessor.HighestLevelComplete);
             play.Do("call LevelCompletedView.OnMenuLoadEvent");
             Assert.StartsWith("view: levelsView", play.Do("show"));
+            play.Do("tap Node 8");
+            Assert.Contains("popup: levelStartPopup", play.Do("show"));
         }
     }
 
