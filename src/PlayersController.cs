@@ -243,12 +243,13 @@ public class PlayersController : MonoBehaviour
 
     public void PurchaseCharacterItem(PlayerCharacter pc, bool withPopup)
     {
-        if (pc == null || pc.isBouth == 1 || !IsUnlocked(pc))
+        if (pc == null || pc.isBouth == 1 || (pc.characterData.isFree == 1 && !IsUnlocked(pc)))
         {
             return;
         }
 
-        // Free characters skip the store. A PlayerSelectPopup, when open, is closed first.
+        // Free characters skip the store once their level is passed; paid ones go to the store
+        // whether or not their level is passed. A PlayerSelectPopup, when open, is closed first.
         if (pc.characterData.isFree == 1)
         {
             if (withPopup)

@@ -336,7 +336,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void TheLevelStartCarouselChoosesOwnedCharactersAndTooLittleEnergyOpensTheRefillPopup()
+    public void TheLevelStartCarouselChoosesOwnedCharactersSendsPaidOnesToTheStoreAndTooLittleEnergyOpensTheRefillPopup()
     {
         using (Play play = new Play())
         {
@@ -350,6 +350,11 @@ public class EconomyTests
             Assert.Equal("Characte_2", Current());
             play.Do("call LevelStartPopup.OnClickNext");
             Assert.Equal("Characte_2", Current());
+            play.Do("call LevelStartPopup.OnClickButton");
+            Assert.Contains("lblText: const_all_purchase_fail", play.Do("show"));
+            Assert.Equal(0, Character("Characte_3").isBouth);
+            Assert.Equal("Characte_2", Current());
+            play.Do("call ConfirmPopup.SM_OnYes");
             play.Do("call LevelStartPopup.OnClickPrevious");
 
             EnergySystem.Instance.currentEnergy = LevelManager.Instance.GetLevel(1).energy - 1;

@@ -339,6 +339,29 @@ public class PlayTests
         }
     }
 
+    // Level 9 (20 moves) won by taking its two aliens: a quick win leaves moves for 3 stars, a win
+    // after most of its moves gets one star and the watch-ad offer.
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(16, false)]
+    public void AWinsStarsFollowTheMovesItLeaves(int spent, bool quick)
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 9);
+            Game.currentLevelAchievments.finishLevelUnderNSteps = spent;
+            Jump(play, 2, 3);
+            Jump(play, 3, 1);
+            play.Do("wait 14");
+            LevelCompletedView view = MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>();
+            Assert.Equal(view.gameObject, MainViewManager.Instance.currentView);
+            Assert.True(view.star1.activeSelf);
+            Assert.Equal(quick, view.star2.activeSelf);
+            Assert.Equal(quick, view.star3.activeSelf);
+            Assert.Equal(!quick, view.WatchAd.activeSelf);
+        }
+    }
+
     [Fact]
     public void PassingTheLastLevelShowsAllLevelsCompletedOnce()
     {
