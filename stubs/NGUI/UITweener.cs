@@ -1,8 +1,7 @@
-// Stand-in for NGUI's tweens (UITweener, TweenAlpha, TweenScale, TweenPosition, TweenHeight) and
-// the project's one-axis TweenPositionX/TweenPositionY: each is a component whose Update advances
-// its factor by the frame's time over its duration (after its delay, in Once, Loop or PingPong
-// style, eased by its method or animation curve), writes the value, and at the end of a Once run
-// disables itself and fires onFinished.
+// Stand-in for NGUI's tweens (UITweener, TweenAlpha, TweenScale, TweenPosition, TweenHeight):
+// each is a component whose Update advances its factor by the frame's time over its duration
+// (after its delay, in Once, Loop or PingPong style, eased by its method or animation curve),
+// writes the value, and at the end of a Once run disables itself and fires onFinished.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -315,41 +314,5 @@ public class TweenHeight : UITweener
         comp.from = widget.height;
         comp.to = height;
         return Finish(comp, duration);
-    }
-}
-
-/// <summary>Moves only the local x position, so another tween may move y at the same time.</summary>
-public class TweenPositionX : UITweener
-{
-    public float from;
-    public float to;
-
-    public float value
-    {
-        get { return transform.localPosition.x; }
-        set { Vector3 p = transform.localPosition; p.x = value; transform.localPosition = p; }
-    }
-
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = from * (1f - factor) + to * factor;
-    }
-}
-
-/// <summary>Moves only the local y position, so another tween may move x at the same time.</summary>
-public class TweenPositionY : UITweener
-{
-    public float from;
-    public float to;
-
-    public float value
-    {
-        get { return transform.localPosition.y; }
-        set { Vector3 p = transform.localPosition; p.y = value; transform.localPosition = p; }
-    }
-
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = from * (1f - factor) + to * factor;
     }
 }
