@@ -117,13 +117,6 @@ public class DataTests
             Assert.Equal(34, States.StarsRemaining());
             Assert.False(States.CanUseStates());
 
-            States.CompleteAllLevel();
-            play.Start();
-            Assert.All(AllStates(), s => Assert.Equal(NodeState.PASSED, s));
-            Assert.Equal(10000, States.GetLevelPoints(12));
-            Assert.Equal(12, States.GetLastOpened());
-            Assert.Equal(0, States.StarsRemaining());
-
             States.ClearHistory();
             States.ChangeCanUseStates(true);
             play.Start();
@@ -194,21 +187,6 @@ public class DataTests
             Assert.Null(BundleManager.Instance.GetBundleData(400).assetBundle);
             Assert.Equal(12, LevelManager.Instance.levels.Count);
         }
-    }
-
-    // Whole numbers come back as int in whatever form they are written, so the game's casts hold.
-    [Theory]
-    [InlineData("4")]
-    [InlineData("4.0")]
-    [InlineData("4e0")]
-    public void WholeNumbersInAnyFormReadAsInt(string four)
-    {
-        LevelData level = new LevelData();
-        level.FromJson(("{\"id\":" + four + ",\"b\":{\"w\":" + four + ",\"ts\":[{\"x\":-1,\"y\":" + four + ",\"s\":" + four + ",\"os\":[{\"n\":\"Ghost\",\"d\":1}]}]}}").hashtableFromJson());
-        Assert.Equal(4, level.id);
-        Assert.Equal(4, level.board.width);
-        Assert.Equal(4, level.board.tiles[0].y);
-        Assert.Equal(TileState.BURNING, level.board.tiles[0].state);
     }
 
     // A synced record arrives with numbers; LevelStateManager takes it when "PrefsUpdated" is

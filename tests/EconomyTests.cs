@@ -257,15 +257,13 @@ public class EconomyTests
     }
 
     [Fact]
-    public void DeveloperUnlocksEverythingAndClearHistoryGoesBackToANewInstall()
+    public void ClearHistoryAfterTheDeveloperUnlockGoesBackToANewInstall()
     {
         using (Play play = new Play())
         {
             play.Do("call MainScreenView.OnSettingsEvent");
             play.Do("call MainViewManager.OnDeveloperViewEvent");
             play.Do("call DeveloperController.OnClickButoon");
-            Assert.All(PlayersController.Instance.playerCharacterList, p => Assert.Equal(1, p.isBouth));
-            Assert.All(ShipsController.Instance.shipList, s => Assert.Equal(1, s.isBought));
             play.Do("call MainViewManager.OnShopViewEvent");
             Assert.Equal(5, Lines(play.Do("show"), "buttonLabel: btn_playerselected_choose").Length);
             TapCharacter(play, "Characte_6");

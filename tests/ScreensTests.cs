@@ -388,6 +388,7 @@ public class ScreensTests
             Assert.All(Enumerable.Range(1, 12), level => Assert.True(LevelStateManager.Instance.IsLevelPassed(level)));
             Assert.Equal(10000, LevelStateManager.Instance.GetLevelPoints(12));
             Assert.All(PlayersController.Instance.playerCharacterList, character => Assert.Equal(1, character.isBouth));
+            Assert.All(ShipsController.Instance.shipList, ship => Assert.Equal(1, ship.isBought));
         }
     }
 

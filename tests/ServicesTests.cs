@@ -408,26 +408,6 @@ public class ServicesTests
         }
     }
 
-    /// <summary>
-    /// Buys through these commands while the store's unpaid answer is kept back; then the store
-    /// reports the purchase paid, as after the player paid, and the server checks it.
-    /// </summary>
-    static void Paid(Game game, string sku, params string[] buy)
-    {
-        FieldInfo failed = typeof(GoogleIABManager).GetField("purchaseFailedEvent", BindingFlags.NonPublic | BindingFlags.Static);
-        object answer = failed.GetValue(null);
-        failed.SetValue(null, null);
-        foreach (string command in buy)
-        {
-            game.Do(command);
-        }
-        failed.SetValue(null, answer);
-        GooglePurchase purchase = new GooglePurchase { productId = sku, signature = "signed" };
-        purchase.originalJson = "{\"productId\":\"" + sku + "\",\"orderId\":\"GPA." + sku + "\",\"purchaseState\":0}";
-        ((Delegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).DynamicInvoke(purchase);
-        game.Do("wait 1");
-    }
-
     [Theory]
     [InlineData("level")]
     [InlineData("purchase")]
@@ -446,7 +426,8 @@ public class ServicesTests
             else
             {
                 LevelStateManager.Instance.SetState(1, NodeState.PASSED);
-                Paid(game, "remove_ads", "call MainScreenView.OnRemoveAdsEvent");
+                ShopTests.Silencing("purchaseFailedEvent", () => game.Do("call MainScreenView.OnRemoveAdsEvent"));
+                ShopTests.Paid(game.play, ShopTests.Purchase("remove_ads"));
                 Assert.True(UnityAdsController.Instance.IsAdsRemoved);
             }
         }
@@ -669,20 +650,6 @@ public class ServicesTests
             }
             game.Do("call " + choice);
             Assert.Contains("Design " + design, GameAnalytics.events);
-        }
-    }
-
-    [Fact]
-    public void EnergyFillLogsItsDesignEvent()
-    {
-        using (Game game = new Game())
-        {
-            game.Do("call MainScreenView.OnPlayEvent");
-            EnergySystem.Instance.currentEnergy -= 3;
-            GameAnalytics.events.Clear();
-            Paid(game, "bozon", "call EnergySystemShow.OnAddEnergyEvent", "call EnergyRefillPopup.OnFillEnergyEvent");
-            Assert.Equal(EnergySystem.GetMaxEnergy(), EnergySystem.Instance.currentEnergy);
-            Assert.Contains("Design ENERGY_FILL:sessionNumber 1", GameAnalytics.events);
         }
     }
 

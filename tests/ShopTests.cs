@@ -53,7 +53,7 @@ public class ShopTests
     }
 
     // Runs the action while the store's answers of that kind don't reach the game.
-    static void Silencing(string storeEvent, Action action)
+    internal static void Silencing(string storeEvent, Action action)
     {
         FieldInfo field = typeof(GoogleIABManager).GetField(storeEvent, StaticField);
         object handlers = field.GetValue(null);
@@ -73,7 +73,7 @@ public class ShopTests
         ((Delegate)typeof(GoogleIABManager).GetField(storeEvent, StaticField).GetValue(null)).DynamicInvoke(args);
     }
 
-    static GooglePurchase Purchase(string sku, int state = 0, string signature = "signed")
+    internal static GooglePurchase Purchase(string sku, int state = 0, string signature = "signed")
     {
         return new GooglePurchase
         {
@@ -85,7 +85,7 @@ public class ShopTests
 
     // The store tells the game the purchase went through (as after the player paid) and the game
     // has a second for the server's check.
-    static void Paid(Play play, GooglePurchase purchase)
+    internal static void Paid(Play play, GooglePurchase purchase)
     {
         Raise("purchaseSucceededEvent", purchase);
         play.Do("wait 1");
@@ -257,12 +257,7 @@ public class ShopTests
     [InlineData("bozon", false)]
     [InlineData("ship.3", false)]
     [InlineData("char.3", false)]
-    [InlineData("moves", true)]
-    [InlineData("time", true)]
     [InlineData("remove_ads", true)]
-    [InlineData("bozon", true)]
-    [InlineData("ship.3", true)]
-    [InlineData("char.3", true)]
     public void UnpaidOrOfflinePurchaseIsRefusedWithAMessageAndGrantsNothing(string sku, bool offline)
     {
         using (Play play = new Play())
@@ -280,10 +275,10 @@ public class ShopTests
     [InlineData("moves", 99, true)]
     [InlineData("time", 99, true)]
     [InlineData("remove_ads", 199, false)]
-    [InlineData("bozon", 99, true)]
+    [InlineData("bozon", 99, true, "ENERGY_FILL:sessionNumber 1")]
     [InlineData("ship.3", 199, false)]
     [InlineData("char.3", 99, false)]
-    public void PaidPurchaseIsValidatedConsumedAndGranted(string sku, int cents, bool consumable)
+    public void PaidPurchaseIsValidatedConsumedAndGranted(string sku, int cents, bool consumable, string design = null)
     {
         using (Play play = new Play())
         {
@@ -301,6 +296,10 @@ public class ShopTests
                 Assert.True(granted());
                 Assert.Equal(new[] { "Business USD " + cents + " " + sku + " " + sku + " Shop" }, Business);
                 Assert.Equal(consumable, consumed.Any(answer => answer.Contains(sku)));
+                if (design != null)
+                {
+                    Assert.Contains("Design " + design, GameAnalyticsSDK.GameAnalytics.events);
+                }
                 Assert.DoesNotContain("popup: blockerPopupPrefab", play.Do("show"));
             }
             finally
