@@ -1,6 +1,7 @@
 /*
- * The level's part of the scene: the game view's controller, board, HUD, tutorial, ship progress,
- * landing ship and text pop-ups; the tile prefab; one prefab per board object name (ObjectManager);
+ * The level's part of the scene: the game view's controller, board (with the tap controller that
+ * jumps to the tile a press on the player is released over), HUD, tutorial, ship progress, landing
+ * ship and text pop-ups; the tile prefab; one prefab per board object name (ObjectManager);
  * the player prefab (GameController.playerPrefab, which the economy's part copies into each
  * character's game player); the popups of a level (start goals, hint, save-me, blocked, pause and
  * quit); the result views' stars, rewards and characters; the achievements (platform id, counter,
@@ -44,7 +45,7 @@ public static partial class MainScene
             // The controller and HUD open their popups beside the views, as the level start popup.
             GameController controller = game.AddComponent<GameController>();
             controller.playerPrefab = PlayerPrefab();
-            Board board = Make("Board", game, typeof(Board)).GetComponent<Board>();
+            Board board = Make("Board", game, typeof(Board), typeof(TapController)).GetComponent<Board>();
             HUD hud = game.AddComponent<HUD>();
             Make("TutorialController", game, typeof(TutorialController));
             Make("ShipProgressController", game, typeof(ShipProgressController));

@@ -49,6 +49,7 @@ public static partial class MainScene
             completed.adTrigger.showOnStart = false;
             completed.adTrigger.rewardable = true;
             Click(completed.WatchAd, completed.adTrigger, "ShowRewardableAd");
+            completed.WatchAd.AddComponent<UILabel>().text = "btn_watch_ad";
             Button(completed, "Share", "OnShareEvent", "btn_share");
             // Each result view asks for an interstitial whenever it opens, without popups of its own.
             Make("interstitial", views.levelCompleteView, typeof(AdvertisementTrigger));

@@ -21,19 +21,16 @@ public class EconomyTests
         return PlayersController.Instance.CurrentCharacter.characterData.workName;
     }
 
-    // A touch on the shop's item of that character or ship, as the player gives it.
+    // A touch on the shop's item of that character or ship, as the player gives it: the shop lists
+    // them in order, so Characte_N and Ship_N are the N-th items.
     static void TapCharacter(Play play, string name)
     {
-        UICamera.Tap(MainViewManager.Instance.shopView.GetComponentsInChildren<CharacterItemShow>()
-            .First(i => i.playerCharacter != null && i.playerCharacter.characterData.workName == name).gameObject);
-        play.Do("wait 1");
+        play.Do("tap characterItem(Clone)#" + name.Substring("Characte_".Length));
     }
 
     static void TapShip(Play play, string name)
     {
-        UICamera.Tap(MainViewManager.Instance.shopView.GetComponentsInChildren<ShipItemShow>()
-            .First(i => i.shipItem != null && i.shipItem.shipData.workName == name).gameObject);
-        play.Do("wait 1");
+        play.Do("tap shipItem(Clone)#" + name.Substring("Ship_".Length));
     }
 
     // Moves the stored start of a character's running refill back, as if that much time had passed.
@@ -82,7 +79,7 @@ public class EconomyTests
         using (Play play = new Play())
         {
             EnergySystem.Instance.currentEnergy -= 4;
-            EngineHost.Pause(true);
+            play.Do("pause");
             Assert.Equal(new[] { 2, 3, 4, 5 }, LocalNotifications.Pending.Keys.OrderBy(id => id));
             Assert.InRange(LocalNotifications.Pending[5].delaySeconds, 4 * Delay - 2, 4 * Delay);
             DateTime now = DateTime.Now;
@@ -93,7 +90,7 @@ public class EconomyTests
                 Assert.InRange(delay, (days[i] - 1) * 86400, (days[i] + 1) * 86400);
                 Assert.InRange(Math.Abs((now.AddSeconds(delay).TimeOfDay - TimeSpan.FromSeconds(GameSettings.pushTimerTime)).TotalSeconds), 0, 2);
             }
-            EngineHost.Pause(false);
+            play.Do("resume");
             Assert.Empty(LocalNotifications.Pending);
             EngineHost.Quit();
             Assert.Equal(new[] { 2, 3, 4, 5 }, LocalNotifications.Pending.Keys.OrderBy(id => id));

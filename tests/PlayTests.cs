@@ -106,8 +106,10 @@ public class PlayTests
         using (Play play = new Play())
         {
             Open(play, 9);
-            StartGoalsPopup goals = UnityEngine.Object.FindObjectOfType<StartGoalsPopup>();
-            Assert.Equal(new[] { "1", "1" }, goals.GetComponentsInChildren<StartGoal>().Select(g => g.label.text));
+            string shown = play.Do("show");
+            Assert.Contains("popup: startGoalPopup", shown);
+            Assert.Contains("goal: icon_Alien_2 1 lbl_action_creature", shown);
+            Assert.Contains("goal: icon_Alien_4 1 lbl_action_creature", shown);
             Assert.NotNull(PlanetEnvironment.Instance);
             Assert.NotNull(ShipRoot.Instance.CurrentShip);
             Assert.True(Game.IsLoadingLevel);
@@ -219,7 +221,6 @@ public class PlayTests
             play.Do("wait 2");
             Assert.Equal(At(3, 2), Player.Instance.GetTile());
 
-            UICamera.Press(At(3, 2).gameObject, true);
             UICamera.Drag(At(4, 4).gameObject, new Vector2(100, 200));
             play.Do("wait 0.5");
             Assert.Equal(0.5f, Alpha(At(5, 2)), 2);
@@ -228,6 +229,11 @@ public class PlayTests
             UICamera.Press(At(4, 4).gameObject, false);
             play.Do("wait 2");
             Assert.Equal(At(4, 4), Player.Instance.GetTile());
+
+            // A press on the player released over a legal tile jumps there.
+            play.Do("drag Tile_(4,4) Tile_(2,3)");
+            play.Do("wait 1");
+            Assert.Equal(At(2, 3), Player.Instance.GetTile());
         }
     }
 
@@ -353,12 +359,10 @@ public class PlayTests
             Jump(play, 2, 3);
             Jump(play, 3, 1);
             play.Do("wait 14");
-            LevelCompletedView view = MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>();
-            Assert.Equal(view.gameObject, MainViewManager.Instance.currentView);
-            Assert.True(view.star1.activeSelf);
-            Assert.Equal(quick, view.star2.activeSelf);
-            Assert.Equal(quick, view.star3.activeSelf);
-            Assert.Equal(!quick, view.WatchAd.activeSelf);
+            string shown = play.Do("show");
+            Assert.StartsWith("view: levelCompleteView", shown);
+            Assert.Contains("stars: " + (quick ? 3 : 1), shown);
+            Assert.Equal(!quick, shown.Contains("WatchAd: btn_watch_ad"));
         }
     }
 

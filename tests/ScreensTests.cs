@@ -349,7 +349,7 @@ public class ScreensTests
             Assert.Contains("Build: Build: 1892", screen);
             Assert.Contains(" FPS", screen);
             play.Do("call DeveloperController.OnShowLog");
-            GameConsole.Find("developerView/LevelNumber").GetComponent<UILabel>().text = "2";
+            play.Do("type developerView/LevelNumber 2");
             play.Do("tap developerView/LoadLevel");
             Assert.Same(MainViewManager.Instance.gameView, MainViewManager.Instance.currentView);
             play.Do("call MainViewManager.OnLogsViewEvent");
@@ -372,8 +372,8 @@ public class ScreensTests
         using (Play play = new Play())
         {
             play.Do("call MainViewManager.OnDeveloperViewEvent");
-            GameConsole.Find("developerView/LevelNumber").GetComponent<UILabel>().text = typed;
-            play.Do("tap developerView/LoadLevel");
+            play.Do("type developerView/LevelNumber " + typed);
+            play.Do("call DeveloperController.LoadDevLevel LevelNumber");
             Assert.StartsWith("view: developerView", play.Do("show"));
         }
     }

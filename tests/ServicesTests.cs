@@ -232,27 +232,22 @@ public class ServicesTests
         }
     }
 
+    // The account's friends (stubs/Facebook/friends.json) stand on the highest level each has a
+    // score on, one without scores nowhere, and the player on the last opened level.
     [Fact]
     public void FriendsStandOnTheirLevelsOnTheMap()
     {
         using (Game game = new Game())
         {
-            Facebook.Account friend = new Facebook.Account { id = "friend1" };
-            friend.scores[2] = 100;
-            friend.scores[4] = 300;
-            Facebook.instance.friends.Add(friend);
-            Facebook.instance.friends.Add(new Facebook.Account { id = "friend2" });
+            Facebook.instance.friends.Add(new Facebook.Account { id = "friend2", name = "Dan" });
             game.Do("call MainScreenView.OnFacebookLoginEvent");
             game.Do("call LoginCompletePopup.OnCloseEvent");
             game.Do("call MainScreenView.OnPlayEvent");
-            Assert.True(Node(4).avatarRoot.activeSelf);
-            Assert.NotNull(Node(4).avatarTexture.mainTexture);
-            Assert.True(Node(1).avatarRoot.activeSelf);
-            Assert.Equal(new[] { 1, 4 }, Enumerable.Range(1, 12).Where(level => Node(level).avatarRoot.activeSelf));
+            Assert.Contains("map: 1 open [Local Player], 2 locked [Cleo], 3 locked [Ann], 4 locked, 5 locked [Ben], 6 locked,", game.Do("show"));
             game.Do("call LevelMapUI.OnSettingsEvent");
             game.Do("call SettingsView.OnFacebookLoginEvent");
             game.Do("call SettingsView.OnCloseSettingsEvent");
-            Assert.False(Node(4).avatarRoot.activeSelf);
+            Assert.Contains("map: 1 open, 2 locked, 3 locked, 4 locked, 5 locked, 6 locked,", game.Do("show"));
         }
     }
 

@@ -1,8 +1,9 @@
 // Stand-in for the device's local-notification service (the native plug-in under
 // LocalNotificationsManager): it keeps the notifications scheduled by id, as the device holds them
-// until they fire, drops them when cancelled, and logs every request. Nothing is ever shown, so
-// clearing shown notifications only logs.
+// until they fire, and drops them when cancelled, logging each one scheduled and each one dropped.
+// Nothing is ever shown, so clearing shown notifications does nothing.
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class LocalNotifications
 {
@@ -15,22 +16,22 @@ public static class LocalNotifications
     }
 
     public static readonly Dictionary<int, Notification> Pending = new Dictionary<int, Notification>();
-    public static readonly List<string> Log = new List<string>();
 
     public static void Schedule(int id, string title, string body, int delaySeconds)
     {
         Pending[id] = new Notification { id = id, title = title, body = body, delaySeconds = delaySeconds };
-        Log.Add("schedule " + id + " " + delaySeconds + " " + title + ": " + body);
+        Debug.Log("LocalNotifications: schedule " + id + " in " + delaySeconds + " s: " + title + ": " + body);
     }
 
     public static void Cancel(int id)
     {
-        Pending.Remove(id);
-        Log.Add("cancel " + id);
+        if (Pending.Remove(id))
+        {
+            Debug.Log("LocalNotifications: cancel " + id);
+        }
     }
 
     public static void Clear(int id)
     {
-        Log.Add("clear " + id);
     }
 }

@@ -1,8 +1,10 @@
 // Stand-in for NGUI's input (UICamera) and its button and toggle (UIButton, UIToggle). There is no
 // screen to touch: the host drives the touch path through UICamera.Press, Drag, Tap and Scroll,
-// which set currentTouch, raise the static listeners and send OnPress/OnDragStart/OnDrag/OnDragEnd/
-// OnClick/OnScroll to the touched object, as NGUI does for the object under a finger. Drags and
-// presses are also passed to the UIScrollView above the object, as NGUI's UIDragScrollView does.
+// which raise the static listeners and send OnPress/OnDragStart/OnDrag/OnDragEnd/OnClick/OnScroll
+// to the pressed object, as NGUI does, while currentTouch.current is the object under the finger
+// (a drag may move it over another object, where the release then happens, without a click).
+// Drags and presses are also passed to the UIScrollView above the object, as NGUI's
+// UIDragScrollView does.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,11 +41,12 @@ public class UICamera : MonoBehaviour
         return mTouch;
     }
 
-    /// <summary>Host hook: the finger goes down on (pressed) or comes up from go. Coming up ends a
-    /// drag (onDragEnd, OnDragEnd) and then clicks (OnClick) unless the drag made the touch no click.</summary>
+    /// <summary>Host hook: the finger goes down on (pressed) or comes up from go, wherever it has
+    /// moved since. Coming up ends a drag (onDragEnd, OnDragEnd) and then clicks (OnClick) when it is
+    /// over go, unless the drag made the touch no click.</summary>
     public static void Press(GameObject go, bool pressed)
     {
-        Use(go);
+        if (pressed || mTouch.pressed != go) Use(go);
         UIScrollView sv = NGUITools.FindInParents<UIScrollView>(go);
         if (pressed)
         {
@@ -64,19 +67,20 @@ public class UICamera : MonoBehaviour
         if (onPress != null) onPress(go, false);
         Notify(go, "OnPress", false);
         if (sv != null) sv.Press(false);
-        bool click = mTouch.clickNotification == ClickNotification.Always ||
-            (mTouch.clickNotification == ClickNotification.BasedOnDelta && mTouch.totalDelta.magnitude < touchClickThreshold);
+        bool click = mTouch.current == go && (mTouch.clickNotification == ClickNotification.Always ||
+            (mTouch.clickNotification == ClickNotification.BasedOnDelta && mTouch.totalDelta.magnitude < touchClickThreshold));
         mTouch.pressed = null;
         mTouch.dragStarted = false;
         if (click) Notify(go, "OnClick", null);
     }
 
-    /// <summary>Host hook: the finger moves by delta screen pixels over go (pressing go first if it
-    /// is not held), sending OnDragStart on the first move and then onDrag/OnDrag.</summary>
-    public static void Drag(GameObject go, Vector2 delta)
+    /// <summary>Host hook: the finger on go moves by delta screen pixels, over go or over another
+    /// object (pressing go first if it is not held), sending OnDragStart on the first move and then
+    /// onDrag/OnDrag to go.</summary>
+    public static void Drag(GameObject go, Vector2 delta, GameObject over = null)
     {
         if (mTouch.pressed != go) Press(go, true);
-        Use(go);
+        Use(over ?? go);
         mTouch.totalDelta += delta;
         if (!mTouch.dragStarted)
         {

@@ -1,7 +1,9 @@
 // Stand-in for the device's native alert and share dialogs (the OS side of NativePluginManager):
-// keeps the alert that is open and a record of every dialog shown; Press and Cancel answer the
-// open alert as the user would, through NativePluginManager's answer methods.
+// keeps the alert that is open and a record of every dialog shown, logging each as the screen
+// would show it; Press and Cancel answer the open alert as the user would, through
+// NativePluginManager's answer methods.
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class NativeDialog
 {
@@ -22,12 +24,14 @@ public static class NativeDialog
     {
         Current = new Dialog { tag = tag, title = title, message = message, buttons = new[] { positive, neutral, negative }, cancelable = cancelable };
         Shown.Add(Current);
+        Debug.Log("NativeDialog: alert " + tag + " \"" + title + "\" \"" + message + "\" [" + string.Join(", ", System.Array.FindAll(Current.buttons, b => b != null)) + "]");
     }
 
     // The share sheet hands the text to another app and answers nothing.
     public static void ShowShareDialog(string title, string text, string url)
     {
         Shown.Add(new Dialog { title = title, message = text, url = url });
+        Debug.Log("NativeDialog: share \"" + title + "\" \"" + text + "\" " + url);
     }
 
     // button: 0 positive, 1 neutral, 2 negative; a button the alert left out does nothing.

@@ -1,5 +1,5 @@
-// Stand-in for Unity's Social API (UnityEngine.SocialPlatforms): a local platform that records the
-// scores reported and the boards shown, answering each report as accepted. UnityEngine.UI is only
+// Stand-in for Unity's Social API (UnityEngine.SocialPlatforms): a local platform that records and
+// logs the scores reported and the boards shown, answering each report as accepted. UnityEngine.UI is only
 // imported by the game, so it holds one internal type to exist.
 using System;
 using System.Collections.Generic;
@@ -24,16 +24,21 @@ namespace UnityEngine.SocialPlatforms
         public readonly List<string> requests = new List<string>();
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            requests.Add("score " + board + " " + score);
+            Record("score " + board + " " + score);
             callback?.Invoke(true);
         }
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            requests.Add("achievement " + achievementID + " " + progress);
+            Record("achievement " + achievementID + " " + progress);
             callback?.Invoke(true);
         }
-        public void ShowLeaderboardUI(string leaderboardID, TimeScope timeScope) => requests.Add("leaderboard " + leaderboardID);
-        public void ShowAchievementsUI() => requests.Add("achievements");
+        public void ShowLeaderboardUI(string leaderboardID, TimeScope timeScope) => Record("leaderboard " + leaderboardID);
+        public void ShowAchievementsUI() => Record("achievements");
+        void Record(string request)
+        {
+            requests.Add(request);
+            Debug.Log("Social: " + request);
+        }
     }
 }
 
