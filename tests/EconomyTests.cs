@@ -335,7 +335,7 @@ public class EconomyTests
     {
         using (Play play = new Play())
         {
-            LevelStateManager.Instance.SetState(10, NodeState.PASSED);
+            play.Do("call LevelStateManager.SetState 10 PASSED");
             play.Do("call MainScreenView.OnPlayEvent");
             play.Do("call CharacterUnlockView.OnGreateButtonClick");
             play.Do("tap Node 1");

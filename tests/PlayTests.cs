@@ -212,13 +212,12 @@ public class PlayTests
         using (Play play = new Play())
         {
             Sandbox(play);
-            UICamera.Press(At(3, 2).gameObject, true);
-            play.Do("wait " + (GameSettings.pressTileHintTime + 0.5f));
-            Assert.Equal(0.5f, Alpha(At(4, 4)), 2);
-            Assert.Equal(0.5f, Alpha(At(5, 1)), 2);
-            Assert.Equal(0f, Alpha(At(0, 3)), 2);
-            UICamera.Press(At(3, 2).gameObject, false);
-            play.Do("wait 2");
+            // The board as held: 14 characters a tile, "*" where a next move is lit.
+            string[] held = play.Do("hold Tile_(3,2) 1").Split('\n');
+            Assert.Equal("F*", held[4].Substring(4 * 14, 14).Trim());
+            Assert.Equal("F*", held[1].Substring(5 * 14, 14).Trim());
+            Assert.Equal("F", held[3].Substring(0, 14).Trim());
+            play.Do("wait 1");
             Assert.Equal(At(3, 2), Player.Instance.GetTile());
 
             UICamera.Drag(At(4, 4).gameObject, new Vector2(100, 200));
