@@ -3,7 +3,7 @@
  * the persistent singleton implementation of AnalyticsInterface. LogEvent sends each parameter as
  * its own design event. The event id joins the event name, optional level parts and the key with
  * colons. The value is the parameter parsed as a number, or a boolean mapped to 1 or 0. A first
- * pass finds the one text value and the padded level index, and a second pass builds the ids.
+ * pass finds the last text value and the padded level index, and a second pass builds the ids.
  * Business events map currency symbols to codes before sending.
  */
 using System;
@@ -112,9 +112,9 @@ public class GameAnalyticsManager : AnalyticsInterface
 
                 foreach (KeyValuePair<string, string> pair in parameters)
                 {
-                    // The text value is not sent as its own event because it has no numeric value.
-                    // When there is no text value, every parameter is sent.
-                    if(val != pair.Value || string.IsNullOrEmpty(val))
+                    // Text values are not sent as their own events because they have no numeric
+                    // value. When there is no text value, every parameter is sent.
+                    if(float.TryParse(pair.Value, out float _) || bool.TryParse(pair.Value, out b))
                     {
                         string strVal = pair.Value;
                         if (bool.TryParse(pair.Value, out b))
@@ -136,7 +136,7 @@ public class GameAnalyticsManager : AnalyticsInterface
             {
                 foreach (KeyValuePair<string, string> pair in parameters)
                 {
-                    if (val != pair.Value || string.IsNullOrEmpty(val))
+                    if (float.TryParse(pair.Value, out float _) || bool.TryParse(pair.Value, out b))
                     {
                         string strVal = pair.Value;
                         if (bool.TryParse(pair.Value, out b))

@@ -15,6 +15,14 @@ public class ShowShareDialogButton : MonoBehaviour
         NativePluginManager.OnDialogCancelEvent += OnDialogCancel;
     }
 
+    void OnDestroy()
+    {
+        NativePluginManager.OnPositiveButtonClickEvent -= OnPositiveButtonClick;
+        NativePluginManager.OnNeutralButtonClickEvent -= OnNeutralButtonClick;
+        NativePluginManager.OnNegativeButtonClickEvent -= OnNegativeButtonClick;
+        NativePluginManager.OnDialogCancelEvent -= OnDialogCancel;
+    }
+
     public void ShowShareDialog_1()
     {
         // The tag comes back in the click and cancel handlers, so they can tell which dialog

@@ -67,6 +67,7 @@ public class TapjoyPluginController : MonoBehaviour
 	void TapjoyOnOnConnectSuccess ()  {
 		if(sendEvent)
 			TrigerCustomEvent();
+		sendEvent = false;
 	}
 	
 	void OnDisable()

@@ -26,6 +26,7 @@ public class UnityAdsController : MonoBehaviour {
 			DontDestroyOnLoad(gameObject);
 		} else {
 			Destroy(gameObject);
+			return;
 		}
 
 		if (Advertisement.isSupported) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ChartboostSDK;
@@ -248,6 +249,19 @@ public class ServicesTests
             game.Do("call SettingsView.OnFacebookLoginEvent");
             game.Do("call SettingsView.OnCloseSettingsEvent");
             Assert.Contains("map: 1 open, 2 locked, 3 locked, 4 locked, 5 locked, 6 locked,", game.Do("show"));
+        }
+    }
+
+    [Fact]
+    public void FriendsStandOnTheMapAfterTheSceneReloads()
+    {
+        using (Game game = new Game())
+        {
+            game.Do("call MainScreenView.OnFacebookLoginEvent");
+            game.Do("call LoginCompletePopup.OnCloseEvent");
+            game.Do("call DontDestroyableObject.LoadMainMenu");
+            game.Do("call MainScreenView.OnPlayEvent");
+            Assert.Contains("map: 1 open [Local Player], 2 locked [Cleo], 3 locked [Ann],", game.Do("show"));
         }
     }
 
@@ -645,6 +659,17 @@ public class ServicesTests
             }
             game.Do("call " + choice);
             Assert.Contains("Design " + design, GameAnalytics.events);
+        }
+    }
+
+    [Fact]
+    public void DesignEventWithTwoTextValuesSendsItsNumbers()
+    {
+        using (Game game = new Game())
+        {
+            GameAnalytics.events.Clear();
+            AnaliticsManager.Instance.LogEvent("MENU", new Dictionary<string, string> { { "menuScene", "mainScreenView" }, { "lastScene", "levelsView" }, { "sessionNumber", "2" } });
+            Assert.Equal(new[] { "Design MENU::levelsView:sessionNumber 2" }, GameAnalytics.events);
         }
     }
 
