@@ -31,7 +31,7 @@ public partial class BundleManager: MonoBehaviour
 	void Awake() {
 		IsLoading = false;
 
-		if (mInstance == null) {
+		if (mInstance == null || mInstance == this) {
 			mInstance = this;
 			DontDestroyOnLoad(gameObject);
 		}

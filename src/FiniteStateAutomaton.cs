@@ -5,7 +5,7 @@ public class FiniteStateAutomaton
 {
     public FiniteStateAutomaton(object setOwner)
     {
-        IsWasRun = true;
+        IsWasRun = false;
         this._curState = null;
         this._prevState = null;
         Owner = setOwner;

@@ -1212,7 +1212,7 @@ public class GameController : MonoBehaviour
 
         Vector3 normal = Vector3.Cross(Vector3.forward, direction);
         normal = normal.normalized;
-        if (UnityEngine.Random.Range(0, 1) > 0)
+        if (UnityEngine.Random.Range(0, 2) > 0)
         {
             normal *= -1;
         }
@@ -1347,7 +1347,7 @@ public class GameController : MonoBehaviour
 
         Vector3 normal = Vector3.Cross(Vector3.forward, direction);
         normal = normal.normalized;
-        if (UnityEngine.Random.Range(0, 1) > 0)
+        if (UnityEngine.Random.Range(0, 2) > 0)
         {
             normal *= -1;
         }

@@ -10,7 +10,7 @@ public class ParticleCutter : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if (particle1 == null && particle2 == null)
+		if (particle1 == null || particle2 == null)
 			return;
 		
 		if (!particle1.activeSelf || !particle2.activeSelf)

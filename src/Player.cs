@@ -149,7 +149,10 @@ public class Player : BaseObject
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     public override bool CanMoveTo(Tile tile)

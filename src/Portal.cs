@@ -64,7 +64,7 @@ public class Portal : BaseObject {
 		
 		foreach (var item in portals) {
 			if (item.openAnim.activeSelf == unlocked) {
-				return;
+				continue;
 			}
 			
 			if (unlocked) {
@@ -89,7 +89,7 @@ public class Portal : BaseObject {
 	public static void OpenPortals(bool isOpening) {
 		foreach (var item in portals) {
 			if (item.openAnim.activeSelf == isOpening) {
-				return;
+				continue;
 			}
 			
 			item.ringsParticle.gameObject.SetActive(isOpening);

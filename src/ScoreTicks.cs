@@ -13,6 +13,8 @@ public class ScoreTicks : MonoBehaviour
     private int addScore = 0;
     private float tickTime = 0;
     private bool isScaling = false;
+    private IEnumerator tick;
+    private IEnumerator scale;
 
     #region UNITY_METHODS
 
@@ -24,8 +26,15 @@ public class ScoreTicks : MonoBehaviour
 
     private void ClearData(int level)
     {
-        StopCoroutine(StartTickAnimation());
-        StopCoroutine(StartScaleAnimation());
+        if (tick != null)
+        {
+            StopCoroutine(tick);
+        }
+        if (scale != null)
+        {
+            StopCoroutine(scale);
+        }
+        tick = null;
         onFinishTick.Clear();
         curScore = 0;
         addScore = 0;
@@ -41,7 +50,7 @@ public class ScoreTicks : MonoBehaviour
 
     public void GoTickAnimation(int score, float time)
     {
-        StartCoroutine(StartTickAnimation(0, score, (int)(Time.deltaTime / time * score)));
+        StartCoroutine(tick = StartTickAnimation(0, score, Mathf.Clamp((int)(Time.deltaTime / time * score), 1, score)));
     }
 
     public void GoContinueAnimation(int currentScore, int score, float time)
@@ -53,19 +62,19 @@ public class ScoreTicks : MonoBehaviour
 
     private void PlayNextTick(int currentScore)
     {
-        if (addScore == 0 || IsInvoking("StartTickAnimation"))
+        if (addScore == 0 || tick != null)
         {
             return;
         }
 
         curScore = currentScore;
-        StartCoroutine(StartTickAnimation(curScore, curScore + addScore, Mathf.Clamp((int)(Time.deltaTime / tickTime * addScore), 1, addScore)));
+        StartCoroutine(tick = StartTickAnimation(curScore, curScore + addScore, Mathf.Clamp((int)(Time.deltaTime / tickTime * addScore), 1, addScore)));
         addScore = 0;
     }
 
     public void GoScaleAnimation(int currentScore, int score)
     {
-        StartCoroutine(StartScaleAnimation(currentScore, score));
+        StartCoroutine(scale = StartScaleAnimation(currentScore, score));
     }
 
     #endregion
@@ -85,6 +94,7 @@ public class ScoreTicks : MonoBehaviour
             }
             tickObject.text = i.ToString();
         }
+        tick = null;
         EventDelegate.Execute(onFinishTick);
         if (scaleVoid && !isScaling)
         {
@@ -135,8 +145,15 @@ public class ScoreTicks : MonoBehaviour
     void OnDisable()
     {
         Messenger.RemoveListener<int>("LevelLoaded", ClearData);
-        StopCoroutine(StartTickAnimation());
-        StopCoroutine(StartScaleAnimation());
+        if (tick != null)
+        {
+            StopCoroutine(tick);
+        }
+        if (scale != null)
+        {
+            StopCoroutine(scale);
+        }
+        tick = null;
         onFinishTick.Clear();
 
         tickObject.transform.parent.localScale = Vector3.one;

@@ -79,8 +79,8 @@ public class ShipProgressController : MonoBehaviour
     Board.RowBurnedCallback -= OnActivateProgress;
     Messenger.RemoveListener<int>("LevelLoaded", OnLevelLoaded);
 
-    StopCoroutine(FillerAnimation());
-    StopCoroutine(RevertBackground());
+    StopCoroutine("FillerAnimation");
+    StopCoroutine("RevertBackground");
   }
 
   private void OnActivateProgress(int i)
@@ -90,7 +90,7 @@ public class ShipProgressController : MonoBehaviour
 
   private void OnLevelLoaded(int levelId)
   {
-    StopCoroutine(FillerAnimation());
+    StopCoroutine("FillerAnimation");
 
     burnCount = 0;
     progressMain.fillAmount = 0f;
@@ -115,14 +115,14 @@ public class ShipProgressController : MonoBehaviour
       // Revert background
       if (!PlanetEnvironment.Instance.IsPlayingAnimation())
       {
-        StartCoroutine(RevertBackground());
+        StartCoroutine("RevertBackground");
       }
     }
     else
     {
       if (!isProcessing && !Board.Instance.IsRowOrColumnBurning)
       {
-        StartCoroutine(FillerAnimation());
+        StartCoroutine("FillerAnimation");
       }
       else
       {

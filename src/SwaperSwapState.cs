@@ -27,9 +27,9 @@ public class SwaperSwapState : BaseMoveState {
 		}
 
 		if (source.Y == 0 && destination.Y == Board.Instance.height - 1) {
-			cloneOffset += new Vector3 (0, Board.Instance.width*Board.Instance.tileSize, 0);
+			cloneOffset += new Vector3 (0, Board.Instance.height*Board.Instance.tileSize, 0);
 		} else if (source.Y == Board.Instance.height - 1 && destination.Y == 0) {
-			cloneOffset += new Vector3 (0, -Board.Instance.width*Board.Instance.tileSize, 0);
+			cloneOffset += new Vector3 (0, -Board.Instance.height*Board.Instance.tileSize, 0);
 		}
 		
 		swaper.CloneView (-cloneOffset);

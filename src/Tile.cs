@@ -979,11 +979,11 @@ public class Tile : MonoBehaviour
 
         if (newY < 0)
         {
-            offset += new Vector3(0, Board.Instance.width * Board.Instance.tileSize, 0);
+            offset += new Vector3(0, Board.Instance.height * Board.Instance.tileSize, 0);
         }
         else if (newY > Board.Instance.height - 1)
         {
-            offset += new Vector3(0, -Board.Instance.width * Board.Instance.tileSize, 0);
+            offset += new Vector3(0, -Board.Instance.height * Board.Instance.tileSize, 0);
         }
 
         X = newX.Loop(Board.Instance.width);

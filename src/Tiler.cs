@@ -37,10 +37,15 @@ public class Tiler : BaseObject
 
 	public void TriggerButterflyes(Tile destination, int index, Callback onFinished)
 	{		
-        // An index past the end of listOfGlows does nothing, so at most listOfGlows.Count glows
-        // can fly. Each glow is reparented to the current tile and starts at its centre.
+        // An index past the end of listOfGlows flies nothing and calls onFinished at once, so at
+        // most listOfGlows.Count glows can fly. Each glow is reparented to the current tile and
+        // starts at its centre.
         if (index + 1 > listOfGlows.Count)
+		{
+			if (onFinished != null)
+				onFinished();
 			return;
+		}
 		listOfGlows[index].gameObject.SetActive(true);
 
 		listOfGlows[index].transform.parent = GetTile().transform;

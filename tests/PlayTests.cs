@@ -728,4 +728,95 @@ public class PlayTests
             Assert.Equal(NodeState.PASSED, LevelStateManager.Instance.GetLevelState(level));
         }
     }
+
+    // Reads BundleManager.Instance as it wakes, before the BundleManager next to it does.
+    class BundleReader : MonoBehaviour
+    {
+        void Awake()
+        {
+            BundleManager.Instance.GetBundleData(0);
+        }
+    }
+
+    [Fact]
+    public void ASecondPlayerOrAnEarlyReadBundleManagerKeepsTheLiveInstance()
+    {
+        using (Play play = new Play())
+        {
+            UnityEngine.Object.Destroy(BundleManager.Instance.gameObject);
+            play.Do("wait 0.1");
+            GameObject bundles = EngineHost.CreatePrefab("bundles");
+            bundles.AddComponent<BundleReader>();
+            bundles.AddComponent<BundleManager>();
+            UnityEngine.Object.Instantiate(bundles);
+            play.Do("wait 0.1");
+            Assert.True(BundleManager.isActive);
+
+            Play(play, 9);
+            Player player = Player.Instance;
+            UnityEngine.Object.Instantiate(player.gameObject);
+            play.Do("wait 0.1");
+            Assert.Same(player, Player.Instance);
+        }
+    }
+
+    // A score added while the score ticks up follows it; a level load sets it to zero at once.
+    [Fact]
+    public void TheScoreTicksUpToEachScoreAddedAndALevelLoadSetsItToZero()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 9);
+            Game.scoreLabel.GoContinueAnimation(0, 10, 0.2f);
+            play.Do("wait 0.05");
+            Game.scoreLabel.GoContinueAnimation(10, 300, 0.2f);
+            play.Do("wait 1");
+            Assert.Equal("310", Game.scoreLabel.tickObject.text);
+            UICamera.Tap(Board.Instance.GetMoveCanDo().First().gameObject);
+            play.Do("wait 0.1");
+            Game.LoadLevel(9);
+            play.Do("wait 1");
+            Assert.Equal("0", Game.scoreLabel.tickObject.text);
+        }
+    }
+
+    [Fact]
+    public void ASmallScoreTicksUpToTheStars()
+    {
+        using (Play play = new Play())
+        {
+            MainViewManager.Instance.OnLevelCompletedViewEvent(LevelManager.Instance.GetLevel(6), new LevelData { earnNPoints = 20 });
+            play.Do("wait 6");
+            Assert.True(MainViewManager.Instance.levelCompleteView.GetComponent<LevelCompletedView>().star1.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ATilerWithMorePowerThanGlowsEnds()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Tiler>("Tiler", 2, 3, power: 6);
+            Jump(play, 2, 3, 3);
+            Assert.Empty(Board.Instance.GetObjects<Tiler>());
+            Assert.Equal(1 + 4, Occupied);
+        }
+    }
+
+    // A portal that appears on the board follows the others as the player moves on.
+    [Fact]
+    public void ANewPortalClosesWithTheOthers()
+    {
+        using (Play play = new Play())
+        {
+            Sandbox(play);
+            Put<Portal>("Portal", 2, 3);
+            Put<Portal>("Portal", 5, 1);
+            Jump(play, 3, 2);
+            Put<Portal>("Portal", 4, 4);
+            Jump(play, 5, 3);
+            Assert.Equal(new[] { false }, Portal.portals.Select(p => p.openAnim.activeSelf).Distinct());
+        }
+    }
 }
