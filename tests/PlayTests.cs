@@ -819,4 +819,24 @@ public class PlayTests
             Assert.Equal(new[] { false }, Portal.portals.Select(p => p.openAnim.activeSelf).Distinct());
         }
     }
+
+    // Level 9 restarted on a board one row shorter than it is wide: a swaper wrapping down from
+    // the bottom row comes in from one tile over the top row.
+    [Fact]
+    public void ASwaperWrapsInFromOneTileOverTheTopOfANarrowBoard()
+    {
+        using (Play play = new Play())
+        {
+            Play(play, 9);
+            LevelManager.Instance.GetLevel(9).board.height = 5;
+            play.Do("call HUD.OnQuitLevelEvent");
+            play.Do("call PauseLevelPopup.OnRestartEvent");
+            play.Do("wait 9");
+            Swaper swaper = Put<Swaper>("Swaper", 3, 0, Dir.SOUTH);
+            Jump(play, 3, 2, 1);
+            Assert.Equal(2 * At(3, 4).transform.position.y - At(3, 3).transform.position.y, swaper.transform.position.y, 3);
+            play.Do("wait 2");
+            Assert.Equal("3,4", Where(swaper));
+        }
+    }
 }
