@@ -27,10 +27,12 @@ public class Score : MonoBehaviour
     private string textScore;
     private string textText;
     private Transform tilePos;
+    private IEnumerator animationPlay;
 
     private void OnDisable()
     {
-        StopCoroutine(AnimationPlay());
+        if (animationPlay != null)
+            StopCoroutine(animationPlay);
         if (animated) {
             scoreLabel.text = string.Empty;
             textLabel.text = string.Empty;
@@ -68,7 +70,7 @@ public class Score : MonoBehaviour
 
     private void ShowScore(string score, string text)
     {
-        StartCoroutine(AnimationPlay(score, text));
+        StartCoroutine(animationPlay = AnimationPlay(score, text));
     }
 
     IEnumerator AnimationPlay(string score = "", string text = "")
