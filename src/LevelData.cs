@@ -117,7 +117,7 @@ public class LevelData : JsonInterface
 	public void RandomlyRotateAndFlip()
 	{
 		BaseObject.ObjectDirection	rotate	= (this.randomRotation) ?
-			(BaseObject.ObjectDirection)UnityEngine.Random.Range(0, 3) :
+			(BaseObject.ObjectDirection)UnityEngine.Random.Range(0, 4) :
 				BaseObject.ObjectDirection.NORTH;
 		
 		bool	flipV	= (this.randomFlipVertical) ? (UnityEngine.Random.value <	0.5f) : false;

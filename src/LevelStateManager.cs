@@ -254,7 +254,7 @@ public class LevelStateManager : MonoBehaviour
 			if (i >= LevelManager.Instance.levels.Count)
 				break;
 			
-			stars += RemainingStarsOnLevel(LevelManager.Instance.levels[i], scoreData[i + 1]);
+			stars += RemainingStarsOnLevel(LevelManager.Instance.levels[i], GetLevelPoints(i + 1));
 		}
 		
 		return stars;

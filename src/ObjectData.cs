@@ -14,7 +14,7 @@ public class ObjectData : JsonInterface
 	public override void		FromJson(Hashtable json)
 	{
 		if (json.Contains("n")) name = (string)json["n"];
-		if (json.Contains("d")) direction = (BaseObject.ObjectDirection)(int)json["d"];
+		if (json.Contains("d")) direction = (BaseObject.ObjectDirection)MiniJsonExtensions.GetInt32(json, "d");
 		if (json.Contains("p")) power = MiniJsonExtensions.GetInt32(json, "p");
 	}
 	override public void 	ToJsonObject(Hashtable json)

@@ -117,7 +117,7 @@ public class TutorialController : MonoBehaviour
         showThisTwoTutorial = false;
         changeTarget = false;
         DisableAllCallbackFirstLevel();
-        StopCoroutine(LevelTutorialOneNine());
+        StopCoroutine("LevelTutorialOneNine");
 
         if (GameSettings.debugMode)
         {
@@ -149,7 +149,7 @@ public class TutorialController : MonoBehaviour
         return true;
     }
 
-    private bool levelSevenAllowShowArrow = true;
+    private bool levelSevenAllowShowArrow = false;
     public bool AllowShowArrow(int levelId, Tile current)
     {
         if (levelId == 1)
@@ -466,7 +466,7 @@ public class TutorialController : MonoBehaviour
         PopupStack.Instance.ClosePopup();
         ShipProgressController.Instance.PlayFillerAnimation(false);
         allowedPause = false;
-        StartCoroutine(LevelTutorialOneNine());
+        StartCoroutine("LevelTutorialOneNine");
     }
 
     IEnumerator LevelTutorialOneNine()
@@ -552,7 +552,7 @@ public class TutorialController : MonoBehaviour
     {
         ShipProgressController.Instance.PlayFillerAnimation(true);
         StartCoroutine(LevelTutorialTwoFourTwo());
-        StopCoroutine(LevelTutorialTwoFiveThree());
+        StopCoroutine("LevelTutorialTwoFiveThree");
         allowAnimationLevelTwo = true;
         targetTile = null;
     }
@@ -637,7 +637,7 @@ public class TutorialController : MonoBehaviour
         GameController.Instance.onCorrectTileClick -= LevelTwoThreeClosePopup;
         PopupStack.Instance.ClosePopup();
         PopupStack.Instance.CloseTutorialCircle();
-        StartCoroutine(LevelTutorialTwoFiveThree());
+        StartCoroutine("LevelTutorialTwoFiveThree");
         startAnimation = false;
     }
 
@@ -858,6 +858,7 @@ public class TutorialController : MonoBehaviour
 
     private void LevelTwelveFour()
     {
+        SaveTutorialProgress(11);
         allowedPause = true;
         PopupStack.Instance.CloseTutorialCircle();
         GameController.Instance.StartTimer();
@@ -938,6 +939,8 @@ public class TutorialController : MonoBehaviour
 
     private void LevelSevenFive()
     {
+        Player.PlayerMovedCallback -= LevelSevenFive;
+        SaveTutorialProgress(6);
         levelSevenAllowShowArrow = false;
         isTutorial = false;
         allowedPause = true;

@@ -87,6 +87,14 @@ public class DataTests
         }
     }
 
+    // A direction written with a fraction, as a float is, reads as the power does.
+    [Fact]
+    public void ObjectDirectionWrittenAsAFloatLoads()
+    {
+        TileData tile = "{\"x\":4,\"y\":4,\"os\":[{\"n\":\"BombHorizontal\",\"d\":1.0000001,\"p\":2}]}".toObject<TileData>();
+        Assert.Equal(BaseObject.ObjectDirection.EAST, tile.objects[0].direction);
+    }
+
     static bool Inside(TileData tile)
     {
         return tile.x >= 0 && tile.y >= 0 && tile.x < 6 && tile.y < 6;
@@ -158,6 +166,19 @@ public class DataTests
         {
             States.SetPoints(1, points);
             Assert.Equal(33 + onLevelOne, States.StarsRemaining());
+        }
+    }
+
+    // Points saved before levels were added lack those levels: they count as not played.
+    [Fact]
+    public void StarsRemainingCountsLevelsMissingFromSavedPoints()
+    {
+        using (Play play = new Play())
+        {
+            PlayerPrefs.SetString("levelPointInfo", "{\"1\":\"150\"}");
+            PlayerPrefs.Save();
+            play.Start();
+            Assert.Equal(33, States.StarsRemaining());
         }
     }
 

@@ -728,4 +728,32 @@ public class PlayTests
             Assert.Equal(NodeState.PASSED, LevelStateManager.Instance.GetLevelState(level));
         }
     }
+
+    // A tutorial seen to its end is not shown again when its level is replayed after a restart;
+    // the replay lights its moves as any level does.
+    [Fact]
+    public void FinishedTutorialIsNotShownAgain()
+    {
+        using (Play play = new Play())
+        {
+            Open(play, 6);
+            play.Do("wait 9");
+            play.Do("call TutorialPopup.SM_ClosePopup");
+            Jump(play, 3, 2, 3);
+            Jump(play, 2, 0, 3);
+            Open(play, 11);
+            play.Do("wait 9");
+            play.Do("call TutorialPopup.OnClickButtonNext");
+            play.Do("call TutorialPopup.OnClickButtonNext");
+            play.Do("call TutorialPopup.SM_ClosePopup");
+            foreach (int level in new[] { 6, 11 })
+            {
+                Open(play, level);
+                play.Do("wait 9");
+                Assert.False(TutorialController.Instance.IsTutorial);
+                Assert.DoesNotContain("popup:", play.Do("show"));
+                Assert.All(Board.Instance.GetMoveCanDo(), tile => Assert.Equal(1f, Alpha(tile)));
+            }
+        }
+    }
 }
