@@ -49,6 +49,8 @@ public class AdditionalShopManager : MonoBehaviour
         Messenger.RemoveListener("PurchaseAdditionalItem", RepositionList);
         Messenger.RemoveListener("UpdateAdditionalPurchaseList", UpdatePurchaseList);
         Messenger.RemoveListener("RepositionAdittionalShop", OnRepositonList);
+        // A disable stops WaitAndReposition, so the flag is cleared for the next request.
+        isProcessReposition = false;
     }
 
     private void LoadPurchaseList()

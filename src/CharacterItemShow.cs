@@ -267,6 +267,7 @@ public class CharacterItemShow : MonoBehaviour
 				characterSprite.spriteName = characterInfo.characterData.workName;
 			}}
 		if(characterInfo.characterData.maxEnergy != 0){
+		    energyLabel.gameObject.SetActive(true);
 		    energyLabel.text = characterInfo.currentEnergy + "/" + characterInfo.characterData.maxEnergy.ToString();	
 		}
 		else{
@@ -304,6 +305,7 @@ public class CharacterItemShow : MonoBehaviour
 			descriptionPanel.SetActive(true);
 			if (characterInfo.characterData.bonusTime != 0)
 			{
+				bonusTime.gameObject.SetActive(true);
 				bonusTime.text = "+"+characterInfo.characterData.bonusTime.ToString() + " "+ Localization.Get("lbl_unlock_sec");
 			}
 			else
@@ -312,6 +314,7 @@ public class CharacterItemShow : MonoBehaviour
 			}
 			if (characterInfo.characterData.bonusMoves != 0)
 			{
+				bonusMove.gameObject.SetActive(true);
 				bonusMove.text = "+"+characterInfo.characterData.bonusMoves.ToString() + " "+ Localization.Get("lbl_unlock_move");
 			}
 			else
@@ -321,6 +324,7 @@ public class CharacterItemShow : MonoBehaviour
 
 			if (characterInfo.characterData.bonusMegaJump != 0)
 			{
+				bonusMegaJump.gameObject.SetActive(true);
 				bonusMegaJump.text = "+"+characterInfo.characterData.bonusMegaJump.ToString() + " "+ Localization.Get("lbl_unlock_mega_jump");
 			}
 			else
@@ -446,7 +450,7 @@ public class CharacterItemShow : MonoBehaviour
 		}
 		if (LevelStateManager.Instance.IsLevelPassed(playerCharacter.characterData.levelAvailable) && playerCharacter.isBouth == 0)
 		{
-			if (this.onClick != null)
+			if (this.onClick != null && MainViewManager.Instance.GetCurrentView() == MainViewManager.Instance.shopView)
 			{
 				this.onClick (playerCharacter, withPurchasePopup);
 			}

@@ -121,7 +121,7 @@ public class CharacterShopManager : MonoBehaviour
 
 				currentItem = NGUITools.AddChild(characterList.gameObject, characterItem).GetComponent<CharacterItemShow>();
 				newCharacterItemShowList.Add(currentItem);
-				currentItem.UpdateCharecterItem(playerCharecter,OnClickItem);
+				currentItem.UpdateCharecterItem(playerCharecter,OnClickItem,OnItemTap);
 
 				PointItem pItem = NGUITools.AddChild(pointList.gameObject, pointItem).GetComponent<PointItem>();
 				newPointItemList.Add(pItem);

@@ -20,6 +20,11 @@ public class EnergyFullAlert : MonoBehaviour
         LocalNotificationsManager.ScheduleLocalNotificationsCallback += OnScheduleLocalNotifications;
         LocalNotificationsManager.ClearNotificationsCallback += OnClearNotificationsCallback;
     }
+    void OnDestroy()
+    {
+        LocalNotificationsManager.ScheduleLocalNotificationsCallback -= OnScheduleLocalNotifications;
+        LocalNotificationsManager.ClearNotificationsCallback -= OnClearNotificationsCallback;
+    }
     void OnScheduleLocalNotifications(LocalNotificationsManager localNotificationsManager)
     {
         if (GameSettings.pushEnergyFullEnable < 1) return;

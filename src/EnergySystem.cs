@@ -94,6 +94,9 @@ public class EnergySystem : MonoBehaviour
 
     public int GetEnergyByCharacter(CharacterData target)
     {
+        PlayerCharacter player = PlayersController.Instance.playerCharacterList.Find(p => p.characterData.workName == target.workName);
+        if (player != null && player != PlayersController.Instance.CurrentCharacter)
+            return player.currentEnergy;
         return currentEnergy;
     }
 
@@ -178,7 +181,7 @@ public class EnergySystem : MonoBehaviour
             restoreTimerStartTime = 0;
         // A maxEnergy saved by IncreaseMaxEnergyOn takes precedence over the character's own
         // maximum.
-        maxEnergy = PlayerPrefs.GetInt("maxEnergy", PlayersController.Instance.CurrentCharacter.characterData.maxEnergy);
+        maxEnergy = PlayerPrefs.GetInt("maxEnergy", PlayersController.Instance.CurrentCharacter != null ? PlayersController.Instance.CurrentCharacter.characterData.maxEnergy : maxEnergy);
         restoreDelay = GameSettings.energyRebootTimeMin * 60;
 
 		awakePeriod = true;
@@ -401,9 +404,9 @@ public class EnergySystem : MonoBehaviour
             changed = true;
             if(player.currentEnergy < player.characterData.maxEnergy)
             {
-                // The start becomes now, so the 50 leftover seconds in that example are not
-                // carried into the next point.
-                player.restoreTimer = GetCurrentTime();
+                // The start moves on by the points earned, so the 50 leftover seconds in that
+                // example carry into the next point.
+                player.restoreTimer += diff * restoreDelay;
             }
             else
             {

@@ -74,6 +74,7 @@ public class PlayerSelectPopup : Popup {
 		priceLabel.text = characterInfo.price;
 	
 		if(characterInfo.characterData.maxEnergy != 0){
+			energyLabel.gameObject.SetActive(true);
 			energyLabel.text = characterInfo.characterData.maxEnergy.ToString()+"/"+characterInfo.characterData.maxEnergy.ToString();
 		}
 		else{
@@ -86,12 +87,14 @@ public class PlayerSelectPopup : Popup {
 			descriptionPanel.SetActive(true);
 		
 			if(characterInfo.characterData.bonusTime != 0){
+				timeLabel.gameObject.SetActive(true);
 				timeLabel.text = "+"+characterInfo.characterData.bonusTime.ToString()+" "+Localization.Get("lbl_unlock_sec");
 			}else{
 				timeLabel.gameObject.SetActive(false);
 			}
 		
 			if(characterInfo.characterData.bonusMoves != 0){
+				moveOneLabel.gameObject.SetActive(true);
 				moveOneLabel.text = "+"+characterInfo.characterData.bonusMoves.ToString()+" "+Localization.Get("lbl_unlock_move");
 			}else{
 				moveOneLabel.gameObject.SetActive(false);
@@ -99,6 +102,7 @@ public class PlayerSelectPopup : Popup {
 		
 		
 			if(characterInfo.characterData.bonusMegaJump != 0){
+				moveSecondLabel.gameObject.SetActive(true);
 				moveSecondLabel.text = "+"+characterInfo.characterData.bonusMegaJump.ToString()+" "+Localization.Get("lbl_unlock_mega_jump");
 			}else{
 				moveSecondLabel.gameObject.SetActive(false);

@@ -303,7 +303,7 @@ public class ShipShopManager : MonoBehaviour
 	private void ExecuteRecenterItemWithDirection(float offset)
 	{
 
-		if (onMove || springPanel.enabled)
+		if (onMove || (springPanel != null && springPanel.enabled))
 		{
 			return;
 		}

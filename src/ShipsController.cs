@@ -182,15 +182,15 @@ public class ShipsController : MonoBehaviour
         }
         
         
-        // With no saved selection the first ship in the settings is picked; otherwise the saved
-        // workName is looked up in the new list.
+        // With no saved selection, or one missing from the new list, the first ship in the
+        // settings is picked; otherwise the saved workName is looked up in the new list.
         if (string.IsNullOrEmpty(PlayerPrefs.GetString("currentShip", string.Empty)))
         {
             CurrentShip = shipList[0];
         }
         else
         {
-            CurrentShip = shipList.Find(p => p.shipData.workName == PlayerPrefs.GetString("currentShip"));
+            CurrentShip = shipList.Find(p => p.shipData.workName == PlayerPrefs.GetString("currentShip")) ?? shipList[0];
         }
 
     }
@@ -376,6 +376,7 @@ public class ShipsController : MonoBehaviour
                 if (onClickToBuyShip && !ShopManager.Instance.RestorePurchaseFinish)
                 {
                     ShipsController.Instance.CurrentShip = target;
+                    onClickToBuyShip = false;
                 }
 
                 ShopManager.Instance.CheckSomeRestore(false);

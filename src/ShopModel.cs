@@ -180,7 +180,7 @@ public class Product : JsonInterface
 			qty = (int)json["q"];
 		}
 		
-		if (prices.Count > 0 && prices[0].items.Count > 0)
+		if (prices != null && prices.Count > 0 && prices[0].items != null && prices[0].items.Count > 0)
 		{
 			externalPrice = prices[0].items[0];
 		}

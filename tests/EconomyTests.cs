@@ -321,7 +321,7 @@ public class EconomyTests
             play.Start();
             play.Do("call MainScreenView.OnPlayEvent");
             Assert.Equal(11, Character("Characte_2").currentEnergy);
-            Assert.InRange(TimeUtils.GetTimeStamp() - Character("Characte_2").restoreTimer, 0, 1);
+            Assert.InRange(TimeUtils.GetTimeStamp() - Character("Characte_2").restoreTimer, 30, 31);
             Assert.Contains("energyLabel: 10/10", play.Do("show"));
             play.Do("call MainViewManager.OnShopViewEvent");
             TapCharacter(play, "Characte_2");
@@ -426,6 +426,95 @@ public class EconomyTests
             Assert.Equal(level, playing.id);
             Assert.Equal(moves, playing.finishLevelUnderNSteps);
             Assert.Equal(seconds, playing.finishLevelUnderNSeconds);
+        }
+    }
+    [Fact]
+    public void AnotherCharactersEnergyIsItsOwn()
+    {
+        using (Play play = new Play())
+        {
+            PlayersController.Instance.UnlockAllCharacter();
+            EnergySystem.Instance.currentEnergy -= 4;
+            Assert.Equal(30, EnergySystem.Instance.GetEnergyByCharacter(Character("Characte_6").characterData));
+            Assert.Equal(6, EnergySystem.Instance.GetEnergyByCharacter(Character("Characte_1").characterData));
+        }
+    }
+
+    [Fact]
+    public void ACharacterTappedOnTheLevelStartCarouselCallsItsHandlerOnce()
+    {
+        using (Play play = new Play())
+        {
+            LevelStateManager.Instance.SetState(17, NodeState.PASSED);
+            play.Do("call MainScreenView.OnPlayEvent");
+            play.Do("tap Node_1");
+            CharacterItemShow item = UnityEngine.Object.FindObjectOfType<LevelStartPopup>().GetComponentsInChildren<CharacterItemShow>()
+                .First(i => i.playerCharacter.characterData.workName == "Characte_3");
+            int calls = 0;
+            item.UpdateCharecterItem(item.playerCharacter, (pc, popup) => calls++);
+            item.OnClick();
+            Assert.Equal(1, calls);
+        }
+    }
+
+    [Fact]
+    public void ACharacterAddedByNewSettingsIsChosenByATapOnItsItem()
+    {
+        using (Play play = new Play())
+        {
+            var list = GameSettings.charactersData.charecterList;
+            CharacterData last = list[list.Count - 1];
+            list.Remove(last);
+            try
+            {
+                Messenger.Broadcast("SettingsDownloaded");
+                play.Do("call MainViewManager.OnShopViewEvent");
+                play.Do("call MainViewManager.OnLevelsViewEvent");
+            }
+            finally
+            {
+                list.Add(last);
+            }
+            Messenger.Broadcast("SettingsDownloaded");
+            PlayersController.Instance.UnlockAllCharacter();
+            play.Do("call MainViewManager.OnShopViewEvent");
+            MainViewManager.Instance.shopView.GetComponentsInChildren<CharacterItemShow>()
+                .Single(i => i.playerCharacter.characterData.workName == last.workName).OnClickItemCenter();
+            Assert.Equal(last.workName, Current());
+        }
+    }
+
+    [Fact]
+    public void ASavedShipMissingFromTheListFallsBackToTheFirst()
+    {
+        using (Play play = new Play())
+        {
+            var list = GameSettings.shipsData.shipList;
+            ShipData first = list[0];
+            list.Remove(first);
+            try
+            {
+                Messenger.Broadcast("SettingsDownloaded");
+                Assert.Equal("Ship_2", ShipsController.Instance.CurrentShip.shipData.workName);
+            }
+            finally
+            {
+                list.Insert(0, first);
+            }
+        }
+    }
+
+    [Fact]
+    public void OnlyThePlayersOwnShipPurchaseSelectsTheShip()
+    {
+        using (Play play = new Play())
+        {
+            ShipsController.Instance.OnClickToBuyShip = true;
+            ShipsController.Instance.OnPurchaseComplete(ShopManager.Instance.Find("ship.3"));
+            Assert.Equal("Ship_3", ShipsController.Instance.CurrentShip.shipData.workName);
+            ShipsController.Instance.OnPurchaseComplete(ShopManager.Instance.Find("ship.4"));
+            Assert.Equal(1, ShipOf("Ship_4").isBought);
+            Assert.Equal("Ship_3", ShipsController.Instance.CurrentShip.shipData.workName);
         }
     }
 }

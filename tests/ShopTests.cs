@@ -357,4 +357,13 @@ public class ShopTests
             Assert.DoesNotContain("blockerPopupPrefab", screen);
         }
     }
+    [Theory]
+    [InlineData("{\"s\":\"ship.2\"}")]
+    [InlineData("{\"s\":\"ship.2\",\"pr\":[{\"ex\":1}]}")]
+    public void AProductWithoutPricesParsesWithoutAPrice(string json)
+    {
+        Product product = json.toObject<Product>();
+        Assert.Equal("ship.2", product.sku);
+        Assert.Null(product.externalPrice);
+    }
 }
