@@ -101,7 +101,7 @@ public class AboutView : BaseView
         scrollView.onDragStarted -= onDragStarted;
         scrollView.onDragFinished -= onDragFinished;
 		CancelInvoke();
-		StopCoroutine(StartMove());
+		StopCoroutine("StartMove");
 		isDrag = false;
 	}
 	
@@ -119,7 +119,7 @@ public class AboutView : BaseView
 	}
 	
 	void IM_startMove(){
-		StartCoroutine(StartMove());
+		StartCoroutine("StartMove");
 	}
 	
 	IEnumerator StartMove(){

@@ -16,7 +16,8 @@ public class BaseViewManager : MonoBehaviour
 	{
         mStarted = true;
         DisableViews();
-		ShowView(defaultView, false);
+		ShowView(( _tmpDefaultView == null ? defaultView : _tmpDefaultView), false);
+		_tmpDefaultView = null;
 	}
 	
 	protected virtual void OnEnable()
@@ -35,6 +36,7 @@ public class BaseViewManager : MonoBehaviour
 	protected virtual void OnDisable()
 	{
 		DisableViews();
+		IsViewChanging = false;
 		previousView = null;
 		currentView = null;
 	}

@@ -250,7 +250,7 @@ public class ConfirmPopup : Popup
             if (onTimeOut != null)
                 OnTimeOut();
             else if (onCancel != null)
-                onCancel();
+                SM_OnCancel();
 			
             return;
         }
@@ -266,8 +266,8 @@ public class ConfirmPopup : Popup
 	
 	public void SM_OnYes()
     {
-		if(onChoice1 != null) onChoice1();
 		PopupStack.Instance.ClosePopup();
+		if(onChoice1 != null) onChoice1();
     }
 	
 	public void SM_OnYesCloseAfterCallback()

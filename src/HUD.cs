@@ -29,6 +29,7 @@ public class HUD: MonoBehaviour {
 	private float speedScaleDown;
 	private int delta;
 	private float time;
+	private IEnumerator movesTick;
 	private static HUD _instance;
 
 	public HUD() {
@@ -79,7 +80,9 @@ public class HUD: MonoBehaviour {
 		if(EnergySystem.Instance != null) {
 			EnergySystem.Instance.energyChangedEvent -= new Callback<int>(this.RefreshEnergyLabel);
 		}
-		this.StopCoroutine(this.Time_MovesTick(0, false));
+		if(this.movesTick != null) {
+			this.StopCoroutine(this.movesTick);
+		}
 	}
 
 	private void OnRefreshHUD() {
@@ -174,7 +177,7 @@ public class HUD: MonoBehaviour {
 	}
 
 	private void RefreshEnergyLabel() {
-		if(this.energyLabel != null) {
+		if(this.energyLabel != null && EnergySystem.Instance != null) {
 			this.energyLabel.text = string.Format("{0}/{1}", EnergySystem.Instance.currentEnergy, EnergySystem.GetMaxEnergy());
 		}
 	}
@@ -218,7 +221,7 @@ public class HUD: MonoBehaviour {
 			b = Mathf.Clamp(levelData.finishLevelUnderNSteps - levelData2.finishLevelUnderNSteps, 0, levelData.finishLevelUnderNSteps * 2);
 		}
 		if(b > 0) {
-			this.StartCoroutine(this.Time_MovesTick(b, this.isTime));
+			this.StartCoroutine(this.movesTick = this.Time_MovesTick(b, this.isTime));
 		}
 	}
 

@@ -251,6 +251,7 @@ public class LevelMapNode : MonoBehaviour
 		// third score3. With score2 100 and score3 200, 150 points fill the first two stars and
 		// leave the third empty.
 		starsRoot.SetActive(levelPoints > 0);
+		starsCount = 0;
 
 		if (levelPoints > 0) 
 		{

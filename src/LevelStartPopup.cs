@@ -321,7 +321,7 @@ public class LevelStartPopup : Popup
 
 	private void EndPointList()
 	{
-		if (PlayersController.Instance.CurrentCharacter == null && characterItemShowList.Count == 0)
+		if (PlayersController.Instance.CurrentCharacter == null || characterItemShowList.Count == 0)
 		{
 			return;
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class LocalizationShow : MonoBehaviour 
 {
-	void OnAwake()
+	void Awake()
 	{
 		Localization.language = "English";
 	}

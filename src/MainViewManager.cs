@@ -410,7 +410,6 @@ public class MainViewManager : BaseViewManager
             if (baseView.prev == levelsView)
             {
                 OnLevelsViewEvent();
-                StartCoroutine(TweenScrollOn());
             }
             else
             {

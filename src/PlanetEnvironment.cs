@@ -131,11 +131,11 @@ public class PlanetEnvironment : MonoBehaviour
 			shipObject.transform.parent = currentSection.sectionStart.transform;
 			shipObject.transform.position = currentSection.sectionStart.transform.position;
 			shipObject.transform.rotation = currentSection.sectionStart.transform.rotation;
-			// The marker is placed at the end of the frame, after the new placement.
-			StartCoroutine(RootMarkerSet());
 			
 			currentSection.CurAnimation = currentSection.animationName1;
 			PlayRunAnimation(currentSection.animationName1);
+			// The marker is placed at the end of the frame, after the new placement.
+			StartCoroutine(RootMarkerSet());
 		}
 		_isBlockedBoard = true;
 	}

@@ -48,7 +48,7 @@ public class StartGoalsPopup : MonoBehaviour {
 		while (Time.time < time) {
 			yield return null;
 		}
-		TweenAlpha ta = TweenAlpha.Begin(gameObject, 0.5f, 0);
+		TweenAlpha ta = TweenAlpha.Begin(gameObject, fadeTime, 0);
 		ta.method = UITweener.Method.EaseOut;
 	}
 	
@@ -60,7 +60,6 @@ public class StartGoalsPopup : MonoBehaviour {
 			if(  curTime >= delayCloseTime)
 			{
 				PopupStack.Instance.ClosePopup();
-				GameController.Instance.OnAnimationStartLevel();
 			}
 		}
 	}

@@ -52,6 +52,44 @@ public class ScreensTests
         UICamera.Drag(target, new Vector2(0f, dy));
     }
 
+    // Level 1 started from the map, its goals popup closed and the ship landed.
+    static void PlayLevel1(Play play)
+    {
+        play.Do("tap mainScreenView/Play");
+        play.Do("tap " + Map + 1);
+        play.Do("call LevelStartPopup.OnClickButton");
+        play.Do("wait 8");
+    }
+
+    enum Subview { Second }
+
+    // A screen that has screens of its own: the first is its default, the second its subview.
+    class Screens : BaseViewManager
+    {
+        public GameObject second;
+
+        protected override GameObject GetSubView(System.Enum subView)
+        {
+            return second;
+        }
+    }
+
+    static Screens NewScreens()
+    {
+        GameObject root = new GameObject("screens", typeof(UIPanel));
+        root.SetActive(false);
+        root.transform.parent = MainViewManager.Instance.transform;
+        Screens screens = root.AddComponent<Screens>();
+        screens.defaultView = new GameObject("first", typeof(UIPanel));
+        screens.second = new GameObject("second", typeof(UIPanel));
+        foreach (GameObject view in new[] { screens.defaultView, screens.second })
+        {
+            view.transform.parent = root.transform;
+            view.SetActive(false);
+        }
+        return screens;
+    }
+
     [Fact]
     public void MainScreenShowsFirstWithItsLabels()
     {
@@ -198,6 +236,40 @@ public class ScreensTests
             Assert.DoesNotContain("popup:", play.Do("show"));
             play.Do("tap " + Map + 1);
             Assert.Contains("popup: levelStartPopup(Clone)", play.Do("show"));
+        }
+    }
+
+    [Fact]
+    public void AScreenShownWithASubviewOpensOnThatSubview()
+    {
+        using (Play play = new Play())
+        {
+            Screens screens = NewScreens();
+            MainViewManager.Instance.ShowView(screens.gameObject, Subview.Second);
+            play.Do("wait 1");
+            Assert.Same(screens.second, screens.currentView);
+            Assert.True(screens.second.activeSelf);
+        }
+    }
+
+    // Left while one of its screens fades in, a screen still changes its screens when shown again.
+    [Fact]
+    public void AScreenLeftMidFadeChangesScreensWhenShownAgain()
+    {
+        using (Play play = new Play())
+        {
+            Screens screens = NewScreens();
+            MainViewManager views = MainViewManager.Instance;
+            views.ShowView(screens.gameObject, false);
+            play.Do("wait 1");
+            screens.ShowView(screens.second, true);
+            views.ShowView(views.mainScreenView, false);
+            views.ShowView(screens.gameObject, false);
+            play.Do("wait 1");
+            Assert.Same(screens.defaultView, screens.currentView);
+            screens.ShowView(screens.second, true);
+            play.Do("wait 1");
+            Assert.Same(screens.second, screens.currentView);
         }
     }
 
@@ -474,6 +546,37 @@ public class ScreensTests
         }
     }
 
+    // OK closes its own message before its choice runs, so a popup the choice opens stays open.
+    [Fact]
+    public void OkClosesItsMessageBeforeTheChoiceOpensAnother()
+    {
+        using (Play play = new Play())
+        {
+            PopupStack.Instance.ShowMessage("first");
+            PopupStack.CurrentPopup.GetComponent<ConfirmPopup>().onChoice1 = () => PopupStack.Instance.ShowMessage("second");
+            play.Do("tap PopupStack/confirmPopupPrefab(Clone)/Ok");
+            Assert.Equal(1, PopupStack.PopupsOpenCount());
+            Assert.Equal("second", PopupStack.CurrentPopup.GetComponent<ConfirmPopup>().text);
+        }
+    }
+
+    [Fact]
+    public void ATimedMessageWithOnlyACancelClosesWhenItsTimeIsUp()
+    {
+        using (Play play = new Play())
+        {
+            PopupStack.Instance.ShowMessage("timed");
+            ConfirmPopup popup = PopupStack.CurrentPopup.GetComponent<ConfirmPopup>();
+            int cancelled = 0;
+            popup.onCancel = () => cancelled++;
+            popup.timer = NGUITools.AddChild(popup.gameObject).AddComponent<UILabel>();
+            popup.Lifetime = 2f;
+            play.Do("wait 3");
+            Assert.Equal(1, cancelled);
+            Assert.False(PopupStack.popupsOpen);
+        }
+    }
+
     [Fact]
     public void PopupStackPutsEachNewPopupAboveAndClosesOneByType()
     {
@@ -553,6 +656,55 @@ public class ScreensTests
             int shown = NativeDialog.Shown.Count(d => d.tag == "IAPAlert");
             play.Start();
             Assert.Equal(shown, NativeDialog.Shown.Count(d => d.tag == "IAPAlert"));
+        }
+    }
+
+    [Fact]
+    public void LocalizationShowSetsEnglishWhenLoaded()
+    {
+        using (Play play = new Play())
+        {
+            Localization.language = "German";
+            new GameObject("localization").AddComponent<LocalizationShow>();
+            string language = Localization.language;
+            Localization.language = "English";
+            Assert.Equal("English", language);
+        }
+    }
+
+    [Fact]
+    public void HudIsEnabledWithoutAnEnergySystem()
+    {
+        using (Play play = new Play())
+        {
+            PlayLevel1(play);
+            int errors = 0;
+            Application.logMessageReceived += (message, stack, type) => errors += type == LogType.Exception ? 1 : 0;
+            Object.Destroy(EnergySystem.Instance);
+            play.Do("wait 0.1");
+            HUD.Instance.enabled = false;
+            HUD.Instance.enabled = true;
+            Assert.Equal(0, errors);
+        }
+    }
+
+    // A move to the next section puts the root marker at the ship, wherever the last run left it.
+    [Fact]
+    public void TheNextSectionPutsTheRootMarkerAtTheShip()
+    {
+        using (Play play = new Play())
+        {
+            PlayLevel1(play);
+            PlanetEnvironment planet = PlanetEnvironment.Instance;
+            planet.shipRoot.transform.localPosition += new Vector3(0f, 1f, 5f);
+            Transform section = planet.shipObject.transform.parent;
+            for (int i = 0; i < 3 && planet.shipObject.transform.parent == section; i++)
+            {
+                planet.PlayNextAnimation();
+            }
+            play.Do("wait 0.1");
+            Assert.NotSame(section, planet.shipObject.transform.parent);
+            Assert.Equal(planet.shipObject.transform.position, planet.rootMarker.position);
         }
     }
 }
