@@ -118,27 +118,27 @@ public class LevelStartPopup : Popup
 		levelLabel.text = string.Format(Localization.Get("lbl_start_level"), levelData.id);
 		if (levelData.burnNLines > 0)
 		{
-			GameObject gameObject = InstantiateLocal();
-			gameObject.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.burnNLines, burn.name);
+			GameObject goal = InstantiateLocal();
+			goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.burnNLines, burn.name);
 			goalCounter++;
 		}
 		if (levelData.earnNPoints > 0)
 		{
-			GameObject gameObject2 = InstantiateLocal();
-			gameObject2.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.earnNPoints, nPoints.name);
+			GameObject goal = InstantiateLocal();
+			goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.earnNPoints, nPoints.name);
 			goalCounter++;
 		}
 		if (levelData.makeNSteps > 0)
 		{
-			GameObject gameObject3 = InstantiateLocal();
-			gameObject3.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.makeNSteps, makeNmoves.name);
+			GameObject goal = InstantiateLocal();
+			goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.makeNSteps, makeNmoves.name);
 			goalCounter++;
 		}
 		for (int i = 0; i < levelData.objectsCondition.Count; i++)
 		{
-			GameObject gameObject4 = InstantiateLocal();
+			GameObject goal = InstantiateLocal();
 			BaseObject baseObjectByName = ObjectManager.Instance.GetBaseObjectByName(levelData.objectsCondition[i].name);
-			gameObject4.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.objectsCondition[i].amount, baseObjectByName.iconMini.spriteName);
+			goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(levelData.objectsCondition[i].amount, baseObjectByName.iconMini.spriteName);
 			goalCounter++;
 		}
 		if (levelData.finishLevelUnderNSeconds > 0)
@@ -163,12 +163,12 @@ public class LevelStartPopup : Popup
 
 	private GameObject InstantiateLocal()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(goalPrefab);
-		gameObject.transform.parent = childForGoals.transform;
-		gameObject.transform.localPosition = goalPrefab.transform.position + new Vector3(-160f + goalSpace * (float)goalCounter, 40f, 0f);
-		gameObject.transform.localScale = childForGoals.transform.localScale;
-		gameObject.transform.localRotation = Quaternion.identity;
-		return gameObject;
+		GameObject goal = UnityEngine.Object.Instantiate(goalPrefab);
+		goal.transform.parent = childForGoals.transform;
+		goal.transform.localPosition = goalPrefab.transform.position + new Vector3(-160f + goalSpace * goalCounter, 40f, 0f);
+		goal.transform.localScale = childForGoals.transform.localScale;
+		goal.transform.localRotation = Quaternion.identity;
+		return goal;
 	}
 
 	public void ClearAllGoals()
