@@ -175,9 +175,9 @@ public class LevelStartPopup : Popup
 	{
 		if (childForGoals.transform.childCount != 0)
 		{
-			for (int num = childForGoals.transform.childCount - 1; num >= 0; num--)
+			for (int i = childForGoals.transform.childCount - 1; i >= 0; i--)
 			{
-				UnityEngine.Object.Destroy(childForGoals.transform.GetChild(num).gameObject);
+				UnityEngine.Object.Destroy(childForGoals.transform.GetChild(i).gameObject);
 			}
 		}
 	}
@@ -186,10 +186,10 @@ public class LevelStartPopup : Popup
 	{
 		if (childForGoals.transform.childCount != 0)
 		{
-			for (int num = childForGoals.transform.childCount - 1; num >= 0; num--)
+			for (int i = childForGoals.transform.childCount - 1; i >= 0; i--)
 			{
-				childForGoals.transform.GetChild(num).position = Vector3.zero;
-				childForGoals.transform.GetChild(num).parent = tableofOldGoals;
+				childForGoals.transform.GetChild(i).position = Vector3.zero;
+				childForGoals.transform.GetChild(i).parent = tableofOldGoals;
 			}
 		}
 	}
@@ -198,9 +198,9 @@ public class LevelStartPopup : Popup
 	{
 		if (tableofOldGoals.transform.childCount != 0)
 		{
-			for (int num = tableofOldGoals.transform.childCount - 1; num >= 0; num--)
+			for (int i = tableofOldGoals.transform.childCount - 1; i >= 0; i--)
 			{
-				UnityEngine.Object.Destroy(tableofOldGoals.transform.GetChild(num).gameObject);
+				UnityEngine.Object.Destroy(tableofOldGoals.transform.GetChild(i).gameObject);
 			}
 		}
 	}
