@@ -524,18 +524,18 @@ public class LevelStartPopup : Popup
 			return;
 		}
 		Vector3[] worldCorners = mScrollView.panel.worldCorners;
-		Vector3 vector = (worldCorners[2] + worldCorners[0]) * 0.5f;
+		Vector3 panelCenter = (worldCorners[2] + worldCorners[0]) * 0.5f;
 		if (characterItemShowList[0].transform == null)
 		{
 			return;
 		}
-		float num = Vector3.Distance(characterItemShowList[0].transform.position, vector);
+		float closestDistance = Vector3.Distance(characterItemShowList[0].transform.position, panelCenter);
 		CharacterItemShow target = characterItemShowList[0];
 		foreach (CharacterItemShow characterItemShow in characterItemShowList)
 		{
-			if (Vector3.Distance(characterItemShow.transform.position, vector) < num)
+			if (Vector3.Distance(characterItemShow.transform.position, panelCenter) < closestDistance)
 			{
-				num = Vector3.Distance(characterItemShow.transform.position, vector);
+				closestDistance = Vector3.Distance(characterItemShow.transform.position, panelCenter);
 				target = characterItemShow;
 			}
 		}
@@ -568,8 +568,8 @@ public class LevelStartPopup : Popup
 			return;
 		}
 		Vector3[] worldCorners = mScrollView.panel.worldCorners;
-		Vector3 vector = (worldCorners[2] + worldCorners[0]) * 0.5f;
-		CenterOn(target.transform, vector);
+		Vector3 panelCenter = (worldCorners[2] + worldCorners[0]) * 0.5f;
+		CenterOn(target.transform, panelCenter);
 	}
 
 	private void CenterOn(Transform target, Vector3 panelCenter)
@@ -577,9 +577,9 @@ public class LevelStartPopup : Popup
 		if (target != null && mScrollView != null && mScrollView.panel != null)
 		{
 			Transform cachedTransform = mScrollView.panel.cachedTransform;
-			Vector3 vector = cachedTransform.InverseTransformPoint(target.position);
-			Vector3 vector2 = cachedTransform.InverseTransformPoint(panelCenter);
-			Vector3 to = vector - vector2;
+			Vector3 targetLocal = cachedTransform.InverseTransformPoint(target.position);
+			Vector3 centerLocal = cachedTransform.InverseTransformPoint(panelCenter);
+			Vector3 to = targetLocal - centerLocal;
 			if (!mScrollView.canMoveHorizontally)
 			{
 				to.x = 0f;
@@ -590,10 +590,10 @@ public class LevelStartPopup : Popup
 			}
 			to.z = 0f;
 			Bounds bounds = mScrollView.bounds;
-			Vector3 vector3 = mScrollView.Mpanel.CalculateConstrainOffset(bounds.min, bounds.max);
-			if (vector3.sqrMagnitude > 0.1f)
+			Vector3 constrainOffset = mScrollView.Mpanel.CalculateConstrainOffset(bounds.min, bounds.max);
+			if (constrainOffset.sqrMagnitude > 0.1f)
 			{
-				Vector3 vector4 = mScrollView.MTrans.localPosition + vector3;
+				Vector3 vector4 = mScrollView.MTrans.localPosition + constrainOffset;
 				vector4.x = Mathf.Round(vector4.x);
 				vector4.y = Mathf.Round(vector4.y);
 				SpringPanel.Begin(mScrollView.panel.cachedGameObject, cachedTransform.localPosition - to, 113f).onFinished += SpringPanelFinish;
@@ -620,8 +620,8 @@ public class LevelStartPopup : Popup
 		if (!mScrollView.Mpressed && mScrollView.Mmomentum.magnitude > 0.0001f && mScrollView.Mpanel.clipping != UIDrawCall.Clipping.None)
 		{
 			Bounds bounds = mScrollView.bounds;
-			Vector3 vector = mScrollView.Mpanel.CalculateConstrainOffset(bounds.min, bounds.max);
-			if (vector.sqrMagnitude > 100000f)
+			Vector3 constrainOffset = mScrollView.Mpanel.CalculateConstrainOffset(bounds.min, bounds.max);
+			if (constrainOffset.sqrMagnitude > 100000f)
 			{
 				ExecuteRecenterItem();
 			}
