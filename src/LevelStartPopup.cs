@@ -593,9 +593,6 @@ public class LevelStartPopup : Popup
 			Vector3 constrainOffset = mScrollView.Mpanel.CalculateConstrainOffset(bounds.min, bounds.max);
 			if (constrainOffset.sqrMagnitude > 0.1f)
 			{
-				Vector3 vector4 = mScrollView.MTrans.localPosition + constrainOffset;
-				vector4.x = Mathf.Round(vector4.x);
-				vector4.y = Mathf.Round(vector4.y);
 				SpringPanel.Begin(mScrollView.panel.cachedGameObject, cachedTransform.localPosition - to, 113f).onFinished += SpringPanelFinish;
 			}
 			if (firstLoad)
