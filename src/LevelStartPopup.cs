@@ -714,10 +714,9 @@ public class LevelStartPopup : Popup
 		if (active)
 		{
 			target.SetActive(active);
-			UIWidget[] componentsInChildren = target.GetComponentsInChildren<UIWidget>(true);
-			foreach (UIWidget uIWidget in componentsInChildren)
+			foreach (UIWidget widget in target.GetComponentsInChildren<UIWidget>(true))
 			{
-				TweenAlpha.Begin(uIWidget.gameObject, timeEsing, 1f);
+				TweenAlpha.Begin(widget.gameObject, timeEsing, 1f);
 			}
 			return;
 		}
@@ -726,12 +725,11 @@ public class LevelStartPopup : Popup
 		eventDelegate.parameters[1].value = target.transform.parent;
 		target.transform.parent = base.transform;
 		EventDelegate.Add(TweenAlpha.Begin(target, timeEsing, 0f).onFinished, eventDelegate, true);
-		UIWidget[] componentsInChildren2 = target.GetComponentsInChildren<UIWidget>(true);
-		foreach (UIWidget uIWidget2 in componentsInChildren2)
+		foreach (UIWidget widget in target.GetComponentsInChildren<UIWidget>(true))
 		{
-			if (uIWidget2.gameObject != target)
+			if (widget.gameObject != target)
 			{
-				TweenAlpha.Begin(uIWidget2.gameObject, timeEsing, 0f);
+				TweenAlpha.Begin(widget.gameObject, timeEsing, 0f);
 			}
 		}
 	}
