@@ -554,9 +554,9 @@ public class LevelStartPopup : Popup
 			characterItemShow.IsFocussed = false;
 		}
 		target.IsFocussed = true;
-		foreach (CharacterItemShow characterItemShow2 in characterItemShowList)
+		foreach (CharacterItemShow characterItemShow in characterItemShowList)
 		{
-			characterItemShow2.UpdateCharecterItem(characterItemShow2.playerCharacter);
+			characterItemShow.UpdateCharecterItem(characterItemShow.playerCharacter);
 		}
 		if (LevelStateManager.Instance.IsLevelPassed(target.playerCharacter.characterData.levelAvailable) || target.playerCharacter.available || (target.playerCharacter != null && target.playerCharacter.isBouth == 1))
 		{
@@ -698,18 +698,18 @@ public class LevelStartPopup : Popup
 		{
 			return;
 		}
-		TweenAlpha component = base.transform.GetComponent<TweenAlpha>();
-		if (target.activeSelf == active || (component != null && !component.enabled))
+		TweenAlpha tween = base.transform.GetComponent<TweenAlpha>();
+		if (target.activeSelf == active || (tween != null && !tween.enabled))
 		{
 			return;
 		}
-		if (component != null && component.enabled)
+		if (tween != null && tween.enabled)
 		{
 			return;
 		}
-		if (component != null)
+		if (tween != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(tween);
 		}
 		if (active)
 		{
