@@ -340,7 +340,7 @@ public class LevelStartPopup : Popup
 
 	public void OnClickNext()
 	{
-		if (!(nextCharacterItem == null))
+		if (nextCharacterItem != null)
 		{
 			CenterOn(nextCharacterItem);
 		}
@@ -348,7 +348,7 @@ public class LevelStartPopup : Popup
 
 	public void OnClickPrevious()
 	{
-		if (!(previousCharacterItem == null))
+		if (previousCharacterItem != null)
 		{
 			CenterOn(previousCharacterItem);
 		}
@@ -563,7 +563,7 @@ public class LevelStartPopup : Popup
 			PlayersController.Instance.CurrentCharacter = target.playerCharacter;
 		}
 		UpdateBonusInformation(target);
-		if (!(mScrollView != null) || !(mScrollView.panel != null))
+		if (mScrollView == null || mScrollView.panel == null)
 		{
 			return;
 		}
@@ -627,7 +627,7 @@ public class LevelStartPopup : Popup
 
 	public void OnClickButton()
 	{
-		if (!(PlayersController.Instance.CurrentCharacter == null))
+		if (PlayersController.Instance.CurrentCharacter != null)
 		{
 			if (selectCharacter == PlayersController.Instance.CurrentCharacter)
 			{
