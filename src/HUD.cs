@@ -90,7 +90,7 @@ public class HUD: MonoBehaviour {
 			return;
 		}
 		LevelData levelData = GameController.Instance.levelData;
-		LevelData levelData2 = GameController.Instance.currentLevelAchievments;
+		LevelData achievements = GameController.Instance.currentLevelAchievments;
 		if(this.lastLevel != levelData.id) {
 			this.goalCounter = 0;
 			this.lastLevel = levelData.id;
@@ -98,29 +98,29 @@ public class HUD: MonoBehaviour {
 			if(levelData.burnNLines > 0) {
 				GameObject goal = this.InstantiateLocal();
 				GoalWithoutCheckVisualize component = goal.GetComponent<GoalWithoutCheckVisualize>();
-				component.InitializeGoal(Mathf.Clamp(levelData.burnNLines - levelData2.burnNLines, 0, levelData.burnNLines), this.burn.name);
+				component.InitializeGoal(Mathf.Clamp(levelData.burnNLines - achievements.burnNLines, 0, levelData.burnNLines), this.burn.name);
 				component.Name = "Lines";
 				this.goals.Add(goal);
 				this.goalCounter++;
 			}
 			if(levelData.earnNPoints > 0) {
 				GameObject goal = this.InstantiateLocal();
-				goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.earnNPoints - levelData2.earnNPoints, 0, levelData.earnNPoints), this.nPoints.name);
+				goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.earnNPoints - achievements.earnNPoints, 0, levelData.earnNPoints), this.nPoints.name);
 				this.goals.Add(goal);
 				this.goalCounter++;
 			}
 			if(levelData.makeNSteps > 0) {
 				GameObject goal = this.InstantiateLocal();
-				goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.makeNSteps - levelData2.makeNSteps, 0, levelData.makeNSteps), this.makeNmoves.name);
+				goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.makeNSteps - achievements.makeNSteps, 0, levelData.makeNSteps), this.makeNmoves.name);
 				this.goals.Add(goal);
 				this.goalCounter++;
 			}
 			for(int i = 0; i < levelData.objectsCondition.Count; i++) {
 				GameObject goal = this.InstantiateLocal();
-				BaseObject baseObject = ObjectManager.Instance.GetBaseObjectByName(levelData2.objectsCondition[i].name);
+				BaseObject baseObject = ObjectManager.Instance.GetBaseObjectByName(achievements.objectsCondition[i].name);
 				GoalWithoutCheckVisualize component = goal.GetComponent<GoalWithoutCheckVisualize>();
-				component.InitializeGoal(Mathf.Clamp(levelData.objectsCondition[i].amount - levelData2.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount), baseObject.iconMini.spriteName);
-				component.Name = levelData2.objectsCondition[i].name;
+				component.InitializeGoal(Mathf.Clamp(levelData.objectsCondition[i].amount - achievements.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount), baseObject.iconMini.spriteName);
+				component.Name = achievements.objectsCondition[i].name;
 				this.goals.Add(goal);
 				this.goalCounter++;
 			}
@@ -128,34 +128,34 @@ public class HUD: MonoBehaviour {
 			foreach(GameObject goal in this.goals) {
 				GoalWithoutCheckVisualize component = goal.GetComponent<GoalWithoutCheckVisualize>();
 				if(component.sprite.spriteName == this.burn.name) {
-					component.Value = levelData.burnNLines - levelData2.burnNLines;
+					component.Value = levelData.burnNLines - achievements.burnNLines;
 				} else if(component.sprite.spriteName == this.nPoints.name) {
-					component.Value = levelData.earnNPoints - levelData2.earnNPoints;
+					component.Value = levelData.earnNPoints - achievements.earnNPoints;
 				} else if(component.sprite.spriteName == this.makeNmoves.name) {
-					component.Value = levelData.makeNSteps - levelData2.makeNSteps;
+					component.Value = levelData.makeNSteps - achievements.makeNSteps;
 				}
-				for(int i = 0; i < levelData2.objectsCondition.Count; i++) {
-					BaseObject baseObject = ObjectManager.Instance.GetBaseObjectByName(levelData2.objectsCondition[i].name);
+				for(int i = 0; i < achievements.objectsCondition.Count; i++) {
+					BaseObject baseObject = ObjectManager.Instance.GetBaseObjectByName(achievements.objectsCondition[i].name);
 					if(component.sprite.spriteName == baseObject.iconMini.spriteName) {
-						component.Value = levelData.objectsCondition[i].amount - levelData2.objectsCondition[i].amount;
+						component.Value = levelData.objectsCondition[i].amount - achievements.objectsCondition[i].amount;
 					}
 				}
 			}
 		}
 		if(levelData.finishLevelUnderNSeconds > 0) {
 			this.time_movesStringLabel.text = Localization.Get("lbl_time");
-			int num2 = Mathf.Clamp(levelData.finishLevelUnderNSeconds - levelData2.finishLevelUnderNSeconds, 0, levelData.finishLevelUnderNSeconds * 2);
-			this.time_movesResultLabel.text = num2.ToString();
-			if(num2 <= 10 && num2 > 5) {
+			int seconds = Mathf.Clamp(levelData.finishLevelUnderNSeconds - achievements.finishLevelUnderNSeconds, 0, levelData.finishLevelUnderNSeconds * 2);
+			this.time_movesResultLabel.text = seconds.ToString();
+			if(seconds <= 10 && seconds > 5) {
 				this.ChangeRestrictionColor(this.yellowColor);
-			} else if(num2 <= 5) {
+			} else if(seconds <= 5) {
 				this.ChangeRestrictionColor(this.redColor);
 			} else {
 				this.ChangeRestrictionColor(this.greenColor);
 			}
 		} else if(levelData.finishLevelUnderNSteps > 0) {
 			this.time_movesStringLabel.text = Localization.Get("lbl_moves");
-			int steps = Mathf.Clamp(levelData.finishLevelUnderNSteps - levelData2.finishLevelUnderNSteps, 0, levelData.finishLevelUnderNSteps * 2);
+			int steps = Mathf.Clamp(levelData.finishLevelUnderNSteps - achievements.finishLevelUnderNSteps, 0, levelData.finishLevelUnderNSteps * 2);
 			this.time_movesResultLabel.text = steps.ToString();
 			if(steps <= 5 && steps > 3) {
 				this.ChangeRestrictionColor(this.yellowColor);
@@ -211,17 +211,17 @@ public class HUD: MonoBehaviour {
 	public void OnLevelComplete(int spawn) {
 		this.isTime = false;
 		LevelData levelData = GameController.Instance.levelData;
-		LevelData levelData2 = GameController.Instance.currentLevelAchievments;
-		int b = 0;
+		LevelData achievements = GameController.Instance.currentLevelAchievments;
+		int left = 0;
 		if(levelData.finishLevelUnderNSeconds > 0) {
-			b = Mathf.Clamp(levelData.finishLevelUnderNSeconds - levelData2.finishLevelUnderNSeconds, 0, levelData.finishLevelUnderNSeconds * 2);
+			left = Mathf.Clamp(levelData.finishLevelUnderNSeconds - achievements.finishLevelUnderNSeconds, 0, levelData.finishLevelUnderNSeconds * 2);
 			this.isTime = true;
 		}
 		if(levelData.finishLevelUnderNSteps > 0) {
-			b = Mathf.Clamp(levelData.finishLevelUnderNSteps - levelData2.finishLevelUnderNSteps, 0, levelData.finishLevelUnderNSteps * 2);
+			left = Mathf.Clamp(levelData.finishLevelUnderNSteps - achievements.finishLevelUnderNSteps, 0, levelData.finishLevelUnderNSteps * 2);
 		}
-		if(b > 0) {
-			this.StartCoroutine(this.movesTick = this.Time_MovesTick(b, this.isTime));
+		if(left > 0) {
+			this.StartCoroutine(this.movesTick = this.Time_MovesTick(left, this.isTime));
 		}
 	}
 
