@@ -72,7 +72,7 @@ public class SimpleMessage: MonoBehaviour
   public void OnReloadEvent()
   {
     PopupStack.Instance.ClosePopup();
-    (GameController.Instance as GameController).LoadLevel(id);
+    GameController.Instance.LoadLevel(id);
   }
 
   public void OnMenuLoadEvent()
@@ -85,7 +85,7 @@ public class SimpleMessage: MonoBehaviour
   {
     if (LevelManager.Instance.GetLevel(id + 1) != null)
     {
-      (GameController.Instance as GameController).LoadLevel(id + 1);
+      GameController.Instance.LoadLevel(id + 1);
     }
     else
     {

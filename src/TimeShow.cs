@@ -17,7 +17,7 @@ public class TimeShow : MonoBehaviour
 
   void OnRefreshHUD()
   {
-    System.TimeSpan ts = System.TimeSpan.FromSeconds(Mathf.Max(0, (GameController.Instance as GameController).levelData.finishLevelUnderNSeconds - (GameController.Instance as GameController).currentLevelAchievments.finishLevelUnderNSeconds));
+    System.TimeSpan ts = System.TimeSpan.FromSeconds(Mathf.Max(0, GameController.Instance.levelData.finishLevelUnderNSeconds - GameController.Instance.currentLevelAchievments.finishLevelUnderNSeconds));
     label.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
   }
 
