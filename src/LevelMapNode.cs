@@ -128,9 +128,9 @@ public class LevelMapNode : MonoBehaviour
 		// Only the first node to start fills the shared camera data.
 		if (nodeCameraTransform == null)
 		{
-			Camera nodes = NGUITools.FindCameraForLayer(gameObject.layer);
-			nodeCameraTransform = nodes.transform;
-			cameraRadius = nodes.orthographicSize;
+			Camera mapCamera = NGUITools.FindCameraForLayer(gameObject.layer);
+			nodeCameraTransform = mapCamera.transform;
+			cameraRadius = mapCamera.orthographicSize;
 			Vector3 dimensions = NGUIMath.CalculateAbsoluteWidgetBounds(transform).size;
 			// The largest dimension of this node's widgets serves as its radius.
 			boundsRadius = Mathf.Max(dimensions.x, Mathf.Max(dimensions.y, dimensions.z));		
@@ -151,9 +151,9 @@ public class LevelMapNode : MonoBehaviour
 
 				avatarFrameSprite.flip = UIBasicSprite.Flip.Horizontally;
 
-				Vector3 pos2 = avatarRoot.transform.localPosition;
-				pos2.x = -pos2.x;
-				avatarRoot.transform.localPosition = pos2;
+				Vector3 avatarPos = avatarRoot.transform.localPosition;
+				avatarPos.x = -avatarPos.x;
+				avatarRoot.transform.localPosition = avatarPos;
 			}
 		}
 
