@@ -297,7 +297,7 @@ public class LevelMapNode : MonoBehaviour
 
 		if(State == NodeState.LOCKED) circleSprite.color = colorLocked;
 		else if(State == NodeState.PASSED) circleSprite.color = colorPassed;
-		else if((int)State == 0) circleSprite.color = colorOpened;
+		else if(State == NodeState.OPEN) circleSprite.color = colorOpened;
 
 		if(ship != null)
 		{
