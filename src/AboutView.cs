@@ -41,7 +41,6 @@ public class AboutView : BaseView
 	#if NGUI_2_7_0_OR_NEWER
     private void EndPointList()
     {
-        var bounds = scrollView.bounds;
         ContentOnCenter(scrollView.bounds.size.y);
     }
 
