@@ -159,8 +159,6 @@ public class BaseViewManager : MonoBehaviour
             return;
         }
 
-        UIPanel panel = obj.GetComponent<UIPanel>();
-		
 		TweenAlpha tween = TweenAlpha.Begin(obj, viewFadeDuration, 0.0f);
 		tween.method = UITweener.Method.EaseOut;
 		if (tween.enabled)
