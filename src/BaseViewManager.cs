@@ -186,14 +186,12 @@ public class BaseViewManager : MonoBehaviour
 
 	private void _OnShowViewFinished(GameObject viewObject)
 	{
-		GameObject go = viewObject;
-		
-		TweenAlpha tween = go.GetComponent<TweenAlpha>();
+		TweenAlpha tween = viewObject.GetComponent<TweenAlpha>();
 		if (tween != null)
 		{
 			tween.value = 1.0f;
 		}
-		go.SetActive(true);
+		viewObject.SetActive(true);
 		
 		IsViewChanging = false;
 	}

@@ -24,9 +24,7 @@ public class FPSShow : MonoBehaviour
         if (timeleft <= 0.0)
         {
             float fps = accum / frames;
-            string format = string.Format("{0:F2} FPS", fps);
-
-            label.text = format; 
+            label.text = string.Format("{0:F2} FPS", fps);
 
             if (fps < 10) label.color = Color.red;
             else if (fps < 30) label.color = Color.yellow;
