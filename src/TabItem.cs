@@ -8,7 +8,7 @@ public class TabItem : MonoBehaviour
   public UISprite selectorSprite;
   public GameObject tabTarget;
 
-  public delegate void CallbackHandler(TabItem playerCharacter);
+  public delegate void CallbackHandler(TabItem tab);
   private CallbackHandler click;
 
   private Color32 notActiveColor = new Color32(255, 255, 255, 255);
