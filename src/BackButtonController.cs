@@ -38,8 +38,8 @@ public class BackButtonController : MonoBehaviour {
 	}
 
 	void OnApplicationQuite(){
-		GameObject gp = NGUITools.AddChild(gameObject, exitGameObjectPopup);
+		GameObject popup = NGUITools.AddChild(gameObject, exitGameObjectPopup);
 		
-		PopupStack.Instance.OpenPopup(gp);
+		PopupStack.Instance.OpenPopup(popup);
 	}
 }

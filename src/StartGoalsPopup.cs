@@ -101,8 +101,8 @@ public class StartGoalsPopup : MonoBehaviour {
 		for (int i=0;i<levelData.objectsCondition.Count;i++)
 		{
 			GameObject g = InstantiateLocal();
-			BaseObject go = ObjectManager.Instance.GetBaseObjectByName(levelData.objectsCondition[i].name);
-			g.GetComponent<StartGoal>().InitializeGoal(levelData.objectsCondition[i].amount,go.iconMini.spriteName, go.Action());
+			BaseObject baseObject = ObjectManager.Instance.GetBaseObjectByName(levelData.objectsCondition[i].name);
+			g.GetComponent<StartGoal>().InitializeGoal(levelData.objectsCondition[i].amount,baseObject.iconMini.spriteName, baseObject.Action());
 			goalCounter++;
 		}
 	}
