@@ -63,32 +63,32 @@ public class LevelFailedView : BaseView
 
         if (levelData.burnNLines > 0)
         {
-            GameObject burnNLines = InstantiateLocal();
-            burnNLines.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.burnNLines - levelAchivments.burnNLines, 0,
+            GameObject goal = InstantiateLocal();
+            goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.burnNLines - levelAchivments.burnNLines, 0,
                 levelData.burnNLines),
                 burn.name);
             goalCounter++;
         }
         if (levelData.earnNPoints > 0)
         {
-            GameObject earnNPoints = InstantiateLocal();
-            earnNPoints.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.earnNPoints - levelAchivments.earnNPoints, 0,
+            GameObject goal = InstantiateLocal();
+            goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.earnNPoints - levelAchivments.earnNPoints, 0,
                 levelData.earnNPoints), nPoints.name);            
             goalCounter++;
         }
         if (levelData.makeNSteps > 0)
         {
-            GameObject makeNSteps = InstantiateLocal();
-            makeNSteps.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.makeNSteps - levelAchivments.makeNSteps, 0,
+            GameObject goal = InstantiateLocal();
+            goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.makeNSteps - levelAchivments.makeNSteps, 0,
                 levelData.makeNSteps), makeNmoves.name);            
             goalCounter++;
         }
 
         for (int i = 0; i < levelData.objectsCondition.Count; i++)
         {
-            GameObject objectsCondition = InstantiateLocal();
+            GameObject goal = InstantiateLocal();
 			BaseObject obj = ObjectManager.Instance.GetBaseObjectByName(levelAchivments.objectsCondition[i].name);
-            objectsCondition.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.objectsCondition[i].amount - levelAchivments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount),
+            goal.GetComponent<GoalWithoutCheckVisualize>().InitializeGoal(Mathf.Clamp(levelData.objectsCondition[i].amount - levelAchivments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount),
                 obj.iconMini.spriteName);
             goalCounter++;
         }
