@@ -19,7 +19,7 @@ public class AboutView : BaseView
 	#endif
 	
 	#if NGUI_2_7_0_OR_NEWER
-	private Vector3 newPositionTwo;
+	private Vector3 contentShift;
 	private float startBoundSize;
 	#endif
 
@@ -52,11 +52,11 @@ public class AboutView : BaseView
 	
 	private void ResetContentPosition(bool fromStart = false)
 	{
-		newPositionTwo =  new Vector3(0, -(scrollView.panel.baseClipRegion.w / 2 + scrollView.transform.localPosition.y - (fromStart ? -60 : 300)));
-        scrollView.transform.localPosition += newPositionTwo;
+		contentShift =  new Vector3(0, -(scrollView.panel.baseClipRegion.w / 2 + scrollView.transform.localPosition.y - (fromStart ? -60 : 300)));
+        scrollView.transform.localPosition += contentShift;
         var clipOffset = scrollView.panel.clipOffset;
-        clipOffset.x -= newPositionTwo.x;
-        clipOffset.y -= newPositionTwo.y;
+        clipOffset.x -= contentShift.x;
+        clipOffset.y -= contentShift.y;
         scrollView.panel.clipOffset = clipOffset;
 	}
 	
