@@ -35,7 +35,7 @@ public class LevelCompletedView : BaseView
     private int reward;
     private int lastScore;
 
-    private int count = 2;
+    private int ticksRunning = 2;
 
     private float pauseBeforeMarge = 0.4f;
     private float timeMoveBonus = 0.2f;
@@ -111,7 +111,7 @@ public class LevelCompletedView : BaseView
 
     private void ClearData()
     {
-        count = 2;
+        ticksRunning = 2;
         addRewardScoreTick.transform.localPosition = oldPosition;
         addRewardScoreTick.GetComponent<UILabel>().alpha = 1;
         starsCount = 0;
@@ -265,7 +265,7 @@ public class LevelCompletedView : BaseView
 
     private void GoToScore()
     {
-		if(--count == 0){
+		if(--ticksRunning == 0){
 	        StartCoroutine(WaitAndMoveBonus(pauseBeforeMarge));
 		}
     }
