@@ -335,13 +335,13 @@ public class BaseObject : MonoBehaviour
 	}
 
 	/** isMoving is busy state  */
-	public bool IsMoving2()
+	public bool IsBurnMoving()
 	{
 		return fsa.curState == burnMoveState;
 	}
 
 	/** Place object on another tile with transition effect */
-	public virtual void MoveTo2(Tile tile)
+	public virtual void BurnMoveTo(Tile tile)
 	{
 		if(fsa.curState == burnMoveState)
 		{

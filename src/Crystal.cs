@@ -50,12 +50,12 @@ public class Crystal : BaseObject {
 		fsa.SetState(destroyState);
 	}
 	
-	public override void MoveTo2 (Tile tile)
+	public override void BurnMoveTo (Tile tile)
 	{
 		Vector3 backup = this.transform.position;
 		SetTile(tile);
 		transform.position = backup;
-		base.MoveTo2 (tile);
+		base.BurnMoveTo (tile);
 	}
 	
 	public	static	bool	Filter(Tile tile) {

@@ -1466,7 +1466,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                 }
                 else if (!Player.Instance.CanMoveTo(tile))
@@ -1475,7 +1475,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                     tile.State = TileState.OCCUPIED;
                 }
@@ -1510,7 +1510,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                 }
                 else if (!Player.Instance.CanMoveTo(tile))
@@ -1519,7 +1519,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                     tile.State = TileState.OCCUPIED;
                 }
@@ -1689,7 +1689,7 @@ public class GameController : MonoBehaviour
                 if ((float)-shiftAmount * Board.Instance.GetTileOffset2Y() != Vector3.zero)
                 {
                     obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetTileOffset2Y();
-                    obj.MoveTo2(tile);
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1763,7 +1763,7 @@ public class GameController : MonoBehaviour
                 if ((float)shiftAmount * Board.Instance.GetTileOffset2Y() != Vector3.zero)
                 {
                     obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetTileOffset2Y();
-                    obj.MoveTo2(tile);
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1842,7 +1842,7 @@ public class GameController : MonoBehaviour
                 if ((float)-shiftAmount * Board.Instance.GetTileOffset2X() != Vector3.zero)
                 {
                     obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetTileOffset2X();
-                    obj.MoveTo2(tile);
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1916,7 +1916,7 @@ public class GameController : MonoBehaviour
             if ((float)shiftAmount * Board.Instance.GetTileOffset2X() != Vector3.zero)
             {
                 obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetTileOffset2X();
-                obj.MoveTo2(tile);
+                obj.BurnMoveTo(tile);
             }
 
             if (GameSettings.debugMode)

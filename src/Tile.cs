@@ -373,7 +373,7 @@ public class Tile : MonoBehaviour
             if (objectPositionOffset != Vector3.zero)
             {
                 c.transform.localPosition += objectPositionOffset;
-                c.MoveTo2(this);
+                c.BurnMoveTo(this);
             }
         }
 
@@ -390,7 +390,7 @@ public class Tile : MonoBehaviour
                 if (objectPositionOffset != Vector3.zero)
                 {
                     obj.transform.localPosition += objectPositionOffset;
-                    obj.MoveTo2(this);
+                    obj.BurnMoveTo(this);
                 }
             }
         }
@@ -902,7 +902,7 @@ public class Tile : MonoBehaviour
             {
                 obj.GetTile().FromThisIsMoving = true;
                 destination.ToThisIsMoving = true;
-                obj.MoveTo2(destination);
+                obj.BurnMoveTo(destination);
             }
             else if (Player.OppositeFilter(obj)
                 && ForceField.OppositeFilter(obj))
