@@ -308,19 +308,19 @@ public class Board : MonoBehaviour
         return results;
     }
     
-    public float GetTileOffset2()
+    public float GetRefillOffset()
     {
         return tileSize * ( ( max_width - width ) / 2.0f + 1 );
     }
     
-    public Vector3 GetTileOffset2X()
+    public Vector3 GetRefillOffsetX()
     {
-        return new Vector3 ( GetTileOffset2(), 0, 0 );
+        return new Vector3 ( GetRefillOffset(), 0, 0 );
     }
     
-    public Vector3 GetTileOffset2Y()
+    public Vector3 GetRefillOffsetY()
     {
-        return new Vector3 ( 0, GetTileOffset2(), 0 );
+        return new Vector3 ( 0, GetRefillOffset(), 0 );
     }
         
     public Vector3 GetTileWorldPosition( int tileX, int tileY )
