@@ -1648,7 +1648,7 @@ public class GameController : MonoBehaviour
                     && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                     && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)-shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
+                    if (SetRandomObj(curTile1, -shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
@@ -1686,9 +1686,9 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)-shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
+                if (-shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetRefillOffsetY();
+                    obj.transform.localPosition += -shiftAmount * Board.Instance.GetRefillOffsetY();
                     obj.BurnMoveTo(tile);
                 }
 
@@ -1722,7 +1722,7 @@ public class GameController : MonoBehaviour
                     && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                     && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
+                    if (SetRandomObj(curTile1, shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
@@ -1760,9 +1760,9 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
+                if (shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetRefillOffsetY();
+                    obj.transform.localPosition += shiftAmount * Board.Instance.GetRefillOffsetY();
                     obj.BurnMoveTo(tile);
                 }
 
@@ -1801,7 +1801,7 @@ public class GameController : MonoBehaviour
                 {
                     if (curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile1.ToThisIsMoving // if in that tile someone is moving
-                        && SetRandomObj(curTile1, (float)-shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
+                        && SetRandomObj(curTile1, -shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
@@ -1839,9 +1839,9 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)-shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
+                if (-shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetRefillOffsetX();
+                    obj.transform.localPosition += -shiftAmount * Board.Instance.GetRefillOffsetX();
                     obj.BurnMoveTo(tile);
                 }
 
@@ -1875,7 +1875,7 @@ public class GameController : MonoBehaviour
                     && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                     && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
+                    if (SetRandomObj(curTile1, shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
@@ -1913,9 +1913,9 @@ public class GameController : MonoBehaviour
             obj.Direction = direct;
             obj.SetTile(tile);
 
-            if ((float)shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
+            if (shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
             {
-                obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetRefillOffsetX();
+                obj.transform.localPosition += shiftAmount * Board.Instance.GetRefillOffsetX();
                 obj.BurnMoveTo(tile);
             }
 
@@ -2040,7 +2040,7 @@ public class GameController : MonoBehaviour
                         && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                     { 
-                        curTile1.Load(curTileData, (float)-shiftAmount * Board.Instance.GetRefillOffsetX());
+                        curTile1.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
                     AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
                 }
@@ -2056,7 +2056,7 @@ public class GameController : MonoBehaviour
                         && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)shiftAmount * Board.Instance.GetRefillOffsetX());
+                        curTile1.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
 
                     AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
@@ -2094,7 +2094,7 @@ public class GameController : MonoBehaviour
                         && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)-shiftAmount * Board.Instance.GetRefillOffsetY());
+                        curTile1.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
                     AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
                 }
@@ -2110,7 +2110,7 @@ public class GameController : MonoBehaviour
                         && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile1.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)shiftAmount * Board.Instance.GetRefillOffsetY());
+                        curTile1.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
 
                     AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
