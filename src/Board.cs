@@ -835,7 +835,7 @@ public class Board : MonoBehaviour
             rowTiles.Sort((t1, t2) => Mathf.Abs(t1.X - sourse.X).CompareTo(Mathf.Abs(t2.X - sourse.X)));
         }
         
-        BurnRowTileCoroutine(rowTiles);
+        BurnRowTiles(rowTiles);
     }
     
     
@@ -887,10 +887,10 @@ public class Board : MonoBehaviour
             columnTiles.Sort((t1, t2) => Mathf.Abs(t1.Y - sourse.Y).CompareTo(Mathf.Abs(t2.Y - sourse.Y)));
         }
 
-        BurnColumnTileCoroutine(columnTiles);
+        BurnColumnTiles(columnTiles);
     }
 
-    private void BurnRowTileCoroutine(List<Tile> sorted)
+    private void BurnRowTiles(List<Tile> sorted)
     {
         counterOfBurnedLine++;
         float delay = -0.06f;
@@ -911,7 +911,7 @@ public class Board : MonoBehaviour
         }
     }
 
-    private void BurnColumnTileCoroutine(List<Tile> sorted)
+    private void BurnColumnTiles(List<Tile> sorted)
     {
         counterOfBurnedLine++;
         float delay = -0.06f;
