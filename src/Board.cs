@@ -199,10 +199,9 @@ public class Board : MonoBehaviour
 
     public void MarkNextMovehintTiles(Tile from, bool hint = true)
     {
-        Tile validTile = (Tile)from;
-        if (validTile != null)
+        if (from != null)
         {
-            validTile.ShowArrow(false);
+            from.ShowArrow(false);
         }
 
         foreach (Tile tile in tiles)
