@@ -277,7 +277,7 @@ public class Board : MonoBehaviour
             {
                 List<BaseObject> objs = tile.GetObjects().FindAll(delegate (BaseObject p)
                                        {
-                                           return p.GetTypeName().ToString() == s;
+                                           return p.GetTypeName() == s;
                                        });
                 if (objs.Count > 0)
                 {

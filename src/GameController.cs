@@ -1653,7 +1653,7 @@ public class GameController : MonoBehaviour
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1727,7 +1727,7 @@ public class GameController : MonoBehaviour
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1806,7 +1806,7 @@ public class GameController : MonoBehaviour
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1880,7 +1880,7 @@ public class GameController : MonoBehaviour
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
