@@ -1642,18 +1642,18 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.width; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
             {
-                Tile curTile1 = Board.Instance.GetTile(i, 0 + (curAmount - 1));
+                Tile curTile = Board.Instance.GetTile(i, 0 + (curAmount - 1));
 
                 if (levelData.probability.filledPersent >= ((float)(countInserted + 1) / (float)levelData.board.width * 100) // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, -shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
+                    if (SetRandomObj(curTile, -shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1662,7 +1662,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -1716,18 +1716,18 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.width; i++) 
             {
-                Tile curTile1 = Board.Instance.GetTile(i, height - (curAmount - 1));
+                Tile curTile = Board.Instance.GetTile(i, height - (curAmount - 1));
 
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.width * 100 // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
+                    if (SetRandomObj(curTile, shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1736,7 +1736,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -1796,17 +1796,17 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.height; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
             {
-                Tile curTile1 = Board.Instance.GetTile(0 + (curAmount - 1), i);
+                Tile curTile = Board.Instance.GetTile(0 + (curAmount - 1), i);
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.height * 100)// to chance to add 
                 {
-                    if (curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving // if in that tile someone is moving
-                        && SetRandomObj(curTile1, -shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
+                    if (curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving // if in that tile someone is moving
+                        && SetRandomObj(curTile, -shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1815,7 +1815,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -1870,17 +1870,17 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.height; i++)//burn right
             {
-                Tile curTile1 = Board.Instance.GetTile(height - (curAmount - 1), i);
+                Tile curTile = Board.Instance.GetTile(height - (curAmount - 1), i);
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.height * 100 // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
+                    if (SetRandomObj(curTile, shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1889,7 +1889,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
         }
         if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -2034,15 +2034,15 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.height; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
                 {
-                    Tile curTile1 = Board.Instance.GetTile(0 + (curAmount - 1), i);
+                    Tile curTile = Board.Instance.GetTile(0 + (curAmount - 1), i);
                     TileData curTileData = GetTileData(generatedTiles, 0 - fromLeeftCount, i);
                     if (curTileData != null 
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     { 
-                        curTile1.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetX());
+                        curTile.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromLeeftCount++;
             }
@@ -2050,16 +2050,16 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.height; i++)//burn right
                 {
-                    Tile curTile1 = Board.Instance.GetTile(height - (curAmount - 1), i);
+                    Tile curTile = Board.Instance.GetTile(height - (curAmount - 1), i);
                     TileData curTileData = GetTileData(generatedTiles, height + fromRightCount, i);
                     if (curTileData != null 
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetX());
+                        curTile.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
 
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromRightCount++;
             }
@@ -2088,15 +2088,15 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.width; i++)
                 {
-                    Tile curTile1 = Board.Instance.GetTile(i, 0 + (curAmount - 1));
+                    Tile curTile = Board.Instance.GetTile(i, 0 + (curAmount - 1));
                     TileData curTileData = GetTileData(generatedTiles, i, 0 - fromDowntCount);
                     if (curTileData != null
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetY());
+                        curTile.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromDowntCount++;
             }
@@ -2104,16 +2104,16 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.width; i++)
                 {
-                    Tile curTile1 = Board.Instance.GetTile(i, height - (curAmount - 1));
+                    Tile curTile = Board.Instance.GetTile(i, height - (curAmount - 1));
                     TileData curTileData = GetTileData(generatedTiles, i, height + fromUpCount);
                     if (curTileData != null
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetY());
+                        curTile.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
 
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromUpCount++;
             }
