@@ -120,7 +120,7 @@ public class GameController : MonoBehaviour
     public TweenAlpha bozonTweenAlpha;
 
     private int countInserted;
-    private int height;
+    private int lastRow;
     private int randTile;
     private int movesLeft;
     private int timeLeft;
@@ -1621,7 +1621,7 @@ public class GameController : MonoBehaviour
     private void GenerateTilesInRowWithProbability(int index,int shiftAmount, int curAmount)
     {
         countInserted = 0;
-        height = levelData.board.height - 1;
+        lastRow = levelData.board.height - 1;
 
         if (index < levelData.board.height / 2)// if past up row - burn down
         {
@@ -1700,7 +1700,7 @@ public class GameController : MonoBehaviour
         }
         else // if past down row - burn up
         {
-            if (index == height) //last row
+            if (index == lastRow) //last row
                 countInserted++;
 
             if (IntelegentRandomCheck())
@@ -1716,7 +1716,7 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.width; i++) 
             {
-                Tile curTile = Board.Instance.GetTile(i, height - (curAmount - 1));
+                Tile curTile = Board.Instance.GetTile(i, lastRow - (curAmount - 1));
 
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.width * 100 // to chance to add
                     && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
@@ -1743,7 +1743,7 @@ public class GameController : MonoBehaviour
             {
                 replace = false;
 
-                var tile = Board.Instance.GetRandomFreeTile(-1, height - (curAmount - 1));
+                var tile = Board.Instance.GetRandomFreeTile(-1, lastRow - (curAmount - 1));
 
                 if (tile == null || Player.Instance.GetTile() == tile)
                 {
@@ -1777,7 +1777,7 @@ public class GameController : MonoBehaviour
     private void GenerateTilesInColumnWithProbability(int index,int shiftAmount, int curAmount)
     {
         int countInserted = 0;
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
         if (index < levelData.board.width / 2)// if past right side - burn left
         {
             if (index == 0) //starting collumn
@@ -1853,7 +1853,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            if (index == height) //ending collumn
+            if (index == lastColumn) //ending collumn
                 countInserted++;
 
             if (IntelegentRandomCheck())
@@ -1870,7 +1870,7 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.height; i++)//burn right
             {
-                Tile curTile = Board.Instance.GetTile(height - (curAmount - 1), i);
+                Tile curTile = Board.Instance.GetTile(lastColumn - (curAmount - 1), i);
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.height * 100 // to chance to add
                     && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                     && !curTile.ToThisIsMoving) // if in that tile someone is moving
@@ -1896,7 +1896,7 @@ public class GameController : MonoBehaviour
         {
             replace = false;
 
-            var tile = Board.Instance.GetRandomFreeTile(height - (curAmount - 1), -1);
+            var tile = Board.Instance.GetRandomFreeTile(lastColumn - (curAmount - 1), -1);
 
             if (tile == null || Player.Instance.GetTile() == tile)
             {
@@ -1929,7 +1929,7 @@ public class GameController : MonoBehaviour
     private bool ColumnCouldBeAdded(int index)
     {
 
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
         int calculateEnds = 0;
 
         List<TileData> calculateTiles = levelData.board.tiles;
@@ -1953,7 +1953,7 @@ public class GameController : MonoBehaviour
         {
             for (int i = 0; i < levelData.board.height; i++)
             {
-                TileData tileData = GetTileData(calculateTiles, height + fromRightCount, i);
+                TileData tileData = GetTileData(calculateTiles, lastColumn + fromRightCount, i);
                 if (tileData == null)
                 {
                     continue;
@@ -1974,7 +1974,7 @@ public class GameController : MonoBehaviour
 
     private bool RowCouldBeAdded(int index)
     {
-        int height = levelData.board.height - 1;
+        int lastRow = levelData.board.height - 1;
         int calculateEnds = 0;
 
         List<TileData> calculateTiles = levelData.board.tiles;
@@ -1999,7 +1999,7 @@ public class GameController : MonoBehaviour
         {
             for (int i = 0; i < levelData.board.width; i++)
             {
-                TileData tileData = GetTileData(calculateTiles, i, height + fromUpCount);
+                TileData tileData = GetTileData(calculateTiles, i, lastRow + fromUpCount);
                 if (tileData == null)
                 {
                     continue;
@@ -2022,7 +2022,7 @@ public class GameController : MonoBehaviour
     public void PrefillColumn(int burnedIndex,int shiftAmount, int curAmount)
     {
 
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
 
         if (ColumnCouldBeAdded(burnedIndex))
         {
@@ -2050,8 +2050,8 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.height; i++)//burn right
                 {
-                    Tile curTile = Board.Instance.GetTile(height - (curAmount - 1), i);
-                    TileData curTileData = GetTileData(generatedTiles, height + fromRightCount, i);
+                    Tile curTile = Board.Instance.GetTile(lastColumn - (curAmount - 1), i);
+                    TileData curTileData = GetTileData(generatedTiles, lastColumn + fromRightCount, i);
                     if (curTileData != null 
                         && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile.ToThisIsMoving) // if in that tile someone is moving
@@ -2078,7 +2078,7 @@ public class GameController : MonoBehaviour
 
     public void PrefillRow(int burnedIndex, int shiftAmount, int curAmount)
     {
-        int height = levelData.board.height - 1;
+        int lastRow = levelData.board.height - 1;
 
         if (RowCouldBeAdded(burnedIndex) )
         {
@@ -2104,8 +2104,8 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.width; i++)
                 {
-                    Tile curTile = Board.Instance.GetTile(i, height - (curAmount - 1));
-                    TileData curTileData = GetTileData(generatedTiles, i, height + fromUpCount);
+                    Tile curTile = Board.Instance.GetTile(i, lastRow - (curAmount - 1));
+                    TileData curTileData = GetTileData(generatedTiles, i, lastRow + fromUpCount);
                     if (curTileData != null
                         && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
                         && !curTile.ToThisIsMoving) // if in that tile someone is moving
