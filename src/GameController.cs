@@ -125,8 +125,8 @@ public class GameController : MonoBehaviour
     private int movesLeft;
     private int timeLeft;
     private string nameTargetObject;
-    private int suma;
-    private int tInd;
+    private int sum;
+    private int targetIndex;
     private bool replace = true;
 
     void Awake()
@@ -1535,18 +1535,18 @@ public class GameController : MonoBehaviour
         {
             return 0;
         }
-        suma = 0;
+        sum = 0;
         for(int i = 0; i < levelData.objectsCondition.Count; ++i)
         {
-            suma +=  Mathf.Clamp(levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount);
+            sum +=  Mathf.Clamp(levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount);
         }
 
         if (GameSettings.debugMode)
         {
-            Debug.Log("SumObjectCondition: " + suma);
+            Debug.Log("SumObjectCondition: " + sum);
         }
 
-        return suma;
+        return sum;
     }
 
     private bool IntelegentRandomCheck()
@@ -1570,34 +1570,34 @@ public class GameController : MonoBehaviour
 
     private string GetIntelegentObject()
     {
-        tInd = 0;
-        BetterList<int> nLevels = new BetterList<int>();
+        targetIndex = 0;
+        BetterList<int> unmetConditions = new BetterList<int>();
 
         for (int i = 0; i < levelData.objectsCondition.Count; ++i)
         {
             if (levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount > 0)
             {
-                nLevels.Add(i);
+                unmetConditions.Add(i);
             }
         }
 
-        if (nLevels.size == 0)
+        if (unmetConditions.size == 0)
         {
             return null;
         }
 
-        tInd = nLevels.size == 1 ? nLevels[0] : nLevels[UnityEngine.Random.Range(0, nLevels.size)];
+        targetIndex = unmetConditions.size == 1 ? unmetConditions[0] : unmetConditions[UnityEngine.Random.Range(0, unmetConditions.size)];
 
-        if (tInd < levelData.objectsCondition.Count)
+        if (targetIndex < levelData.objectsCondition.Count)
         {
             ObjectProbabilityData namePredict;
-            if (levelData.objectsCondition[tInd].name == "Filler")
+            if (levelData.objectsCondition[targetIndex].name == "Filler")
             {
-                namePredict = levelData.probability.objList.Find(p => p.name.Contains(levelData.objectsCondition[tInd].name));
+                namePredict = levelData.probability.objList.Find(p => p.name.Contains(levelData.objectsCondition[targetIndex].name));
             }
             else
             {
-                namePredict = levelData.probability.objList.Find(p => p.name == levelData.objectsCondition[tInd].name);
+                namePredict = levelData.probability.objList.Find(p => p.name == levelData.objectsCondition[targetIndex].name);
             }
 
             if (namePredict != null)
