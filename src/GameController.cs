@@ -418,13 +418,13 @@ public class GameController : MonoBehaviour
 
         for (int i = 0, max = Math.Max(Board.Instance.width, Board.Instance.width); i < max; i++)
         {
-            Tile burnTiles = Board.Instance.GetTile(i, i);
-            if(burnTiles != null)
+            Tile diagonalTile = Board.Instance.GetTile(i, i);
+            if(diagonalTile != null)
             {
-                if (Board.Instance.CanBurnColumn(burnTiles.X))
-                    Board.Instance.BurnColumn(burnTiles.X);
-                if (Board.Instance.CanBurnRow(burnTiles.Y))
-                    Board.Instance.BurnRow(burnTiles.Y);
+                if (Board.Instance.CanBurnColumn(diagonalTile.X))
+                    Board.Instance.BurnColumn(diagonalTile.X);
+                if (Board.Instance.CanBurnRow(diagonalTile.Y))
+                    Board.Instance.BurnRow(diagonalTile.Y);
             }
         }
 
