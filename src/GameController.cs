@@ -735,18 +735,18 @@ public class GameController : MonoBehaviour
         levelData.RandomlyRotateAndFlip();
 
         currentLevelAchievments = new LevelData();
-        foreach (var who in levelData.objectsCondition)
+        foreach (var condition in levelData.objectsCondition)
         {
-            if(who.name =="MegaJump")
+            if(condition.name =="MegaJump")
             {
-                who.name = "Megajump";
+                condition.name = "Megajump";
             }
-            currentLevelAchievments.objectsCondition.Add(who.Clone());
+            currentLevelAchievments.objectsCondition.Add(condition.Clone());
         }
 
-        foreach (var who in currentLevelAchievments.objectsCondition)
+        foreach (var condition in currentLevelAchievments.objectsCondition)
         {
-            who.amount = 0;
+            condition.amount = 0;
         }
 
         fromLeeftCount = 1;
