@@ -80,15 +80,15 @@ public class Filler : BaseObject {
 				
 			}
 			index ++;
-			Filler IsFiller = tile.GetObject<Filler>();
-			if (IsFiller == this) 
+			Filler filler = tile.GetObject<Filler>();
+			if (filler == this) 
 			{
 				
 			} else if (!tile.IsVoid && !tile.IsOccupied && !tile.HasObject (ForceField.OppositeFilter)) {
 				tile.State = TileState.OCCUPIED;
 			}
-			else if (IsFiller != null) {
-				IsFiller.PerformAction(this);	
+			else if (filler != null) {
+				filler.PerformAction(this);	
 			}
 		}
 		
