@@ -40,7 +40,7 @@ public class PlanetEnvironment : MonoBehaviour
 	/// <summary>
 	/// Local positions of the ship object's children, captured in Start.
 	/// </summary>
-	private Vector3[] pa;
+	private Vector3[] childPositions;
 	private bool playIdle = false;
 	/// <summary>
 	/// Seconds to fade the idle layer fully in or out; it is also how early before a clip ends the
@@ -66,11 +66,11 @@ public class PlanetEnvironment : MonoBehaviour
 	void Start ()
 	{
 		QueueNextAnimation = false;
-		if (pa == null || pa.Length != shipObject.transform.childCount)
-			pa = new Vector3[shipObject.transform.childCount];
+		if (childPositions == null || childPositions.Length != shipObject.transform.childCount)
+			childPositions = new Vector3[shipObject.transform.childCount];
 	
 		for (int i=0;i<shipObject.transform.childCount;i++)
-			pa[i] = shipObject.transform.GetChild(i).localPosition;
+			childPositions[i] = shipObject.transform.GetChild(i).localPosition;
 	}
 
 	void Update()
