@@ -716,12 +716,12 @@ public class BaseObject : MonoBehaviour
 
 	public void ParentChanged(GameObject obj, int depth)
 	{
-		var parent = obj.GetComponentsInChildren<UIWidget>();
+		var widgets = obj.GetComponentsInChildren<UIWidget>();
 
-		foreach(var p in parent)
+		foreach(var widget in widgets)
 		{
-			p.ParentHasChanged();
-			p.depth += depth;
+			widget.ParentHasChanged();
+			widget.depth += depth;
 		}
 	}
 
