@@ -118,7 +118,7 @@ public class Board : MonoBehaviour
     
     public void MarkMovableTiles( bool withAnimations = true, bool withHandAnimation = false )
     {
-        bool isEasyLevel = GameController.Instance.levelData.id <= 7;
+        bool isEasyLevel = GameController.Instance.levelData.id <= GameSettings.lastLevelWithHints;
 
         bool allowHandForLevel = TutorialController.Instance.AllowHandForLevel(GameController.Instance.levelData.id);
 

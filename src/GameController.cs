@@ -338,7 +338,7 @@ public class GameController : MonoBehaviour
                 wrongTile.PlayEffect();
             }
 
-            if (levelData.id <= 7 && wrongTapHintPopup == null)
+            if (levelData.id <= GameSettings.lastLevelWithHints && wrongTapHintPopup == null)
             {
                 wrongTapHintPopup = NGUITools.AddChild(MainViewManager.Instance.gameView, hintPopup);
                 wrongTapHintPopup.GetComponent<HintPopup>().Message = Localization.Get("const_wrong_tile_message");
