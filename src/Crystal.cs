@@ -17,7 +17,7 @@ public class Crystal : BaseObject {
 	{
 		if (!GameController.Instance.IsLoadingLevel) 
 		{
-            if (Board.Instance.width < 6)   
+            if (Board.Instance.width < Board.max_width)   
             { 
                 StartCoroutine(ParticlePlayDelay(0.3f));
             }
