@@ -16,14 +16,14 @@ public class PlanetSectionManager : MonoBehaviour {
 
 		if (thisTransform.childCount > 1)
 		{
-			PlanetSection nextSection = (PlanetSection)thisTransform.GetChild(1).GetComponent<PlanetSection>();
+			PlanetSection nextSection = thisTransform.GetChild(1).GetComponent<PlanetSection>();
 			Vector3 dirToSection = (nextSection.sectionEnd.position - camera.transform.position).normalized;
 			
 			// A dot product of zero or less puts the point at or behind the camera's view plane.
 			if (Vector3.Dot(dirToSection, camera.transform.forward) <= 0)
 			{
-				PlanetSection firstSection = ((PlanetSection)thisTransform.GetChild(0).GetComponent<PlanetSection>());
-				PlanetSection lastSection = ((PlanetSection)thisTransform.GetChild(thisTransform.childCount - 1).GetComponent<PlanetSection>());
+				PlanetSection firstSection = thisTransform.GetChild(0).GetComponent<PlanetSection>();
+				PlanetSection lastSection = thisTransform.GetChild(thisTransform.childCount - 1).GetComponent<PlanetSection>();
 				ConnectSections(lastSection, firstSection);
 			}
 		}
@@ -39,7 +39,7 @@ public class PlanetSectionManager : MonoBehaviour {
 		if (planetSection == null) return transform.GetChild(0).GetComponent<PlanetSection>();
 
 		int currentSectionIndex = planetSection.transform.GetSiblingIndex();
-		return (PlanetSection)planetSection.transform.parent.GetChild(currentSectionIndex + 1).GetComponent<PlanetSection>();
+		return planetSection.transform.parent.GetChild(currentSectionIndex + 1).GetComponent<PlanetSection>();
 	}
 
 	public PlanetSection GetPreviousSection(PlanetSection planetSection)
@@ -49,7 +49,7 @@ public class PlanetSectionManager : MonoBehaviour {
 		int currentSectionIndex = planetSection.transform.GetSiblingIndex();
 		// The first child has no previous section and gives null.
 		if(currentSectionIndex - 1 < 0) return null;
-		return (PlanetSection)planetSection.transform.parent.GetChild(currentSectionIndex - 1).GetComponent<PlanetSection>();
+		return planetSection.transform.parent.GetChild(currentSectionIndex - 1).GetComponent<PlanetSection>();
 	}
 
 	public static void ConnectSections(PlanetSection section1, PlanetSection section2)
