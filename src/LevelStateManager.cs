@@ -68,8 +68,7 @@ public class LevelStateManager : MonoBehaviour
 	
 	public bool CanUseStates()
 	{
-		bool can = PlayerPrefs.GetInt("usePlayerHistory", 1) > 0 ? true : false;
-		return can;
+		return PlayerPrefs.GetInt("usePlayerHistory", 1) > 0;
 	}
 	
 	public void ClearHistory()
