@@ -990,10 +990,9 @@ public class Board : MonoBehaviour
         List<int> removed = new List<int>();
         for ( int i = height / 2; i < height; i++ )
         {
-            int index = i;
-            if ( burningRows.Contains( index ) )
+            if ( burningRows.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
 
@@ -1023,10 +1022,9 @@ public class Board : MonoBehaviour
         
         for ( int i = width / 2; i < width; i++ )
         {
-            int index = i;
-            if ( burningColumns.Contains( index ) )
+            if ( burningColumns.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
@@ -1056,10 +1054,9 @@ public class Board : MonoBehaviour
         
         for ( int i = height / 2 - 1; i >= 0; i-- )
         {
-            int index = i;
-            if ( burningRows.Contains( index ) )
+            if ( burningRows.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
@@ -1089,10 +1086,9 @@ public class Board : MonoBehaviour
         
         for ( int i = width / 2 - 1; i >= 0; i-- )
         {
-            int index = i;
-            if ( burningColumns.Contains( index ) )
+            if ( burningColumns.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
