@@ -386,14 +386,14 @@ public class BaseObject : MonoBehaviour
 	//Transfer Obj
 	public void TransferObjectWithEffectToHUD(float duration = 0.6f)
 	{
-		var goalInHUD = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == this.GetTypeName());
-		if(goalInHUD == null)
+		var goalObject = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == this.GetTypeName());
+		if(goalObject == null)
 		{
 			OnTransferedToHUD();
 			return;
 		}
 
-		goalInHud = goalInHUD.GetComponent<GoalWithoutCheckVisualize>();
+		goalInHud = goalObject.GetComponent<GoalWithoutCheckVisualize>();
 		this.gameObject.transform.parent = GameController.Instance.transferingPanel.transform;
 		ParentChanged(this.gameObject, 20);
 		CreateTrail();
