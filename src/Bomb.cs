@@ -55,8 +55,8 @@ public class Bomb : BaseObject {
 			tiles.AddRange(Board.Instance.GetDiagonalTiles (currentTile));
 		}
 
-		Tile tt = GetTile ();
-		tiles.Sort ((t1, t2) => (Mathf.Pow (t1.Y - tt.Y, 2) + Mathf.Pow (t1.X - tt.X, 2)).CompareTo(Mathf.Pow (t2.Y - tt.Y, 2) + Mathf.Pow (t2.X - tt.X, 2)));
+		Tile center = GetTile ();
+		tiles.Sort ((t1, t2) => (Mathf.Pow (t1.Y - center.Y, 2) + Mathf.Pow (t1.X - center.X, 2)).CompareTo(Mathf.Pow (t2.Y - center.Y, 2) + Mathf.Pow (t2.X - center.X, 2)));
 
 		fireState.nextState = idleState;
 		fsa.SetState (fireState);
@@ -67,11 +67,11 @@ public class Bomb : BaseObject {
 	}
 
 	public System.Collections.IEnumerator BurnCoroutine (Callback onFinishBurn) {
-		Tile ct = GetTile ();
+		Tile center = GetTile ();
 		float dist = 0;
 
 		foreach (Tile tile in tiles) {
-			dist = Mathf.Pow (tile.Y - ct.Y, 2) + Mathf.Pow (tile.X - ct.X, 2);
+			dist = Mathf.Pow (tile.Y - center.Y, 2) + Mathf.Pow (tile.X - center.X, 2);
 			if (Mathf.Abs (prevDist - dist) > 0.1f) {
 				prevDist = dist;
 				yield return new WaitForSeconds (0.05f);

@@ -51,8 +51,8 @@ public class Filler : BaseObject {
 			targetTiles.AddRange(Board.Instance.GetDiagonalTiles(currentTile));
 		}
 
-		Tile tt = GetTile();
-		targetTiles.Sort((t1, t2) => (Mathf.Pow(t1.Y - tt.Y, 2) + Mathf.Pow(t1.X - tt.X, 2)).CompareTo(Mathf.Pow(t2.Y - tt.Y, 2) + Mathf.Pow(t2.X - tt.X, 2)));
+		Tile center = GetTile();
+		targetTiles.Sort((t1, t2) => (Mathf.Pow(t1.Y - center.Y, 2) + Mathf.Pow(t1.X - center.X, 2)).CompareTo(Mathf.Pow(t2.Y - center.Y, 2) + Mathf.Pow(t2.X - center.X, 2)));
 				
 		StartCoroutine(FillCoroutine(targetTiles));
 	
@@ -66,12 +66,12 @@ public class Filler : BaseObject {
 	IEnumerator FillCoroutine(List<Tile> tiles) {
 		fsa.SetState(new EmptyState());
 		
-		Tile ct = GetTile();
+		Tile center = GetTile();
 		float dist = 0.0f;
 		int index = 0;
 		
 		foreach (var tile in tiles) {
-			dist = Mathf.Pow(tile.Y - ct.Y, 2) + Mathf.Pow(tile.X - ct.X, 2);
+			dist = Mathf.Pow(tile.Y - center.Y, 2) + Mathf.Pow(tile.X - center.X, 2);
 			if(Mathf.Abs(prevDist - dist) > 0.1f ) {
 				prevDist = dist;
 				yield return new WaitForSeconds(0.05f);
