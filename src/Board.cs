@@ -1252,7 +1252,7 @@ public class Board : MonoBehaviour
         return tiles;
     }
 
-    void ShowHand(Tile canMove, bool useAnimation = false)
+    void ShowHand(Tile targetTile, bool useAnimation = false)
     {
         if (handObject == null)
         {
@@ -1263,7 +1263,7 @@ public class Board : MonoBehaviour
 
         if (TutorialController.Instance.ChangeTargetForHand(GameController.Instance.levelData.id))
         {
-            canMove = TutorialController.Instance.TargetTile;
+            targetTile = TutorialController.Instance.TargetTile;
         }
 
         var handItem = handObject.GetComponent<HandItemControll>();
@@ -1271,13 +1271,13 @@ public class Board : MonoBehaviour
         
         if (!TutorialController.Instance.withAnimationHand(GameController.Instance.levelData.id))
         {
-            handObject.transform.position = new Vector3(canMove.transform.position.x, canMove.transform.position.y, handObject.transform.position.z);
+            handObject.transform.position = new Vector3(targetTile.transform.position.x, targetTile.transform.position.y, handObject.transform.position.z);
             handItem.DeactivateRings();
             handItem.StartAnimation("IDLE");
         }
         else
         {
-            handObject.transform.position = canMove.transform.position;
+            handObject.transform.position = targetTile.transform.position;
             handItem.StartAnimation("TapHold");
         }
     }
