@@ -96,13 +96,13 @@ public partial class BundleManager: MonoBehaviour
 
 		UnityEngine.Object resObj = null;
 		if(data != null && data.assetBundle != null) {
-			AssetBundleRequest prefInst = data.assetBundle.LoadAsync(objectName, objectType); 
+			AssetBundleRequest request = data.assetBundle.LoadAsync(objectName, objectType); 
 				
-			if(!prefInst.isDone) {
-				yield return prefInst;
+			if(!request.isDone) {
+				yield return request;
 			}
 			
-			resObj = prefInst.asset as UnityEngine.Object;
+			resObj = request.asset as UnityEngine.Object;
 		}
 		
 		if(callback != null) {
