@@ -102,7 +102,7 @@ public partial class BundleManager: MonoBehaviour
 				yield return request;
 			}
 			
-			resObj = request.asset as UnityEngine.Object;
+			resObj = request.asset;
 		}
 		
 		if(callback != null) {
