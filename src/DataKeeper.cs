@@ -36,7 +36,7 @@ public class DataKeeper : MonoBehaviour
 			_instance.RemoveSelf();
 		}
 
-		GameObject clone = Instantiate(Resources.Load<GameObject>(prefabName)) as GameObject;
+		Instantiate(Resources.Load<GameObject>(prefabName));
 		BundleManager.Instance.UnloadAll();
 		BundleManager.Instance.LoadObjectAsync(bundleUID, prefabName, typeof(GameObject), (obj, immediate) => {
 			GameObject pref = obj as GameObject;
