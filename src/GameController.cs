@@ -2140,7 +2140,7 @@ public class GameController : MonoBehaviour
             RefreshHUD();
         }
 
-        ThickRowBurn();
+        TickLinesGoal();
 
         SetAchievementsAfterBurnLine();
 
@@ -2156,7 +2156,7 @@ public class GameController : MonoBehaviour
             RefreshHUD();
         }
 
-        ThickRowBurn();
+        TickLinesGoal();
 
         SetAchievementsAfterBurnLine();
 
@@ -2183,7 +2183,7 @@ public class GameController : MonoBehaviour
         AchievementsManager.Instance.IncrementParameterValue(AchievementParameters.BurnNumber, 1);
     }
 
-    private void ThickRowBurn()
+    private void TickLinesGoal()
     {
         var lineGoalGO = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == "Lines");
         if(lineGoalGO == null)
