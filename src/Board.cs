@@ -268,7 +268,7 @@ public class Board : MonoBehaviour
         return count;
     }
 
-    public int GetAllTileType(string s)
+    public int GetAllTileType(string typeName)
     {
         int count = 0;
         foreach (Tile tile in tiles)
@@ -277,7 +277,7 @@ public class Board : MonoBehaviour
             {
                 List<BaseObject> objs = tile.GetObjects().FindAll(delegate (BaseObject p)
                                        {
-                                           return p.GetTypeName() == s;
+                                           return p.GetTypeName() == typeName;
                                        });
                 if (objs.Count > 0)
                 {
