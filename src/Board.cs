@@ -440,10 +440,10 @@ public class Board : MonoBehaviour
             return false;
         }
 
-        Joker j= startTile.GetObject<Joker>();
-        if(j!=null)
+        Joker joker= startTile.GetObject<Joker>();
+        if(joker!=null)
         {
-            lastJokers.Add(j);
+            lastJokers.Add(joker);
         }
 
         foreach (Tile t in tiles)
