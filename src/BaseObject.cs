@@ -613,10 +613,10 @@ public class BaseObject : MonoBehaviour
 
 	public void ShowTutorial()
 	{
-		StartCoroutine(ShowpTutorialPopup());
+		StartCoroutine(ShowTutorialPopup());
 	}
 
-	IEnumerator ShowpTutorialPopup()
+	IEnumerator ShowTutorialPopup()
 	{
 		yield return new WaitForSeconds(1f);
 		ShowTutorialAtFirstTime();

@@ -431,7 +431,7 @@ public class Board : MonoBehaviour
 
     public bool JokerDeadLock(Tile startTile, List<Joker> lastJokers )
     {
-        if(startTile.HasObject(new Predicate<BaseObject>[] { Joker.OpposideFilter, Player.OppositeFilter }))
+        if(startTile.HasObject(new Predicate<BaseObject>[] { Joker.OppositeFilter, Player.OppositeFilter }))
         {
             return false;
         }
@@ -740,7 +740,7 @@ public class Board : MonoBehaviour
     {
         if (tile.State == TileState.VOID)
         {
-            VoidObject vObj=ObjectManager.Instance.CreateVoidObjedt();
+            VoidObject vObj=ObjectManager.Instance.CreateVoidObject();
             tile.State = TileState.FREE;
             vObj.SetTile(tile);
         }

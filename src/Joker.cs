@@ -68,7 +68,7 @@ public class Joker : BaseObject {
 		return "Joker";
 	}
 	
-	public	static	bool	OpposideFilter(BaseObject obj) {
+	public	static	bool	OppositeFilter(BaseObject obj) {
 		return !Filter(obj);
 	}
 	

@@ -2,7 +2,7 @@
  * Scene factory that turns prefab names into instances and plays a destroy sound for each object
  * type. Prefabs are looked up by GameObject name. The objects list holds the BaseObject components
  * of those prefabs themselves, is filled in Start, and is matched by GetTypeName rather than by
- * name. Creation goes through CreateBaseObject, with CreateCrystal and CreateVoidObjedt as
+ * name. Creation goes through CreateBaseObject, with CreateCrystal and CreateVoidObject as
  * shortcuts, while Player comes from PlayersController instead of the prefab list.
  */
 using System.Collections.Generic;
@@ -131,7 +131,7 @@ public class ObjectManager : MonoBehaviour
         return CreateBaseObject("Crystal") as Crystal;
     }
 
-    public VoidObject CreateVoidObjedt() // Создание пустого тайла
+    public VoidObject CreateVoidObject() // Создание пустого тайла
     {
         return CreateBaseObject("VoidObject") as VoidObject;
     }
