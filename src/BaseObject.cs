@@ -335,13 +335,13 @@ public class BaseObject : MonoBehaviour
 	}
 
 	/** isMoving is busy state  */
-	public bool IsMoving2()
+	public bool IsBurnMoving()
 	{
 		return fsa.curState == burnMoveState;
 	}
 
 	/** Place object on another tile with transition effect */
-	public virtual void MoveTo2(Tile tile)
+	public virtual void BurnMoveTo(Tile tile)
 	{
 		if(fsa.curState == burnMoveState)
 		{
@@ -386,14 +386,14 @@ public class BaseObject : MonoBehaviour
 	//Transfer Obj
 	public void TransferObjectWithEffectToHUD(float duration = 0.6f)
 	{
-		var goalInHUD = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == this.GetTypeName());
-		if(goalInHUD == null)
+		var goalObject = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == this.GetTypeName());
+		if(goalObject == null)
 		{
 			OnTransferedToHUD();
 			return;
 		}
 
-		goalInHud = goalInHUD.GetComponent<GoalWithoutCheckVisualize>();
+		goalInHud = goalObject.GetComponent<GoalWithoutCheckVisualize>();
 		this.gameObject.transform.parent = GameController.Instance.transferingPanel.transform;
 		ParentChanged(this.gameObject, 20);
 		CreateTrail();
@@ -613,10 +613,10 @@ public class BaseObject : MonoBehaviour
 
 	public void ShowTutorial()
 	{
-		StartCoroutine(ShowpTutorialPopup());
+		StartCoroutine(ShowTutorialPopup());
 	}
 
-	IEnumerator ShowpTutorialPopup()
+	IEnumerator ShowTutorialPopup()
 	{
 		yield return new WaitForSeconds(1f);
 		ShowTutorialAtFirstTime();
@@ -716,12 +716,12 @@ public class BaseObject : MonoBehaviour
 
 	public void ParentChanged(GameObject obj, int depth)
 	{
-		var parent = obj.GetComponentsInChildren<UIWidget>();
+		var widgets = obj.GetComponentsInChildren<UIWidget>();
 
-		foreach(var p in parent)
+		foreach(var widget in widgets)
 		{
-			p.ParentHasChanged();
-			p.depth += depth;
+			widget.ParentHasChanged();
+			widget.depth += depth;
 		}
 	}
 

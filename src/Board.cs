@@ -118,7 +118,7 @@ public class Board : MonoBehaviour
     
     public void MarkMovableTiles( bool withAnimations = true, bool withHandAnimation = false )
     {
-        bool isEasyLevel = GameController.Instance.levelData.id <= 7;
+        bool isEasyLevel = GameController.Instance.levelData.id <= GameSettings.lastLevelWithHints;
 
         bool allowHandForLevel = TutorialController.Instance.AllowHandForLevel(GameController.Instance.levelData.id);
 
@@ -199,10 +199,9 @@ public class Board : MonoBehaviour
 
     public void MarkNextMovehintTiles(Tile from, bool hint = true)
     {
-        Tile validTile = (Tile)from;
-        if (validTile != null)
+        if (from != null)
         {
-            validTile.ShowArrow(false);
+            from.ShowArrow(false);
         }
 
         foreach (Tile tile in tiles)
@@ -269,7 +268,7 @@ public class Board : MonoBehaviour
         return count;
     }
 
-    public int GetAllTileType(string s)
+    public int GetAllTileType(string typeName)
     {
         int count = 0;
         foreach (Tile tile in tiles)
@@ -278,7 +277,7 @@ public class Board : MonoBehaviour
             {
                 List<BaseObject> objs = tile.GetObjects().FindAll(delegate (BaseObject p)
                                        {
-                                           return p.GetTypeName().ToString() == s;
+                                           return p.GetTypeName() == typeName;
                                        });
                 if (objs.Count > 0)
                 {
@@ -308,19 +307,19 @@ public class Board : MonoBehaviour
         return results;
     }
     
-    public float GetTileOffset2()
+    public float GetRefillOffset()
     {
         return tileSize * ( ( max_width - width ) / 2.0f + 1 );
     }
     
-    public Vector3 GetTileOffset2X()
+    public Vector3 GetRefillOffsetX()
     {
-        return new Vector3 ( GetTileOffset2(), 0, 0 );
+        return new Vector3 ( GetRefillOffset(), 0, 0 );
     }
     
-    public Vector3 GetTileOffset2Y()
+    public Vector3 GetRefillOffsetY()
     {
-        return new Vector3 ( 0, GetTileOffset2(), 0 );
+        return new Vector3 ( 0, GetRefillOffset(), 0 );
     }
         
     public Vector3 GetTileWorldPosition( int tileX, int tileY )
@@ -432,7 +431,7 @@ public class Board : MonoBehaviour
 
     public bool JokerDeadLock(Tile startTile, List<Joker> lastJokers )
     {
-        if(startTile.HasObject(new Predicate<BaseObject>[] { Joker.OpposideFilter, Player.OppositeFilter }))
+        if(startTile.HasObject(new Predicate<BaseObject>[] { Joker.OppositeFilter, Player.OppositeFilter }))
         {
             return false;
         }
@@ -441,10 +440,10 @@ public class Board : MonoBehaviour
             return false;
         }
 
-        Joker j= startTile.GetObject<Joker>();
-        if(j!=null)
+        Joker joker= startTile.GetObject<Joker>();
+        if(joker!=null)
         {
-            lastJokers.Add(j);
+            lastJokers.Add(joker);
         }
 
         foreach (Tile t in tiles)
@@ -741,7 +740,7 @@ public class Board : MonoBehaviour
     {
         if (tile.State == TileState.VOID)
         {
-            VoidObject vObj=ObjectManager.Instance.CreateVoidObjedt();
+            VoidObject vObj=ObjectManager.Instance.CreateVoidObject();
             tile.State = TileState.FREE;
             vObj.SetTile(tile);
         }
@@ -835,7 +834,7 @@ public class Board : MonoBehaviour
             rowTiles.Sort((t1, t2) => Mathf.Abs(t1.X - sourse.X).CompareTo(Mathf.Abs(t2.X - sourse.X)));
         }
         
-        BurnRowTileCoroutine(rowTiles);
+        BurnRowTiles(rowTiles);
     }
     
     
@@ -887,10 +886,10 @@ public class Board : MonoBehaviour
             columnTiles.Sort((t1, t2) => Mathf.Abs(t1.Y - sourse.Y).CompareTo(Mathf.Abs(t2.Y - sourse.Y)));
         }
 
-        BurnColumnTileCoroutine(columnTiles);
+        BurnColumnTiles(columnTiles);
     }
 
-    private void BurnRowTileCoroutine(List<Tile> sorted)
+    private void BurnRowTiles(List<Tile> sorted)
     {
         counterOfBurnedLine++;
         float delay = -0.06f;
@@ -911,7 +910,7 @@ public class Board : MonoBehaviour
         }
     }
 
-    private void BurnColumnTileCoroutine(List<Tile> sorted)
+    private void BurnColumnTiles(List<Tile> sorted)
     {
         counterOfBurnedLine++;
         float delay = -0.06f;
@@ -991,10 +990,9 @@ public class Board : MonoBehaviour
         List<int> removed = new List<int>();
         for ( int i = height / 2; i < height; i++ )
         {
-            int index = i;
-            if ( burningRows.Contains( index ) )
+            if ( burningRows.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
 
@@ -1024,10 +1022,9 @@ public class Board : MonoBehaviour
         
         for ( int i = width / 2; i < width; i++ )
         {
-            int index = i;
-            if ( burningColumns.Contains( index ) )
+            if ( burningColumns.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
@@ -1057,10 +1054,9 @@ public class Board : MonoBehaviour
         
         for ( int i = height / 2 - 1; i >= 0; i-- )
         {
-            int index = i;
-            if ( burningRows.Contains( index ) )
+            if ( burningRows.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
@@ -1090,10 +1086,9 @@ public class Board : MonoBehaviour
         
         for ( int i = width / 2 - 1; i >= 0; i-- )
         {
-            int index = i;
-            if ( burningColumns.Contains( index ) )
+            if ( burningColumns.Contains( i ) )
             {
-                removed.Add( index );
+                removed.Add( i );
             }
         }
         
@@ -1257,7 +1252,7 @@ public class Board : MonoBehaviour
         return tiles;
     }
 
-    void ShowHand(Tile canMove, bool useAnimation = false)
+    void ShowHand(Tile targetTile, bool useAnimation = false)
     {
         if (handObject == null)
         {
@@ -1268,7 +1263,7 @@ public class Board : MonoBehaviour
 
         if (TutorialController.Instance.ChangeTargetForHand(GameController.Instance.levelData.id))
         {
-            canMove = TutorialController.Instance.TargetTile;
+            targetTile = TutorialController.Instance.TargetTile;
         }
 
         var handItem = handObject.GetComponent<HandItemControll>();
@@ -1276,13 +1271,13 @@ public class Board : MonoBehaviour
         
         if (!TutorialController.Instance.withAnimationHand(GameController.Instance.levelData.id))
         {
-            handObject.transform.position = new Vector3(canMove.transform.position.x, canMove.transform.position.y, handObject.transform.position.z);
+            handObject.transform.position = new Vector3(targetTile.transform.position.x, targetTile.transform.position.y, handObject.transform.position.z);
             handItem.DeactivateRings();
             handItem.StartAnimation("IDLE");
         }
         else
         {
-            handObject.transform.position = canMove.transform.position;
+            handObject.transform.position = targetTile.transform.position;
             handItem.StartAnimation("TapHold");
         }
     }

@@ -17,7 +17,7 @@ public class Crystal : BaseObject {
 	{
 		if (!GameController.Instance.IsLoadingLevel) 
 		{
-            if (Board.Instance.width < 6)   
+            if (Board.Instance.width < Board.max_width)   
             { 
                 StartCoroutine(ParticlePlayDelay(0.3f));
             }
@@ -50,12 +50,12 @@ public class Crystal : BaseObject {
 		fsa.SetState(destroyState);
 	}
 	
-	public override void MoveTo2 (Tile tile)
+	public override void BurnMoveTo (Tile tile)
 	{
 		Vector3 backup = this.transform.position;
 		SetTile(tile);
 		transform.position = backup;
-		base.MoveTo2 (tile);
+		base.BurnMoveTo (tile);
 	}
 	
 	public	static	bool	Filter(Tile tile) {

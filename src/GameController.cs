@@ -120,13 +120,13 @@ public class GameController : MonoBehaviour
     public TweenAlpha bozonTweenAlpha;
 
     private int countInserted;
-    private int height;
+    private int lastRow;
     private int randTile;
     private int movesLeft;
     private int timeLeft;
     private string nameTargetObject;
-    private int suma;
-    private int tInd;
+    private int sum;
+    private int targetIndex;
     private bool replace = true;
 
     void Awake()
@@ -338,7 +338,7 @@ public class GameController : MonoBehaviour
                 wrongTile.PlayEffect();
             }
 
-            if (levelData.id <= 7 && wrongTapHintPopup == null)
+            if (levelData.id <= GameSettings.lastLevelWithHints && wrongTapHintPopup == null)
             {
                 wrongTapHintPopup = NGUITools.AddChild(MainViewManager.Instance.gameView, hintPopup);
                 wrongTapHintPopup.GetComponent<HintPopup>().Message = Localization.Get("const_wrong_tile_message");
@@ -418,13 +418,13 @@ public class GameController : MonoBehaviour
 
         for (int i = 0, max = Math.Max(Board.Instance.width, Board.Instance.width); i < max; i++)
         {
-            Tile burnTiles = Board.Instance.GetTile(i, i);
-            if(burnTiles != null)
+            Tile diagonalTile = Board.Instance.GetTile(i, i);
+            if(diagonalTile != null)
             {
-                if (Board.Instance.CanBurnColumn(burnTiles.X))
-                    Board.Instance.BurnColumn(burnTiles.X);
-                if (Board.Instance.CanBurnRow(burnTiles.Y))
-                    Board.Instance.BurnRow(burnTiles.Y);
+                if (Board.Instance.CanBurnColumn(diagonalTile.X))
+                    Board.Instance.BurnColumn(diagonalTile.X);
+                if (Board.Instance.CanBurnRow(diagonalTile.Y))
+                    Board.Instance.BurnRow(diagonalTile.Y);
             }
         }
 
@@ -735,18 +735,18 @@ public class GameController : MonoBehaviour
         levelData.RandomlyRotateAndFlip();
 
         currentLevelAchievments = new LevelData();
-        foreach (var who in levelData.objectsCondition)
+        foreach (var condition in levelData.objectsCondition)
         {
-            if(who.name =="MegaJump")
+            if(condition.name =="MegaJump")
             {
-                who.name = "Megajump";
+                condition.name = "Megajump";
             }
-            currentLevelAchievments.objectsCondition.Add(who.Clone());
+            currentLevelAchievments.objectsCondition.Add(condition.Clone());
         }
 
-        foreach (var who in currentLevelAchievments.objectsCondition)
+        foreach (var condition in currentLevelAchievments.objectsCondition)
         {
-            who.amount = 0;
+            condition.amount = 0;
         }
 
         fromLeeftCount = 1;
@@ -1466,7 +1466,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                 }
                 else if (!Player.Instance.CanMoveTo(tile))
@@ -1475,7 +1475,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                     tile.State = TileState.OCCUPIED;
                 }
@@ -1510,7 +1510,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                 }
                 else if (!Player.Instance.CanMoveTo(tile))
@@ -1519,7 +1519,7 @@ public class GameController : MonoBehaviour
                     if (objectPositionOffset != Vector3.zero)
                     {
                         obj.transform.localPosition += objectPositionOffset;
-                        obj.MoveTo2(tile);
+                        obj.BurnMoveTo(tile);
                     }
                     tile.State = TileState.OCCUPIED;
                 }
@@ -1535,18 +1535,18 @@ public class GameController : MonoBehaviour
         {
             return 0;
         }
-        suma = 0;
+        sum = 0;
         for(int i = 0; i < levelData.objectsCondition.Count; ++i)
         {
-            suma +=  Mathf.Clamp(levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount);
+            sum +=  Mathf.Clamp(levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount, 0, levelData.objectsCondition[i].amount);
         }
 
         if (GameSettings.debugMode)
         {
-            Debug.Log("SumObjectCondition: " + suma);
+            Debug.Log("SumObjectCondition: " + sum);
         }
 
-        return suma;
+        return sum;
     }
 
     private bool IntelegentRandomCheck()
@@ -1570,34 +1570,34 @@ public class GameController : MonoBehaviour
 
     private string GetIntelegentObject()
     {
-        tInd = 0;
-        BetterList<int> nLevels = new BetterList<int>();
+        targetIndex = 0;
+        BetterList<int> unmetConditions = new BetterList<int>();
 
         for (int i = 0; i < levelData.objectsCondition.Count; ++i)
         {
             if (levelData.objectsCondition[i].amount - currentLevelAchievments.objectsCondition[i].amount > 0)
             {
-                nLevels.Add(i);
+                unmetConditions.Add(i);
             }
         }
 
-        if (nLevels.size == 0)
+        if (unmetConditions.size == 0)
         {
             return null;
         }
 
-        tInd = nLevels.size == 1 ? nLevels[0] : nLevels[UnityEngine.Random.Range(0, nLevels.size)];
+        targetIndex = unmetConditions.size == 1 ? unmetConditions[0] : unmetConditions[UnityEngine.Random.Range(0, unmetConditions.size)];
 
-        if (tInd < levelData.objectsCondition.Count)
+        if (targetIndex < levelData.objectsCondition.Count)
         {
             ObjectProbabilityData namePredict;
-            if (levelData.objectsCondition[tInd].name == "Filler")
+            if (levelData.objectsCondition[targetIndex].name == "Filler")
             {
-                namePredict = levelData.probability.objList.Find(p => p.name.Contains(levelData.objectsCondition[tInd].name));
+                namePredict = levelData.probability.objList.Find(p => p.name.Contains(levelData.objectsCondition[targetIndex].name));
             }
             else
             {
-                namePredict = levelData.probability.objList.Find(p => p.name == levelData.objectsCondition[tInd].name);
+                namePredict = levelData.probability.objList.Find(p => p.name == levelData.objectsCondition[targetIndex].name);
             }
 
             if (namePredict != null)
@@ -1621,7 +1621,7 @@ public class GameController : MonoBehaviour
     private void GenerateTilesInRowWithProbability(int index,int shiftAmount, int curAmount)
     {
         countInserted = 0;
-        height = levelData.board.height - 1;
+        lastRow = levelData.board.height - 1;
 
         if (index < levelData.board.height / 2)// if past up row - burn down
         {
@@ -1642,18 +1642,18 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.width; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
             {
-                Tile curTile1 = Board.Instance.GetTile(i, 0 + (curAmount - 1));
+                Tile curTile = Board.Instance.GetTile(i, 0 + (curAmount - 1));
 
                 if (levelData.probability.filledPersent >= ((float)(countInserted + 1) / (float)levelData.board.width * 100) // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)-shiftAmount * Board.Instance.GetTileOffset2Y()))//to count only success added tiles
+                    if (SetRandomObj(curTile, -shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1662,7 +1662,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -1686,10 +1686,10 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)-shiftAmount * Board.Instance.GetTileOffset2Y() != Vector3.zero)
+                if (-shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetTileOffset2Y();
-                    obj.MoveTo2(tile);
+                    obj.transform.localPosition += -shiftAmount * Board.Instance.GetRefillOffsetY();
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1700,7 +1700,7 @@ public class GameController : MonoBehaviour
         }
         else // if past down row - burn up
         {
-            if (index == height) //last row
+            if (index == lastRow) //last row
                 countInserted++;
 
             if (IntelegentRandomCheck())
@@ -1716,18 +1716,18 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.width; i++) 
             {
-                Tile curTile1 = Board.Instance.GetTile(i, height - (curAmount - 1));
+                Tile curTile = Board.Instance.GetTile(i, lastRow - (curAmount - 1));
 
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.width * 100 // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)shiftAmount * Board.Instance.GetTileOffset2Y()))//to count only success added tiles
+                    if (SetRandomObj(curTile, shiftAmount * Board.Instance.GetRefillOffsetY()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1736,14 +1736,14 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
             {
                 replace = false;
 
-                var tile = Board.Instance.GetRandomFreeTile(-1, height - (curAmount - 1));
+                var tile = Board.Instance.GetRandomFreeTile(-1, lastRow - (curAmount - 1));
 
                 if (tile == null || Player.Instance.GetTile() == tile)
                 {
@@ -1760,10 +1760,10 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)shiftAmount * Board.Instance.GetTileOffset2Y() != Vector3.zero)
+                if (shiftAmount * Board.Instance.GetRefillOffsetY() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetTileOffset2Y();
-                    obj.MoveTo2(tile);
+                    obj.transform.localPosition += shiftAmount * Board.Instance.GetRefillOffsetY();
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1777,7 +1777,7 @@ public class GameController : MonoBehaviour
     private void GenerateTilesInColumnWithProbability(int index,int shiftAmount, int curAmount)
     {
         int countInserted = 0;
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
         if (index < levelData.board.width / 2)// if past right side - burn left
         {
             if (index == 0) //starting collumn
@@ -1796,17 +1796,17 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.height; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
             {
-                Tile curTile1 = Board.Instance.GetTile(0 + (curAmount - 1), i);
+                Tile curTile = Board.Instance.GetTile(0 + (curAmount - 1), i);
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.height * 100)// to chance to add 
                 {
-                    if (curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving // if in that tile someone is moving
-                        && SetRandomObj(curTile1, (float)-shiftAmount * Board.Instance.GetTileOffset2X()))//to count only success added tiles
+                    if (curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving // if in that tile someone is moving
+                        && SetRandomObj(curTile, -shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1815,7 +1815,7 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
 
             if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
@@ -1839,10 +1839,10 @@ public class GameController : MonoBehaviour
                 obj.Direction = direct;
                 obj.SetTile(tile);
 
-                if ((float)-shiftAmount * Board.Instance.GetTileOffset2X() != Vector3.zero)
+                if (-shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
                 {
-                    obj.transform.localPosition += (float)-shiftAmount * Board.Instance.GetTileOffset2X();
-                    obj.MoveTo2(tile);
+                    obj.transform.localPosition += -shiftAmount * Board.Instance.GetRefillOffsetX();
+                    obj.BurnMoveTo(tile);
                 }
 
                 if (GameSettings.debugMode)
@@ -1853,7 +1853,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            if (index == height) //ending collumn
+            if (index == lastColumn) //ending collumn
                 countInserted++;
 
             if (IntelegentRandomCheck())
@@ -1870,17 +1870,17 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < levelData.board.height; i++)//burn right
             {
-                Tile curTile1 = Board.Instance.GetTile(height - (curAmount - 1), i);
+                Tile curTile = Board.Instance.GetTile(lastColumn - (curAmount - 1), i);
                 if (levelData.probability.filledPersent >= (float)(countInserted + 1) / (float)levelData.board.height * 100 // to chance to add
-                    && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                    && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                    && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                    && !curTile.ToThisIsMoving) // if in that tile someone is moving
                 {
-                    if (SetRandomObj(curTile1, (float)shiftAmount * Board.Instance.GetTileOffset2X()))//to count only success added tiles
+                    if (SetRandomObj(curTile, shiftAmount * Board.Instance.GetRefillOffsetX()))//to count only success added tiles
                     {
                         countInserted++;
                     }
                     if (randTile != -1 && !string.IsNullOrEmpty(nameTargetObject)
-                        && curTile1.GetObjects() != null && curTile1.GetObjects().FindAll(p => p.GetTypeName().ToString() == nameTargetObject).Count > 0)
+                        && curTile.GetObjects() != null && curTile.GetObjects().FindAll(p => p.GetTypeName() == nameTargetObject).Count > 0)
                     {
                         if (GameSettings.debugMode)
                         {
@@ -1889,14 +1889,14 @@ public class GameController : MonoBehaviour
                         replace = false;
                     }
                 }
-                AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
             }
         }
         if (replace && randTile != -1 && !string.IsNullOrEmpty(nameTargetObject))
         {
             replace = false;
 
-            var tile = Board.Instance.GetRandomFreeTile(height - (curAmount - 1), -1);
+            var tile = Board.Instance.GetRandomFreeTile(lastColumn - (curAmount - 1), -1);
 
             if (tile == null || Player.Instance.GetTile() == tile)
             {
@@ -1913,10 +1913,10 @@ public class GameController : MonoBehaviour
             obj.Direction = direct;
             obj.SetTile(tile);
 
-            if ((float)shiftAmount * Board.Instance.GetTileOffset2X() != Vector3.zero)
+            if (shiftAmount * Board.Instance.GetRefillOffsetX() != Vector3.zero)
             {
-                obj.transform.localPosition += (float)shiftAmount * Board.Instance.GetTileOffset2X();
-                obj.MoveTo2(tile);
+                obj.transform.localPosition += shiftAmount * Board.Instance.GetRefillOffsetX();
+                obj.BurnMoveTo(tile);
             }
 
             if (GameSettings.debugMode)
@@ -1929,7 +1929,7 @@ public class GameController : MonoBehaviour
     private bool ColumnCouldBeAdded(int index)
     {
 
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
         int calculateEnds = 0;
 
         List<TileData> calculateTiles = levelData.board.tiles;
@@ -1953,7 +1953,7 @@ public class GameController : MonoBehaviour
         {
             for (int i = 0; i < levelData.board.height; i++)
             {
-                TileData tileData = GetTileData(calculateTiles, height + fromRightCount, i);
+                TileData tileData = GetTileData(calculateTiles, lastColumn + fromRightCount, i);
                 if (tileData == null)
                 {
                     continue;
@@ -1974,7 +1974,7 @@ public class GameController : MonoBehaviour
 
     private bool RowCouldBeAdded(int index)
     {
-        int height = levelData.board.height - 1;
+        int lastRow = levelData.board.height - 1;
         int calculateEnds = 0;
 
         List<TileData> calculateTiles = levelData.board.tiles;
@@ -1999,7 +1999,7 @@ public class GameController : MonoBehaviour
         {
             for (int i = 0; i < levelData.board.width; i++)
             {
-                TileData tileData = GetTileData(calculateTiles, i, height + fromUpCount);
+                TileData tileData = GetTileData(calculateTiles, i, lastRow + fromUpCount);
                 if (tileData == null)
                 {
                     continue;
@@ -2022,7 +2022,7 @@ public class GameController : MonoBehaviour
     public void PrefillColumn(int burnedIndex,int shiftAmount, int curAmount)
     {
 
-        int height = levelData.board.width - 1;
+        int lastColumn = levelData.board.width - 1;
 
         if (ColumnCouldBeAdded(burnedIndex))
         {
@@ -2034,15 +2034,15 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.height; i++)// put (0 + (curAmount -1)) becouse fast burned row or line could be much then one in ones
                 {
-                    Tile curTile1 = Board.Instance.GetTile(0 + (curAmount - 1), i);
+                    Tile curTile = Board.Instance.GetTile(0 + (curAmount - 1), i);
                     TileData curTileData = GetTileData(generatedTiles, 0 - fromLeeftCount, i);
                     if (curTileData != null 
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     { 
-                        curTile1.Load(curTileData, (float)-shiftAmount * Board.Instance.GetTileOffset2X());
+                        curTile.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromLeeftCount++;
             }
@@ -2050,16 +2050,16 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.height; i++)//burn right
                 {
-                    Tile curTile1 = Board.Instance.GetTile(height - (curAmount - 1), i);
-                    TileData curTileData = GetTileData(generatedTiles, height + fromRightCount, i);
+                    Tile curTile = Board.Instance.GetTile(lastColumn - (curAmount - 1), i);
+                    TileData curTileData = GetTileData(generatedTiles, lastColumn + fromRightCount, i);
                     if (curTileData != null 
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)shiftAmount * Board.Instance.GetTileOffset2X());
+                        curTile.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetX());
                     }
 
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromRightCount++;
             }
@@ -2078,7 +2078,7 @@ public class GameController : MonoBehaviour
 
     public void PrefillRow(int burnedIndex, int shiftAmount, int curAmount)
     {
-        int height = levelData.board.height - 1;
+        int lastRow = levelData.board.height - 1;
 
         if (RowCouldBeAdded(burnedIndex) )
         {
@@ -2088,15 +2088,15 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.width; i++)
                 {
-                    Tile curTile1 = Board.Instance.GetTile(i, 0 + (curAmount - 1));
+                    Tile curTile = Board.Instance.GetTile(i, 0 + (curAmount - 1));
                     TileData curTileData = GetTileData(generatedTiles, i, 0 - fromDowntCount);
                     if (curTileData != null
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)-shiftAmount * Board.Instance.GetTileOffset2Y());
+                        curTile.Load(curTileData, -shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromDowntCount++;
             }
@@ -2104,16 +2104,16 @@ public class GameController : MonoBehaviour
             {
                 for (int i = 0; i < levelData.board.width; i++)
                 {
-                    Tile curTile1 = Board.Instance.GetTile(i, height - (curAmount - 1));
-                    TileData curTileData = GetTileData(generatedTiles, i, height + fromUpCount);
+                    Tile curTile = Board.Instance.GetTile(i, lastRow - (curAmount - 1));
+                    TileData curTileData = GetTileData(generatedTiles, i, lastRow + fromUpCount);
                     if (curTileData != null
-                        && curTile1.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
-                        && !curTile1.ToThisIsMoving) // if in that tile someone is moving
+                        && curTile.CountObjectsWithout(ForceField.Filter, Player.Filter) < 1 // if in this tile alredy is object
+                        && !curTile.ToThisIsMoving) // if in that tile someone is moving
                     {
-                        curTile1.Load(curTileData, (float)shiftAmount * Board.Instance.GetTileOffset2Y());
+                        curTile.Load(curTileData, shiftAmount * Board.Instance.GetRefillOffsetY());
                     }
 
-                    AddToScore(ScoreCounter.Instance.CountBurn(curTile1, Board.Instance.CounterOfBurnedLine, false));
+                    AddToScore(ScoreCounter.Instance.CountBurn(curTile, Board.Instance.CounterOfBurnedLine, false));
                 }
                 fromUpCount++;
             }
@@ -2140,7 +2140,7 @@ public class GameController : MonoBehaviour
             RefreshHUD();
         }
 
-        ThickRowBurn();
+        TickLinesGoal();
 
         SetAchievementsAfterBurnLine();
 
@@ -2156,7 +2156,7 @@ public class GameController : MonoBehaviour
             RefreshHUD();
         }
 
-        ThickRowBurn();
+        TickLinesGoal();
 
         SetAchievementsAfterBurnLine();
 
@@ -2183,7 +2183,7 @@ public class GameController : MonoBehaviour
         AchievementsManager.Instance.IncrementParameterValue(AchievementParameters.BurnNumber, 1);
     }
 
-    private void ThickRowBurn()
+    private void TickLinesGoal()
     {
         var lineGoalGO = HUD.Instance.goals.Find(obj => obj.GetComponent<GoalWithoutCheckVisualize>().Name == "Lines");
         if(lineGoalGO == null)
