@@ -55,8 +55,8 @@ public class Player : BaseObject
     /// Top player panel and nearest parent UIPanel, captured in Awake and chosen between by the
     /// panel functions.
     /// </summary>
-    private UIPanel panel_1;
-    private UIPanel panel_2;
+    private UIPanel topPanel;
+    private UIPanel lowerPanel;
 
     public override ObjectDirection Direction
     {
@@ -126,8 +126,8 @@ public class Player : BaseObject
        
         // The panels are captured before RefreshView uses them, and moveState becomes a
         // PlayerMoveState so IsAnimationFinished can read its flag.
-        panel_1 = GameController.Instance.playerTopPanel;
-        panel_2 = NGUITools.FindInParents<UIPanel>(gameObject);
+        topPanel = GameController.Instance.playerTopPanel;
+        lowerPanel = NGUITools.FindInParents<UIPanel>(gameObject);
         moveState = new PlayerMoveState();
         RefreshView();
     }
@@ -352,12 +352,12 @@ public class Player : BaseObject
     private UIPanel CreatePanelFunction(UIWidget widget)
     {
         // Lower panel while shifting, top panel otherwise; the widget argument is unused.
-        return (fsa.curState is ObjectShiftState) ? panel_2 : panel_1;
+        return (fsa.curState is ObjectShiftState) ? lowerPanel : topPanel;
     }
 
-    private UIPanel CreatePanelFunction2(UIWidget widget)
+    private UIPanel CreateLowerPanelFunction(UIWidget widget)
     {
-        return panel_2;
+        return lowerPanel;
     }
 
     public void RefreshView(bool toLowerPanel = false)
@@ -368,7 +368,7 @@ public class Player : BaseObject
         {
             if (toLowerPanel)
             {
-                widget.CreatePanelFunction = CreatePanelFunction2;
+                widget.CreatePanelFunction = CreateLowerPanelFunction;
             }
             else
             {
