@@ -178,12 +178,12 @@ public class Player : BaseObject
             return false;
         }
 
-        int X = Math.Abs(GetTile().X - tile.X);
-        int Y = Math.Abs(GetTile().Y - tile.Y);
+        int dx = Math.Abs(GetTile().X - tile.X);
+        int dy = Math.Abs(GetTile().Y - tile.Y);
 
         if (tile.HasObject(Ghost.Filter))
         {
-            if ((X == 2 && Y == 1)||(X == 1 && Y == 2))
+            if ((dx == 2 && dy == 1)||(dx == 1 && dy == 2))
             {
                 return true;
             }
@@ -199,9 +199,9 @@ public class Player : BaseObject
             return true;
         }
 
-        // From (3,3), tile (5,4) gives X 2 and Y 1 and passes, while (5,5) gives 2 and 2 and
+        // From (3,3), tile (5,4) gives dx 2 and dy 1 and passes, while (5,5) gives 2 and 2 and
         // fails.
-        return (X == 2 && Y == 1)||(X == 1 && Y == 2);
+        return (dx == 2 && dy == 1)||(dx == 1 && dy == 2);
     }
 
 	public override void MoveTo(Tile destination)
@@ -337,9 +337,9 @@ public class Player : BaseObject
         }
 
 
-        int X = Math.Abs(from.X - to.X);
-        int Y = Math.Abs(from.Y - to.Y);
-        return (X == 2 && Y == 1) || (X == 1 && Y == 2);
+        int dx = Math.Abs(from.X - to.X);
+        int dy = Math.Abs(from.Y - to.Y);
+        return (dx == 2 && dy == 1) || (dx == 1 && dy == 2);
     }
 	
 	/// <summary>
@@ -406,8 +406,8 @@ public class Player : BaseObject
         Vector3 p1 = GetTile().transform.localPosition;
         // Scale x is a quarter of the tile distance, so a distance of 200 gives 50. Vector3.Angle
         // is unsigned, so the sign of the rotation depends on whether the destination lies below.
-        float dScv = (p1 - point).magnitude;
-        ray.transform.localScale = new Vector3(dScv/4, 1, 1);
+        float distance = (p1 - point).magnitude;
+        ray.transform.localScale = new Vector3(distance/4, 1, 1);
         ray.transform.localRotation = Quaternion.identity;
         if (p1.y > point.y)
             ray.transform.Rotate(Vector3.forward, -Vector3.Angle(Vector3.right, point - p1));
