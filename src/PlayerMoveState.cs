@@ -36,44 +36,44 @@ public class PlayerMoveState : BaseMoveState {
 			IsPoralMove = true;
 
 		} else {
-			Vector2 dt = new Vector2 (destination.X - Player.Instance.GetTile ().X, destination.Y - Player.Instance.GetTile ().Y);
+			Vector2 jump = new Vector2 (destination.X - Player.Instance.GetTile ().X, destination.Y - Player.Instance.GetTile ().Y);
 
-			if (dt.x == 1 && dt.y == 2) {
+			if (jump.x == 1 && jump.y == 2) {
 				player.PlayAnimation ("Move_Up_12");
 				player.CurrentViewRotation = new Vector3 (0, 180, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 180, 0);
 				player.trailAnimator.Play ("L_Up_1", 0, 0.0f);
-			} else if (dt.x == 2 && dt.y == 1) {
+			} else if (jump.x == 2 && jump.y == 1) {
 				player.PlayAnimation ("Move_Up_21");
 				player.CurrentViewRotation = new Vector3 (0, 180, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 180, 0);
 				player.trailAnimator.Play ("L_Up_2", 0, 0.0f);
-			} else if (dt.x == 2 && dt.y == -1) {
+			} else if (jump.x == 2 && jump.y == -1) {
 				player.PlayAnimation ("Move_Down_21");
 				player.CurrentViewRotation = new Vector3 (0, 180, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 180, 0);
 				player.trailAnimator.Play ("L_Down_1", 0, 0.0f);
-			} else if (dt.x == 1 && dt.y == -2) {
+			} else if (jump.x == 1 && jump.y == -2) {
 				player.PlayAnimation ("Move_Down_12");
 				player.CurrentViewRotation = new Vector3 (0, 180, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 180, 0);
 				player.trailAnimator.Play ("L_Down_2", 0, 0.0f);
-			} else if (dt.x == -1 && dt.y == 2) {
+			} else if (jump.x == -1 && jump.y == 2) {
 				player.PlayAnimation ("Move_Up_12");
 				player.CurrentViewRotation = new Vector3 (0, 0, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 0, 0);
 				player.trailAnimator.Play ("L_Up_1", 0, 0.0f);
-			} else if (dt.x == -2 && dt.y == 1) {
+			} else if (jump.x == -2 && jump.y == 1) {
 				player.PlayAnimation ("Move_Up_21");
 				player.CurrentViewRotation = new Vector3 (0, 0, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 0, 0);
 				player.trailAnimator.Play ("L_Up_2", 0, 0.0f);
-			} else if (dt.x == -2 && dt.y == -1) {
+			} else if (jump.x == -2 && jump.y == -1) {
 				player.PlayAnimation ("Move_Down_21");
 				player.CurrentViewRotation = new Vector3 (0, 0, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 0, 0);
 				player.trailAnimator.Play ("L_Down_1", 0, 0.0f);
-			} else if (dt.x == -1 && dt.y == -2) {
+			} else if (jump.x == -1 && jump.y == -2) {
 				player.PlayAnimation ("Move_Down_12");
 				player.CurrentViewRotation = new Vector3 (0, 0, 0);
 				player.trailAnimator.transform.localEulerAngles = new Vector3 (0, 0, 0);
