@@ -38,9 +38,9 @@ public class SwaperSwapState : BaseMoveState {
 
 		destination.CloneObjectsView (cloneOffset);
 
-		BaseObject player = destination.GetObject <Player> ();
+		Player player = destination.GetObject <Player> ();
 		if (player != null) {
-			((Player) player).RefreshView (true);
+			player.RefreshView (true);
 		}
 
 		if(source.X == Board.Instance.width - 1 && destination.X == 0 ||destination.X > source.X && cloneOffset == Vector3.zero) {
