@@ -22,12 +22,9 @@ public class PlayerDestroyCrystalState : BaseState {
 			Player.Instance.ShowAnimation(destination);
 		}
 			
-		TweenHeight th=null;
-		UIWidget rayW= null;
-
-		rayW = player.ray.GetComponent<UIWidget>();
+		UIWidget rayW = player.ray.GetComponent<UIWidget>();
 		rayW.height=50;
-		th = TweenHeight.Begin(rayW,0.3f,16);
+		TweenHeight th = TweenHeight.Begin(rayW,0.3f,16);
 
 		if(th!=null)
 		{
@@ -39,8 +36,7 @@ public class PlayerDestroyCrystalState : BaseState {
 	
 	private void RayScaledDown()
 	{
-		UIWidget rayW= null;
-		rayW = player.ray.GetComponent<UIWidget>();
+		UIWidget rayW = player.ray.GetComponent<UIWidget>();
 		TweenHeight.Begin(rayW, 0.2f, 32);
 	}
 
