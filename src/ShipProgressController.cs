@@ -227,7 +227,7 @@ public class ShipProgressController : MonoBehaviour
       }
       else
       {
-        return Mathf.Clamp01((float)((float)value * 100.0f / (float)GameController.Instance.levelData.burnNLines) / 100.0f);
+        return Mathf.Clamp01(value * 100.0f / GameController.Instance.levelData.burnNLines / 100.0f);
       }
     }
     else
