@@ -33,7 +33,7 @@ public class TapController : MonoBehaviour {
 					}
 				}catch(Exception e){
 					if (GameSettings.debugMode)
-						UnityEngine.Debug.LogError("Exception: " + e.Message.ToString());
+						UnityEngine.Debug.LogError("Exception: " + e.Message);
 					gameObjTarget = null;
 				}
 			}
