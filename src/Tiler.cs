@@ -76,8 +76,8 @@ public class Tiler : BaseObject
 		}
 		for (int i = 1; i < N + 1; i++)
 		{
-			float part = (float)i / (float)(N);
-			float deltaH = -Mathf.Pow((part * 2 - 1), 2) + Mathf.Pow((float)(i - 1) / (float)N * 2 - 1, 2);
+			float part = (float)i / N;
+			float deltaH = -Mathf.Pow((part * 2 - 1), 2) + Mathf.Pow((float)(i - 1) / N * 2 - 1, 2);
 			listOfGlows[index].transform.Translate(direction.normalized / N * distance);
 			listOfGlows[index].transform.Translate(normal * deltaH * maxH);
 			yield return new WaitForSeconds(0.02f);
