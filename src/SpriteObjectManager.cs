@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class SpriteObjectManager : MonoBehaviour
 {
-	public HashSet<KeyValuePair<string, UISprite>> blabla;
+	public HashSet<KeyValuePair<string, UISprite>> sprites;
 	static SpriteObjectManager _instance;
 	public static SpriteObjectManager Instance { get { return _instance; } }
 
