@@ -256,7 +256,7 @@ public class Tile : MonoBehaviour
         Click(obj, false);
     }
 
-    private void Click(GameObject obj, bool b)
+    private void Click(GameObject obj, bool pressed)
     {
         press = true;
 
@@ -280,7 +280,7 @@ public class Tile : MonoBehaviour
             return;
         }
 
-        if (b)
+        if (pressed)
         {
 
             if (UICamera.currentTouch.current == gameObject)
