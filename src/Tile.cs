@@ -734,13 +734,13 @@ public class Tile : MonoBehaviour
     {
         foreach (BaseObject obj in objects)
         {
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filters.Length; i++)
             {
-                b = b && filters[i](obj);
+                matches = matches && filters[i](obj);
             }
 
-            if (b)
+            if (matches)
             {
                 return true;
             }
@@ -834,12 +834,12 @@ public class Tile : MonoBehaviour
         while (count > 0)
         {
             count--;
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](objects[count]);
+                matches = matches && filter[i](objects[count]);
             }
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 BaseObject obj = objects[count];
                 objects.Remove(obj);
@@ -862,13 +862,13 @@ public class Tile : MonoBehaviour
             count--;
             BaseObject obj = objects[count];
             
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](obj);
+                matches = matches && filter[i](obj);
             }
 
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 // Будет слежение за этим объектом
                 obj.RemoveSelfWithEffect();
@@ -891,14 +891,14 @@ public class Tile : MonoBehaviour
         while (count > 0)
         {
             count--;
-            bool b = true;
+            bool matches = true;
             BaseObject obj = objects[count];
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](obj);
+                matches = matches && filter[i](obj);
             }
 
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 obj.GetTile().FromThisIsMoving = true;
                 destination.ToThisIsMoving = true;
