@@ -944,7 +944,7 @@ public class Tile : MonoBehaviour
         }
 
         int x = X, y = Y;
-        Vector3 localPosition = transform.position;
+        Vector3 position = transform.position;
 
         X = tile.X;
         Y = tile.Y;
@@ -952,7 +952,7 @@ public class Tile : MonoBehaviour
 
         tile.X = x;
         tile.Y = y;
-        tile.transform.position = localPosition;
+        tile.transform.position = position;
 
         gameObject.name = string.Format("Tile ({0},{1})", X, Y);
         tile.gameObject.name = string.Format("Tile ({0},{1})", tile.X, tile.Y);
