@@ -368,12 +368,12 @@ public class Tile : MonoBehaviour
     {
         if (tileData.state == TileState.OCCUPIED)
         { 
-            BaseObject c = ObjectManager.Instance.CreateCrystal(this);
+            BaseObject crystal = ObjectManager.Instance.CreateCrystal(this);
 
             if (objectPositionOffset != Vector3.zero)
             {
-                c.transform.localPosition += objectPositionOffset;
-                c.MoveTo2(this);
+                crystal.transform.localPosition += objectPositionOffset;
+                crystal.MoveTo2(this);
             }
         }
 
