@@ -922,25 +922,25 @@ public class Tile : MonoBehaviour
             return;
         }
         
-        ForceField ff1 = null;
-        ForceField ff2 = null;
+        ForceField ownForceField = null;
+        ForceField otherForceField = null;
 
         if (HasObject(ForceField.Filter))
         {
-            ff1 = GetObject<ForceField>();
+            ownForceField = GetObject<ForceField>();
         }
         if (tile.HasObject(ForceField.Filter))
         {
-            ff2 = tile.GetObject<ForceField>();
+            otherForceField = tile.GetObject<ForceField>();
         }
 
-        if (ff1 != null)
+        if (ownForceField != null)
         {
-            ff1.SetTile(tile);
+            ownForceField.SetTile(tile);
         }
-        if (ff2 != null)
+        if (otherForceField != null)
         {
-            ff2.SetTile(this);
+            otherForceField.SetTile(this);
         }
 
         int x = X, y = Y;
