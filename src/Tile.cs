@@ -880,7 +880,7 @@ public class Tile : MonoBehaviour
         State = TileState.FREE;
     }
 
-    private static bool __MoveObjectsFilter(BaseObject obj)
+    private static bool MoveObjectsFilter(BaseObject obj)
     {
         return !Player.Filter(obj) && !ForceField.Filter(obj);
     }
