@@ -526,8 +526,7 @@ public class TutorialController : MonoBehaviour
         allowAnimationLevelTwo = false;
         hud = HUD.Instance.goals.Find(obj =>
         {
-            GoalWithoutCheckVisualize tmp;
-            return (tmp = obj.GetComponent<GoalWithoutCheckVisualize>()) != null;
+            return obj.GetComponent<GoalWithoutCheckVisualize>() != null;
         });
         PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_one"), new Vector3(0, 480), hud.transform.position, false, 750, true, LevelTutorialTwoSecond, false);
         PopupStack.Instance.TutorialCircle(true, (hud.transform.position), 750, true);
