@@ -607,11 +607,11 @@ public class TutorialController : MonoBehaviour
             {
                 List<Tile> tilesMove = Board.Instance.GetMoveCanDo();
                 targetTile = tilesMove[0];
-                Vector3 centerBettweenPlayerTarget = targetTile.transform.position;
+                Vector3 targetPosition = targetTile.transform.position;
                 markMovableTileSecondLevel = false;
                 Board.Instance.MarkMovableTiles(true, true);
                 markMovableTileSecondLevel = true;
-                PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_five"), new Vector3(0, 500), centerBettweenPlayerTarget, true, 1600, false, CloseFiveTutorialPopup, false);
+                PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_five"), new Vector3(0, 500), targetPosition, true, 1600, false, CloseFiveTutorialPopup, false);
                 GameController.Instance.onCorrectTileClick += LevelTwoThreeClosePopup;
                 Player.PlayerMovedCallback += LevelTutorialTwoSearchTarget;
                 PopupStack.Instance.ActivateTutorialSqare(true, targetTile, true, true);
