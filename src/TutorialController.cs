@@ -947,9 +947,9 @@ public class TutorialController : MonoBehaviour
     }
 
     private List<TutorialShowPopup> tutorialShowPopup = new List<TutorialShowPopup>();
-    public void OpenTutorialPopupAfterLanding(BaseObject bsOb, Vector3 position)
+    public void OpenTutorialPopupAfterLanding(BaseObject baseObject, Vector3 position)
     {
-        tutorialShowPopup.Add(new TutorialShowPopup(bsOb, position));
+        tutorialShowPopup.Add(new TutorialShowPopup(baseObject, position));
     }
 
     private void ShowOtherTutorialPopup()
@@ -976,9 +976,9 @@ public class TutorialController : MonoBehaviour
         {
 
         }
-        public TutorialShowPopup(BaseObject bsOb, Vector3 position)
+        public TutorialShowPopup(BaseObject baseObject, Vector3 position)
         {
-            baseObjectForInfo = bsOb;
+            baseObjectForInfo = baseObject;
             positionBaseObjInfo = position;
         }
     }
