@@ -82,12 +82,12 @@ public class TutorialPopup : Popup
 
 	}
 
-	public void UpdateTutorialInf(string message, Vector3 targetPosition, bool isClose, CallbackClosePopup closeCallback, bool withButton = false, CallbackClosePopup clicCont = null,string imgName = null, string description = null)
+	public void UpdateTutorialInf(string message, Vector3 targetPosition, bool isClose, CallbackClosePopup closeCallback, bool withButton = false, CallbackClosePopup clickCallback = null,string imgName = null, string description = null)
 	{
 		this.onClose = closeCallback;
-		if (clicCont != null) 
+		if (clickCallback != null) 
 		{
-			this.onClick = clicCont;
+			this.onClick = clickCallback;
 		}
 
 		if (withButton) 
