@@ -26,7 +26,7 @@ public class Score : MonoBehaviour
     public GameObject background;
     private string textScore;
     private string textText;
-    private Transform tilePos;
+    private Transform tileTransform;
     private IEnumerator animationPlay;
 
     private void OnDisable()
@@ -46,7 +46,7 @@ public class Score : MonoBehaviour
     {
         if (scoreLabel == null)
             return;        
-        tilePos = tile.transform;
+        tileTransform = tile.transform;
         // A popup is already running, so this restarts the clip and leaves the new texts in
         // textScore and textText for the loop to pick up.
         if (animated) {
@@ -58,11 +58,11 @@ public class Score : MonoBehaviour
             if (player) {
                 // For player tiles the tile is raised 200 local units just long enough to read its
                 // world position, then lowered again, so the popup appears above it.
-                tilePos.localPosition += new Vector3(0, 200, 0);
-                oldPosition = new Vector3(tilePos.position.x, tilePos.position.y, 0);
-                tilePos.localPosition -= new Vector3(0, 200, 0);
+                tileTransform.localPosition += new Vector3(0, 200, 0);
+                oldPosition = new Vector3(tileTransform.position.x, tileTransform.position.y, 0);
+                tileTransform.localPosition -= new Vector3(0, 200, 0);
             } else {
-                oldPosition = new Vector3(tilePos.position.x, tilePos.position.y, 0);
+                oldPosition = new Vector3(tileTransform.position.x, tileTransform.position.y, 0);
             }
             ShowScore(score, text);
         }
@@ -75,7 +75,7 @@ public class Score : MonoBehaviour
 
     IEnumerator AnimationPlay(string score = "", string text = "")
     {
-        // The container leaves the tile for the duration and returns under tilePos at the end.
+        // The container leaves the tile for the duration and returns under tileTransform at the end.
         scoreLabel.transform.parent.parent = GameController.Instance.transferingPanel.transform;
         scoreLabel.depth = 20;
         scoreLabel.transform.parent.position = oldPosition;
@@ -109,8 +109,8 @@ public class Score : MonoBehaviour
         scoreLabel.text = string.Empty;
         textLabel.text = string.Empty;
         // If the tile is gone, the container stays under the panel.
-        if (tilePos != null)
-            scoreLabel.transform.parent.parent = tilePos;
+        if (tileTransform != null)
+            scoreLabel.transform.parent.parent = tileTransform;
         background.SetActive(false);
         scoreLabel.transform.parent.localPosition = Vector3.zero;
         animated = false;
