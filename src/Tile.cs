@@ -142,14 +142,14 @@ public class Tile : MonoBehaviour
             return;
         }
 
-        Tile thisTile = go.GetComponent<Tile>();
-        if (thisTile == null)
+        Tile draggedTile = go.GetComponent<Tile>();
+        if (draggedTile == null)
         {
             return;
         }
-        if (thisTile != this)
+        if (draggedTile != this)
         {
-            if (!Player.Instance.CanMoveTo(thisTile))
+            if (!Player.Instance.CanMoveTo(draggedTile))
                 return;
         }
 
