@@ -142,14 +142,14 @@ public class Tile : MonoBehaviour
             return;
         }
 
-        Tile thisTile = go.GetComponent<Tile>();
-        if (thisTile == null)
+        Tile draggedTile = go.GetComponent<Tile>();
+        if (draggedTile == null)
         {
             return;
         }
-        if (thisTile != this)
+        if (draggedTile != this)
         {
-            if (!Player.Instance.CanMoveTo(thisTile))
+            if (!Player.Instance.CanMoveTo(draggedTile))
                 return;
         }
 
@@ -256,7 +256,7 @@ public class Tile : MonoBehaviour
         Click(obj, false);
     }
 
-    private void Click(GameObject obj, bool b)
+    private void Click(GameObject obj, bool pressed)
     {
         press = true;
 
@@ -280,7 +280,7 @@ public class Tile : MonoBehaviour
             return;
         }
 
-        if (b)
+        if (pressed)
         {
 
             if (UICamera.currentTouch.current == gameObject)
@@ -368,12 +368,12 @@ public class Tile : MonoBehaviour
     {
         if (tileData.state == TileState.OCCUPIED)
         { 
-            BaseObject c = ObjectManager.Instance.CreateCrystal(this);
+            BaseObject crystal = ObjectManager.Instance.CreateCrystal(this);
 
             if (objectPositionOffset != Vector3.zero)
             {
-                c.transform.localPosition += objectPositionOffset;
-                c.BurnMoveTo(this);
+                crystal.transform.localPosition += objectPositionOffset;
+                crystal.BurnMoveTo(this);
             }
         }
 
@@ -734,13 +734,13 @@ public class Tile : MonoBehaviour
     {
         foreach (BaseObject obj in objects)
         {
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filters.Length; i++)
             {
-                b = b && filters[i](obj);
+                matches = matches && filters[i](obj);
             }
 
-            if (b)
+            if (matches)
             {
                 return true;
             }
@@ -834,12 +834,12 @@ public class Tile : MonoBehaviour
         while (count > 0)
         {
             count--;
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](objects[count]);
+                matches = matches && filter[i](objects[count]);
             }
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 BaseObject obj = objects[count];
                 objects.Remove(obj);
@@ -862,13 +862,13 @@ public class Tile : MonoBehaviour
             count--;
             BaseObject obj = objects[count];
             
-            bool b = true;
+            bool matches = true;
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](obj);
+                matches = matches && filter[i](obj);
             }
 
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 // Будет слежение за этим объектом
                 obj.RemoveSelfWithEffect();
@@ -880,7 +880,7 @@ public class Tile : MonoBehaviour
         State = TileState.FREE;
     }
 
-    private static bool __MoveObjectsFilter(BaseObject obj)
+    private static bool MoveObjectsFilter(BaseObject obj)
     {
         return !Player.Filter(obj) && !ForceField.Filter(obj);
     }
@@ -891,14 +891,14 @@ public class Tile : MonoBehaviour
         while (count > 0)
         {
             count--;
-            bool b = true;
+            bool matches = true;
             BaseObject obj = objects[count];
             for (int i = 0; i < filter.Length; i++)
             {
-                b = b && filter[i](obj);
+                matches = matches && filter[i](obj);
             }
 
-            if (filter.Length == 0 || b)
+            if (filter.Length == 0 || matches)
             {
                 obj.GetTile().FromThisIsMoving = true;
                 destination.ToThisIsMoving = true;
@@ -922,29 +922,29 @@ public class Tile : MonoBehaviour
             return;
         }
         
-        ForceField ff1 = null;
-        ForceField ff2 = null;
+        ForceField ownForceField = null;
+        ForceField otherForceField = null;
 
         if (HasObject(ForceField.Filter))
         {
-            ff1 = GetObject<ForceField>();
+            ownForceField = GetObject<ForceField>();
         }
         if (tile.HasObject(ForceField.Filter))
         {
-            ff2 = tile.GetObject<ForceField>();
+            otherForceField = tile.GetObject<ForceField>();
         }
 
-        if (ff1 != null)
+        if (ownForceField != null)
         {
-            ff1.SetTile(tile);
+            ownForceField.SetTile(tile);
         }
-        if (ff2 != null)
+        if (otherForceField != null)
         {
-            ff2.SetTile(this);
+            otherForceField.SetTile(this);
         }
 
         int x = X, y = Y;
-        Vector3 localPosition = transform.position;
+        Vector3 position = transform.position;
 
         X = tile.X;
         Y = tile.Y;
@@ -952,7 +952,7 @@ public class Tile : MonoBehaviour
 
         tile.X = x;
         tile.Y = y;
-        tile.transform.position = localPosition;
+        tile.transform.position = position;
 
         gameObject.name = string.Format("Tile ({0},{1})", X, Y);
         tile.gameObject.name = string.Format("Tile ({0},{1})", tile.X, tile.Y);

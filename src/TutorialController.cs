@@ -526,8 +526,7 @@ public class TutorialController : MonoBehaviour
         allowAnimationLevelTwo = false;
         hud = HUD.Instance.goals.Find(obj =>
         {
-            GoalWithoutCheckVisualize tmp;
-            return (tmp = obj.GetComponent<GoalWithoutCheckVisualize>()) != null;
+            return obj.GetComponent<GoalWithoutCheckVisualize>() != null;
         });
         PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_one"), new Vector3(0, 480), hud.transform.position, false, 750, true, LevelTutorialTwoSecond, false);
         PopupStack.Instance.TutorialCircle(true, (hud.transform.position), 750, true);
@@ -608,11 +607,11 @@ public class TutorialController : MonoBehaviour
             {
                 List<Tile> tilesMove = Board.Instance.GetMoveCanDo();
                 targetTile = tilesMove[0];
-                Vector3 centerBettweenPlayerTarget = targetTile.transform.position;
+                Vector3 targetPosition = targetTile.transform.position;
                 markMovableTileSecondLevel = false;
                 Board.Instance.MarkMovableTiles(true, true);
                 markMovableTileSecondLevel = true;
-                PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_five"), new Vector3(0, 500), centerBettweenPlayerTarget, true, 1600, false, CloseFiveTutorialPopup, false);
+                PopupStack.Instance.OpenTutorialPopup(Localization.Get("const_tut_two_five"), new Vector3(0, 500), targetPosition, true, 1600, false, CloseFiveTutorialPopup, false);
                 GameController.Instance.onCorrectTileClick += LevelTwoThreeClosePopup;
                 Player.PlayerMovedCallback += LevelTutorialTwoSearchTarget;
                 PopupStack.Instance.ActivateTutorialSqare(true, targetTile, true, true);
@@ -948,9 +947,9 @@ public class TutorialController : MonoBehaviour
     }
 
     private List<TutorialShowPopup> tutorialShowPopup = new List<TutorialShowPopup>();
-    public void OpenTutorialPopupAfterLanding(BaseObject bsOb, Vector3 position)
+    public void OpenTutorialPopupAfterLanding(BaseObject baseObject, Vector3 position)
     {
-        tutorialShowPopup.Add(new TutorialShowPopup(bsOb, position));
+        tutorialShowPopup.Add(new TutorialShowPopup(baseObject, position));
     }
 
     private void ShowOtherTutorialPopup()
@@ -977,9 +976,9 @@ public class TutorialController : MonoBehaviour
         {
 
         }
-        public TutorialShowPopup(BaseObject bsOb, Vector3 position)
+        public TutorialShowPopup(BaseObject baseObject, Vector3 position)
         {
-            baseObjectForInfo = bsOb;
+            baseObjectForInfo = baseObject;
             positionBaseObjInfo = position;
         }
     }
