@@ -36,16 +36,16 @@ public class FacebookControllerSyncPopup : MonoBehaviour
     protected void OnEnable()
     {
         Messenger.AddListener<bool>("OnAuthentication", ResetFacebookPopupCounter);
-        Messenger.AddListener("LevelViewOpen", TriggerFaceboocPopup);
+        Messenger.AddListener("LevelViewOpen", OnLevelViewOpen);
     }
 
     protected void OnDisable()
     {
         Messenger.RemoveListener<bool>("OnAuthentication", ResetFacebookPopupCounter);
-        Messenger.RemoveListener("LevelViewOpen", TriggerFaceboocPopup);
+        Messenger.RemoveListener("LevelViewOpen", OnLevelViewOpen);
     }
 
-    private void TriggerFaceboocPopup()
+    private void OnLevelViewOpen()
     {
         if (startGame == true)
         {
@@ -55,7 +55,7 @@ public class FacebookControllerSyncPopup : MonoBehaviour
                 {
                     if ((MainViewManager.Instance.previousView == MainViewManager.Instance.levelCompleteView) || (MainViewManager.Instance.previousView == MainViewManager.Instance.levelFailedView) || (MainViewManager.Instance.previousView == MainViewManager.Instance.gameView))
                     {
-                        TrgiggerFacebookPopup();
+                        TriggerFacebookPopup();
                     }
                 }
             }
@@ -74,7 +74,7 @@ public class FacebookControllerSyncPopup : MonoBehaviour
         }
     }
 
-    private void TrgiggerFacebookPopup()
+    private void TriggerFacebookPopup()
     {
         if (!FacebookController.IsAuthenticated)
         {
