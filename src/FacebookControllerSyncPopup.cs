@@ -62,9 +62,9 @@ public class FacebookControllerSyncPopup : MonoBehaviour
         }
     }
 
-    private void ResetFacebookPopupCounter(bool aunt)
+    private void ResetFacebookPopupCounter(bool authenticated)
     {
-        if (aunt == false)
+        if (authenticated == false)
         {
             playedGame = 0;
         }
