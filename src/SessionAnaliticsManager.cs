@@ -10,10 +10,10 @@ public class SessionAnaliticsManager : MonoBehaviour {
 	}
 
 	void OnApplicationQuit(){
-		InitializeAnalitics ();
+		ReportSessionEnd ();
 	}
 
-	void InitializeAnalitics ()
+	void ReportSessionEnd ()
 	{
 		GameAnaliticsParametrProcessor.SessionDurationMin = (int)(DateTime.Now - GameAnaliticsParametrProcessor.SessionStartTime).TotalMinutes;
 		GameAnaliticsParametrProcessor.EnergyMissing 	= EnergySystem.GetMaxEnergy() - EnergySystem.Instance.currentEnergy;
