@@ -77,9 +77,9 @@ public class AdvertisementTrigger : MonoBehaviour {
 	}
 
 	void ShowWarning(string warning){
-		GameObject energyGiftPopup = NGUITools.AddChild(transform.parent.gameObject, connectionErrorPopup);
-		energyGiftPopup.GetComponent<EnergyRewardPopup>().SetText(warning);
-		PopupStack.Instance.OpenPopup(energyGiftPopup);
+		GameObject warningPopup = NGUITools.AddChild(transform.parent.gameObject, connectionErrorPopup);
+		warningPopup.GetComponent<EnergyRewardPopup>().SetText(warning);
+		PopupStack.Instance.OpenPopup(warningPopup);
 	}
 
 	IEnumerator ShowAdCoroutine(){
