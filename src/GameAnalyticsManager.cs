@@ -51,7 +51,7 @@ public class GameAnalyticsManager : AnalyticsInterface
     private bool parsed;
     private bool b;
     private Dictionary<string, string> currencySign = new Dictionary<string, string>();
-    private string val = string.Empty;
+    private string textValue = string.Empty;
     private string levelNumber = string.Empty;
 
     public override void LogEvent( string eventName, Dictionary<string, string> parameters )
@@ -60,12 +60,12 @@ public class GameAnalyticsManager : AnalyticsInterface
         {
             f = 0;
             parsed = false;
-            val = string.Empty;
+            textValue = string.Empty;
             levelNumber = string.Empty;
             b = false;
             foreach (KeyValuePair<string, string> pair in parameters)
             {
-                // After this loop, val holds the last value that parses as neither float nor bool.
+                // After this loop, textValue holds the last value that parses as neither float nor bool.
                 // Earlier text values are overwritten.
                 parsed = float.TryParse(pair.Value, out f);
                 
@@ -74,7 +74,7 @@ public class GameAnalyticsManager : AnalyticsInterface
                     parsed = bool.TryParse(pair.Value, out b);
                     if(!parsed)
                     {
-                        val = pair.Value;
+                        textValue = pair.Value;
                     }
                 }
             }
@@ -125,8 +125,8 @@ public class GameAnalyticsManager : AnalyticsInterface
                         // LevelNumber 5 send "1.LEVEL_COMPLETE:005:005:hard:moves" with value 12.
                         GameAnalyticsSDK.GameAnalytics.NewDesignEvent(eventName 
                             + ":" + (!string.IsNullOrEmpty(lvlIndex) ? lvlIndex + ":" : string.Empty)  
-                            + (!string.IsNullOrEmpty(val) ? levelNumber + ":" : string.Empty) 
-                            + (!string.IsNullOrEmpty(val) ? val + ":" : string.Empty) 
+                            + (!string.IsNullOrEmpty(textValue) ? levelNumber + ":" : string.Empty) 
+                            + (!string.IsNullOrEmpty(textValue) ? textValue + ":" : string.Empty) 
                             + pair.Key,
                             Convert.ToSingle(strVal));
                     }
@@ -145,7 +145,7 @@ public class GameAnalyticsManager : AnalyticsInterface
                         }
                         // Other events get no LevelNumber part. With no text value, the id is just
                         // the event name, a colon and the key.
-                        GameAnalyticsSDK.GameAnalytics.NewDesignEvent(eventName + ":" + (!string.IsNullOrEmpty(val) ? levelNumber + ":" : string.Empty) + (!string.IsNullOrEmpty(val) ? val + ":" : string.Empty) + pair.Key, Convert.ToSingle(strVal));
+                        GameAnalyticsSDK.GameAnalytics.NewDesignEvent(eventName + ":" + (!string.IsNullOrEmpty(textValue) ? levelNumber + ":" : string.Empty) + (!string.IsNullOrEmpty(textValue) ? textValue + ":" : string.Empty) + pair.Key, Convert.ToSingle(strVal));
                     }
                 }
             }
