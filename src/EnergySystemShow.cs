@@ -40,11 +40,11 @@ public class EnergySystemShow: MonoBehaviour {
 	private void RefreshEnergyTimer() {
 		if(EnergySystem.Instance.RestoreTimer != 0) {
 			this.timeText = string.Empty;
-			int num2 = EnergySystem.restoreDelay - EnergySystem.Instance.RestoreTimer;
-			int num = IntegerExtensions.Repeat(num2, 60);
-			int minutes = num2 / 60;
-			string str = (minutes < 10? "0" + minutes : minutes.ToString());
-			this.timeText = string.Format("{0}:{1}", str, (num < 10? "0" + num : num.ToString()));
+			int secondsLeft = EnergySystem.restoreDelay - EnergySystem.Instance.RestoreTimer;
+			int seconds = IntegerExtensions.Repeat(secondsLeft, 60);
+			int minutes = secondsLeft / 60;
+			string minutesText = (minutes < 10? "0" + minutes : minutes.ToString());
+			this.timeText = string.Format("{0}:{1}", minutesText, (seconds < 10? "0" + seconds : seconds.ToString()));
 			if(this.moreInLabel != null && !string.IsNullOrEmpty(this.timeText)) {
 				if(!this.moreInLabel.gameObject.activeSelf) {
 					this.moreInLabel.gameObject.SetActive(true);
@@ -74,10 +74,10 @@ public class EnergySystemShow: MonoBehaviour {
 			return;
 		}
 		amount = EnergySystem.restoreDelay - amount;
-		int num2 = IntegerExtensions.Repeat(amount, 60);
-		int num = amount / 60;
-		string str = (num < 10? "0" + num : num.ToString());
-		this.timeText = string.Format("{0}:{1}", str, (num2 < 10? "0" + num2 : num2.ToString()));
+		int seconds = IntegerExtensions.Repeat(amount, 60);
+		int minutes = amount / 60;
+		string minutesText = (minutes < 10? "0" + minutes : minutes.ToString());
+		this.timeText = string.Format("{0}:{1}", minutesText, (seconds < 10? "0" + seconds : seconds.ToString()));
 		if(this.updateLabelWithLocalization) {
 			if(this.moreInLabel != null && !string.IsNullOrEmpty(this.timeText)) {
 				if(!this.moreInLabel.gameObject.activeSelf) {
