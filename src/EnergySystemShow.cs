@@ -16,9 +16,9 @@ public class EnergySystemShow: MonoBehaviour {
 		if(EnergySystem.Instance == null) {
 			return;
 		}
-		EnergySystem.Instance.energyChangedEvent += new Callback<int>(this.OnEnergyChangedEvent);
-		EnergySystem.Instance.restoreTimerChangedEvent += new Callback<int>(this.OnTimeChangedEvent);
-		Messenger.AddListener<PlayerCharacter>("ChoseNewCharacter", new Callback<PlayerCharacter>(this.RefreshEnergyTimer));
+		EnergySystem.Instance.energyChangedEvent += this.OnEnergyChangedEvent;
+		EnergySystem.Instance.restoreTimerChangedEvent += this.OnTimeChangedEvent;
+		Messenger.AddListener<PlayerCharacter>("ChoseNewCharacter", this.RefreshEnergyTimer);
 		this.RefreshEnergyTimer();
 	}
 
@@ -26,9 +26,9 @@ public class EnergySystemShow: MonoBehaviour {
 		if(EnergySystem.Instance == null) {
 			return;
 		}
-		EnergySystem.Instance.energyChangedEvent -= new Callback<int>(this.OnEnergyChangedEvent);
-		EnergySystem.Instance.restoreTimerChangedEvent -= new Callback<int>(this.OnTimeChangedEvent);
-		Messenger.RemoveListener<PlayerCharacter>("ChoseNewCharacter", new Callback<PlayerCharacter>(this.RefreshEnergyTimer));
+		EnergySystem.Instance.energyChangedEvent -= this.OnEnergyChangedEvent;
+		EnergySystem.Instance.restoreTimerChangedEvent -= this.OnTimeChangedEvent;
+		Messenger.RemoveListener<PlayerCharacter>("ChoseNewCharacter", this.RefreshEnergyTimer);
 	}
 
 	private void OnApplicationPause(bool pauseStatus) {
