@@ -16,7 +16,7 @@ public class HandItemControll: MonoBehaviour {
 	}
 
 	public void StartAnimation(string state = "IDLE") {
-		if(this.animationsState.Find(new Predicate<AnimationStateClip>(p => p.key == state)) == null) {
+		if(this.animationsState.Find(p => p.key == state) == null) {
 			return;
 		}
 		if(this.IsPlayingAnimation) {
