@@ -86,7 +86,7 @@ public class CharacterItemShow : MonoBehaviour
 	private float waitAfterGo = .3f;
 	private float speedToColorWhite = 0.15f;
 	private float speedToColorNative = 0.1f;
-	private int i;
+	private int buySpriteTilt;
 
 	private float koefScale = 1.0f;
 	private float waitAfterScale = .2f;
@@ -688,19 +688,19 @@ public class CharacterItemShow : MonoBehaviour
 		{
 			if (Mathf.Abs (previousPositionX - mScrollView.MTrans.transform.position.x) < betweenTwoPosition)
 			{
-				if (i < 0)
+				if (buySpriteTilt < 0)
 				{
-					i = Mathf.Clamp (i + 2, -99, 0);
-					bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (i, -30, 30));
+					buySpriteTilt = Mathf.Clamp (buySpriteTilt + 2, -99, 0);
+					bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (buySpriteTilt, -30, 30));
 					return;
 				}
-				else if (i > 0)
+				else if (buySpriteTilt > 0)
 				{
-					i = Mathf.Clamp (i - 2, 0, 99);
-					bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (i, -30, 30));
+					buySpriteTilt = Mathf.Clamp (buySpriteTilt - 2, 0, 99);
+					bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (buySpriteTilt, -30, 30));
 					return;
 				}
-				else if (i == 0)
+				else if (buySpriteTilt == 0)
 					return;
 			
 			}
@@ -713,13 +713,13 @@ public class CharacterItemShow : MonoBehaviour
 			if ((int)((mScrollView.MTrans.transform.position.x - previousPositionX) * koefForMove ) < 0)
 			{
 				
-				if (i < 0)
+				if (buySpriteTilt < 0)
 				{
 					
-					i += 2;
+					buySpriteTilt += 2;
 				}
-				i = Mathf.Clamp (i + 2, -30, 30);
-				bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (i, -30, 30));
+				buySpriteTilt = Mathf.Clamp (buySpriteTilt + 2, -30, 30);
+				bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (buySpriteTilt, -30, 30));
 
 			}
 		}
@@ -731,13 +731,13 @@ public class CharacterItemShow : MonoBehaviour
 			{
 				
 
-				if (i > 0)
+				if (buySpriteTilt > 0)
 				{
 
-					i -= 2;
+					buySpriteTilt -= 2;
 				}
-				i = Mathf.Clamp (i - 2, -30, 30);
-				bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (i, -30, 30));
+				buySpriteTilt = Mathf.Clamp (buySpriteTilt - 2, -30, 30);
+				bonusBuySprite.transform.localRotation = Quaternion.Euler (0, 0, bonusBuySprite.transform.localRotation.z + Mathf.Clamp (buySpriteTilt, -30, 30));
 			}
 		}
 		previousPositionX = mScrollView.MTrans.transform.position.x;
