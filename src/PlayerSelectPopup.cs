@@ -14,13 +14,13 @@ public class PlayerSelectPopup : Popup {
 	public UILabel priceLabel;
 	public GameObject descriptionPanel;
 	
-	private PlayerCharacter characterData;
+	private PlayerCharacter character;
 
 	public UITable bonusTable;
 	public UISprite buttonSprite;
 	public UILabel buttonLabel;
 
-	public delegate void CallbackHandler(PlayerCharacter str, bool withPopup);
+	public delegate void CallbackHandler(PlayerCharacter character, bool withPopup);
 	
 	private CallbackHandler click;
 
@@ -62,7 +62,7 @@ public class PlayerSelectPopup : Popup {
 	public void UpdatePopup(PlayerCharacter characterInfo, CallbackHandler clickBuy){
 	
 		onClick = clickBuy;
-		characterData = characterInfo;
+		character = characterInfo;
 	
 		if(useShaderEffect)
 			playerTexture.shader = shaderBlack;
@@ -114,7 +114,7 @@ public class PlayerSelectPopup : Popup {
 		}
 		
 		
-		if(characterData.isBouth == 1){
+		if(character.isBouth == 1){
 		
 			buttonLabel.text = Localization.Get("btn_playerselected_choose");
 			buttonSprite.spriteName = "button_big_blue";
@@ -144,16 +144,16 @@ public class PlayerSelectPopup : Popup {
 	
 	
 	public void OnBuyCharecter(){
-		if(characterData == null)
+		if(character == null)
 			return;
 		
-		if(characterData.isBouth == 1){
-			PlayersController.Instance.CurrentCharacter = characterData;
+		if(character.isBouth == 1){
+			PlayersController.Instance.CurrentCharacter = character;
 			PopupStack.Instance.ClosePopup();
 		}
 		else{
 			if(onClick != null)
-				onClick(characterData, true);
+				onClick(character, true);
 		}
 		
 	}
@@ -259,8 +259,8 @@ public class PlayerSelectPopup : Popup {
 	void OnDisable(){
 		Messenger.RemoveListener("ClosePopupManual", OnCloseEvent);
 
-		if(characterData != null && characterData.characterData.isFree == 1 && LevelStateManager.Instance.IsLevelPassed(characterData.characterData.levelAvailable)){
-			PlayersController.Instance.BoughtFree(characterData);
+		if(character != null && character.characterData.isFree == 1 && LevelStateManager.Instance.IsLevelPassed(character.characterData.levelAvailable)){
+			PlayersController.Instance.BoughtFree(character);
 		}
 	
 	}
