@@ -14,7 +14,7 @@ public class AdditionalItem : MonoBehaviour
     /// <summary>
     /// Receives the OtherPurchase bound to the row when the button is pressed.
     /// </summary>
-    public delegate void CallbackHandler(OtherPurchase playerCharacter);
+    public delegate void CallbackHandler(OtherPurchase purchase);
 
     public UILabel title;
     public UILabel price;
