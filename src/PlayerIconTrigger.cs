@@ -76,9 +76,9 @@ public class PlayerIconTrigger : MonoBehaviour
 
   private void UpdatePosibleItem()
   {
-    int waysCount = PlayersController.Instance.CurrentFullyRestoredEnergy;
+    int fullCharactersCount = PlayersController.Instance.CurrentFullyRestoredEnergy;
 
-    if (waysCount == 0)
+    if (fullCharactersCount == 0)
     {
       possibleCaharacter.transform.parent.gameObject.SetActive(false);
     }
@@ -86,7 +86,7 @@ public class PlayerIconTrigger : MonoBehaviour
     {
       possibleCaharacter.transform.parent.gameObject.SetActive(true);
 
-      possibleCaharacter.text = waysCount.ToString();
+      possibleCaharacter.text = fullCharactersCount.ToString();
     }
   }
 }
