@@ -453,9 +453,9 @@ public class ShipsController : MonoBehaviour
         }
     }
 
-	private void UpdateFreeShips(bool auntificate)
+	private void UpdateFreeShips(bool authenticated)
 	{
-		if (auntificate)
+		if (authenticated)
 		{
 			this.allowUnlockShip = true;
 		}
