@@ -123,12 +123,11 @@ public class ShipShopManager : MonoBehaviour
 
         foreach (var ship in ShipsController.Instance.shipList)
         {
-            Ship shipTarget = ship;
-            ShipItemShow shipItemShow = shipItemShowList.Find(p => p.shipItem.shipData.workName == shipTarget.shipData.workName); 
+            ShipItemShow shipItemShow = shipItemShowList.Find(p => p.shipItem.shipData.workName == ship.shipData.workName); 
             if (shipItemShow != null)
             {
 
-                PointItem pointItem = pointItemList.Find(p => p.shipItemShow.shipItem.shipData.workName == shipTarget.shipData.workName);
+                PointItem pointItem = pointItemList.Find(p => p.shipItemShow.shipItem.shipData.workName == ship.shipData.workName);
                 if (pointItem != null)
                 {
                     pointItemList.Remove(pointItem);
@@ -153,7 +152,7 @@ public class ShipShopManager : MonoBehaviour
                 GameObject item = NGUITools.AddChild(shipList.gameObject, shipItem);
                 shipItemShow = item.GetComponent<ShipItemShow>();
                 newShipShowList.Add(shipItemShow);
-                shipItemShow.UpdateShipItem(shipTarget, OnItemTap, OnItemTap);
+                shipItemShow.UpdateShipItem(ship, OnItemTap, OnItemTap);
 
                 GameObject pointGO = NGUITools.AddChild(pointList.gameObject, pointItem);
                 PointItem point = pointGO.GetComponent<PointItem>();
