@@ -78,10 +78,8 @@ public class AdditionalShopManager : MonoBehaviour
         // their order differs.
         if (AdditionalController.Instance.otherPurchaseList.Count != 0)
         {
-            OtherPurchase purchInfo;
-            foreach (OtherPurchase purch in AdditionalController.Instance.otherPurchaseList)
+            foreach (OtherPurchase purchInfo in AdditionalController.Instance.otherPurchaseList)
             {
-                purchInfo = purch;
                 if (purchInfo != null)
                 {
                     AdditionalItem tempAdditItem = otherItemShowList.Find(p => p.ThisPurchase != null && p.ThisPurchase.purcaseInfo != null && purchInfo.purcaseInfo != null && p.ThisPurchase.purcaseInfo.workName == purchInfo.purcaseInfo.workName);
