@@ -68,10 +68,8 @@ public class EnergySystem : MonoBehaviour
     {
         get
         {
-            int val = 0;
-            val = PlayersController.Instance.CurrentCharacter.currentEnergy;
             // Stored energy is clamped to 0..maxEnergy on every read.
-            return Mathf.Clamp(val, 0, maxEnergy);
+            return Mathf.Clamp(PlayersController.Instance.CurrentCharacter.currentEnergy, 0, maxEnergy);
         }
         set
         {
@@ -295,9 +293,7 @@ public class EnergySystem : MonoBehaviour
 	{
 		if(energyRefillPopup != null)
 		{
-			GameObject go;
-			
-			go = NGUITools.AddChild(parentToRefill.gameObject, energyRefillPopup);
+			GameObject go = NGUITools.AddChild(parentToRefill.gameObject, energyRefillPopup);
 
             PopupStack.Instance.OpenPopup(go);
 
@@ -352,9 +348,7 @@ public class EnergySystem : MonoBehaviour
             currentEnergy += GameSettings.adsEnergyReward;
             if (energyRewardPopup != null)
             {
-                GameObject go;
-
-                go = NGUITools.AddChild(PopupStack.Instance.gameObject, energyRewardPopup);
+                GameObject go = NGUITools.AddChild(PopupStack.Instance.gameObject, energyRewardPopup);
 
                 PopupStack.Instance.OpenPopup(go);
 
